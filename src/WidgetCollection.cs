@@ -22,6 +22,13 @@ namespace DevExpress.Docs.Pdf {
                 if(!widgetMap.ContainsKey(widget))
                     yield return widget;
         }
+        /// <summary>
+        /// Maps a widget already in the collection to the native annotation made for it on save.
+        /// </summary>
+        internal void UpdateWidgetMap(BaseWidget widget, PdfWidgetAnnotation pdfWidget) {
+            widgetMap[widget] = pdfWidget;
+            pdfWidgetMap[pdfWidget] = widget;
+        }
         internal bool TryGetBaseWidget(BaseWidget widget, out PdfWidgetAnnotation baseWidget) {
             return widgetMap.TryGetValue(widget, out baseWidget);
         }

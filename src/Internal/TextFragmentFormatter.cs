@@ -275,7 +275,7 @@ namespace DevExpress.Docs.Pdf.Internal {
 		/// Scale is applied first, then skew, then rotation; changing this order changes where
 		/// glyphs land.
 		/// </summary>
-		static PdfTransformationMatrix BuildTransformationMatrix(double x, double y, double rotationDegrees, double skewXDegrees, double skewYDegrees, double scaleX, double scaleY) {
+		internal static PdfTransformationMatrix BuildTransformationMatrix(double x, double y, double rotationDegrees, double skewXDegrees, double skewYDegrees, double scaleX, double scaleY) {
 			PdfTransformationMatrix matrix = PdfTransformationMatrix.CreateScale(scaleX, scaleY);
 			if(skewXDegrees != 0 || skewYDegrees != 0) {
 				double skewXRadians = skewXDegrees * Math.PI / 180.0;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using DevExpress.Pdf.Drawing;
 using DevExpress.Pdf.Native;
 using DevExpress.Pdf.Native.Redaction;
 

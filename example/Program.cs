@@ -1,0 +1,22 @@
+// The library's start: builds a document, saves it, and opens it again.
+using System;
+using System.IO;
+using DevExpress.Docs.Pdf;
+using DevExpress.Drawing.Printing;
+
+string output = Directory.CreateDirectory("example-out").FullName;
+string file = Path.Combine(output, "example.pdf");
+
+using(var document = new PdfDocument()) {
+    document.Pages.Add(DXPaperKind.A4);
+    document.Pages.Add(DXPaperKind.Letter);
+    using(FileStream stream = File.Create(file))
+        document.Save(stream);
+}
+
+using(FileStream stream = File.OpenRead(file))
+using(var document = new PdfDocument(stream)) {
+    foreach(Page page in document.Pages)
+        Console.WriteLine($"Page {page.Width} x {page.Height}");
+}
+Console.WriteLine($"Written to {output}");

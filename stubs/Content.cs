@@ -1,0 +1,125 @@
+// Stand-in for the outside PDF engine's page content model: glyph runs, images and section markers with their graphics state.
+using System.Collections.Generic;
+using DevExpress.Drawing;
+using DevExpress.Pdf.Native;
+
+namespace DevExpress.Pdf {
+    public enum PdfTextRenderingMode { Fill = 0, Stroke = 1, FillAndStroke = 2, Invisible = 3, FillAndClip = 4, StrokeAndClip = 5, FillAndStrokeAndClip = 6, Clip = 7 }
+
+    public class PdfXObject { }
+
+    // An image XObject as stored in a file: encoded data with its filter and decode parameters.
+    public class PdfImage : PdfXObject {
+        public PdfImage(int width, int height, int bitsPerComponent, string colorSpace, string filter, string decodeParameters, byte[] data) {
+            Width = width;
+            Height = height;
+            BitsPerComponent = bitsPerComponent;
+            ColorSpace = colorSpace;
+            Filter = filter;
+            DecodeParameters = decodeParameters;
+            Data = data;
+        }
+        public int Width { get; }
+        public int Height { get; }
+        public int BitsPerComponent { get; }
+        // A device colour space name, such as DeviceRGB.
+        public string ColorSpace { get; }
+        // The filter name, such as DCTDecode, or null for unfiltered data.
+        public string Filter { get; }
+        // The decode parameters in PDF syntax, or null.
+        public string DecodeParameters { get; }
+        public byte[] Data { get; }
+        // The picture as a PNG or JPEG, when one is known.
+        public DXImage Image { get; set; }
+    }
+}
+
+namespace DevExpress.Pdf.Drawing {
+    using DevExpress.Pdf.Native;
+
+    public class PdfProcessingBackend : IPdfRenderingFontInfoProvider { }
+}
+
+namespace DevExpress.Pdf.Native {
+    public class GraphicsState {
+        public PdfFont Font { get; set; }
+        public double? FontSize { get; set; }
+        public PdfColorSpace NonStrokingColorSpace { get; set; }
+        public PdfColor NonStrokingColor { get; set; }
+        public PdfColorSpace StrokingColorSpace { get; set; }
+        public PdfColor StrokingColor { get; set; }
+        public PdfTextRenderingMode TextRenderingMode { get; set; }
+        public double? LineWidth { get; set; }
+        public double? CharacterSpacing { get; set; }
+        public double? WordSpacing { get; set; }
+        public double? HorizontalScaling { get; set; }
+        public double? TextRise { get; set; }
+        public double? TextLeading { get; set; }
+    }
+}
+
+namespace DevExpress.Pdf.Native.Redaction {
+    public interface IPdfPageContentElement { }
+
+    public class PdfPageContentTextElement : IPdfPageContentElement {
+        public PdfPageContentTextElement(PdfPageContentGlyphRun glyphRun) {
+            GlyphRun = glyphRun;
+        }
+        public PdfPageContentGlyphRun GlyphRun { get; }
+    }
+
+    // An image placed by its matrix, which maps the unit square onto the page.
+    public class PdfPageContentImageElement : IPdfPageContentElement {
+        public PdfPageContentImageElement(PdfXObject image, PdfTransformationMatrix matrix) {
+            Image = image;
+            Matrix = matrix;
+        }
+        public PdfXObject Image { get; }
+        public PdfTransformationMatrix Matrix { get; }
+    }
+
+    // A section marker (BX, EX, BMC, BDC or EMC) with its operands, kept as written in the content stream.
+    public class PdfPageContentMarkerElement : IPdfPageContentElement {
+        public PdfPageContentMarkerElement(string op, string content) {
+            Operator = op;
+            Content = content;
+        }
+        public string Operator { get; }
+        public string Content { get; }
+    }
+
+    public class PdfPageContentGlyph {
+        public PdfPageContentGlyph(int charCode, PdfPoint delta) {
+            CharCode = charCode;
+            Delta = delta;
+        }
+        public int CharCode { get; }
+        // The advance to the next glyph, in unscaled text space units.
+        public PdfPoint Delta { get; }
+    }
+
+    public class PdfPageContentGlyphRun {
+        PdfPageContentGlyphRun(GraphicsState graphicsState, PdfTransformationMatrix matrix, IReadOnlyList<PdfPageContentGlyph> glyphs) {
+            GraphicsState = graphicsState;
+            Matrix = matrix;
+            Glyphs = glyphs;
+        }
+        public GraphicsState GraphicsState { get; }
+        // The text matrix: origin and direction of the run; the font size stays in the graphics state.
+        public PdfTransformationMatrix Matrix { get; }
+        public IReadOnlyList<PdfPageContentGlyph> Glyphs { get; }
+        // Each code is one glyph; a given offset replaces the advance computed from the font.
+        public static PdfPageContentGlyphRun Create(GraphicsState graphicsState, PdfTransformationMatrix matrix, byte[] text, double[] glyphOffsets = null) {
+            double fontSize = graphicsState.FontSize ?? 1;
+            double scale = (graphicsState.HorizontalScaling ?? 100) / 100;
+            var glyphs = new List<PdfPageContentGlyph>(text.Length);
+            for(int i = 0; i < text.Length; i++) {
+                double advance = glyphOffsets != null && i < glyphOffsets.Length
+                    ? glyphOffsets[i]
+                    : (graphicsState.Font.GetWidth(text[i]) / 1000 * fontSize + (graphicsState.CharacterSpacing ?? 0) + (text[i] == 32 ? graphicsState.WordSpacing ?? 0 : 0)) * scale;
+                glyphs.Add(new PdfPageContentGlyph(text[i], new PdfPoint(advance, 0)));
+            }
+            return new PdfPageContentGlyphRun(graphicsState, matrix, glyphs);
+        }
+    }
+}

@@ -1,0 +1,215 @@
+// Stand-in for the outside PDF engine's fonts: standard 14 fonts with WinAnsi encoding and metrics from PdfPig, and fonts read from a file.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using DevExpress.Drawing;
+using DevExpress.Drawing.Internal;
+using DevExpress.Drawing.Internal.Fonts;
+using DevExpress.Pdf.Native;
+using UglyToad.PdfPig.Fonts;
+using UglyToad.PdfPig.Fonts.Encodings;
+using UglyToad.PdfPig.Fonts.Standard14Fonts;
+
+namespace DevExpress.Pdf {
+    public class PdfEncoding { }
+
+    public class PdfSimpleFontEncoding : PdfEncoding {
+        // Unicode code point -> one-byte code.
+        internal readonly Dictionary<int, byte> Codes = new Dictionary<int, byte>();
+        public bool TryGetCharCode(int unicode, out byte code) => Codes.TryGetValue(unicode, out code);
+    }
+
+    // A simple (one-byte) font that knows, per code, its Unicode text and width in 1/1000 em.
+    public abstract class PdfFont {
+        static readonly ConcurrentDictionary<string, PdfFont> standardFonts = new ConcurrentDictionary<string, PdfFont>();
+        readonly Dictionary<int, string> unicodes = new Dictionary<int, string>();
+        readonly Dictionary<int, double> widths = new Dictionary<int, double>();
+        readonly Dictionary<int, int> sourceCodes = new Dictionary<int, int>();
+        readonly PdfSimpleFontEncoding encoding = new PdfSimpleFontEncoding();
+        PdfFontMetricsMetadata metrics;
+        protected PdfFont(string baseFont) {
+            BaseFont = baseFont;
+        }
+        public string BaseFont { get; }
+        // The standard 14 font that gives this font its metrics and stands for it in a written file.
+        internal string Standard14Name => PdfExportFontProvider.GetStandard14Name(BaseFont, DXFontStyle.Regular);
+        public PdfEncoding ActualEncoding => encoding;
+        public PdfFontMetricsMetadata GetValidatedMetrics(IPdfRenderingFontInfoProvider provider) => metrics ??= new PdfFontMetricsMetadata(Standard14.GetAdobeFontMetrics(Standard14Name));
+        public string GetCharacterUnicode(int charCode) => unicodes.TryGetValue(charCode, out string unicode) ? unicode : string.Empty;
+        internal double GetWidth(int code) => widths.TryGetValue(code, out double width) ? width : 0;
+        // A code read from a file keeps its value where it fits in one byte and is free; otherwise it gets the first free one.
+        // Returns -1 when all 256 codes are taken.
+        internal int MapCode(int sourceCode, string unicode, double width) {
+            if(sourceCodes.TryGetValue(sourceCode, out int code))
+                return code;
+            code = sourceCode < 256 && !unicodes.ContainsKey(sourceCode) ? sourceCode : Enumerable.Range(0, 256).FirstOrDefault(c => !unicodes.ContainsKey(c), -1);
+            if(code >= 0) {
+                sourceCodes[sourceCode] = code;
+                AddGlyph(code, unicode, width);
+            }
+            return code;
+        }
+        internal void AddGlyph(int code, string unicode, double width) {
+            unicodes[code] = unicode;
+            widths[code] = width;
+            if(code < 256 && !string.IsNullOrEmpty(unicode) && (unicode.Length == 1 || unicode.Length == 2 && char.IsSurrogatePair(unicode, 0)))
+                encoding.Codes.TryAdd(char.ConvertToUtf32(unicode, 0), (byte)code);
+        }
+        // Standard 14 fonts are made once and shared: nothing changes them after they are made.
+        internal static PdfFont GetStandard14Font(string name) => standardFonts.GetOrAdd(name, CreateStandard14);
+        static PdfFont CreateStandard14(string name) {
+            var font = new PdfType1Font(name);
+            var afm = Standard14.GetAdobeFontMetrics(name);
+            foreach(var pair in WinAnsiEncoding.Instance.CodeToNameMap) {
+                string unicode = GlyphList.AdobeGlyphList.NameToUnicode(pair.Value);
+                if(unicode != null && afm.CharacterMetrics.TryGetValue(pair.Value, out var metric))
+                    font.AddGlyph(pair.Key, unicode, metric.Width.X);
+            }
+            return font;
+        }
+    }
+
+    public class PdfType1Font : PdfFont {
+        public PdfType1Font(string baseFont) : base(baseFont) { }
+        // Font programs are not read: the writer uses the standard 14 fonts.
+        public byte[] OpenTypeFontFileData => null;
+        public byte[] CompactFontFileData => null;
+        public byte[] FontFileData => null;
+    }
+
+    public class PdfTrueTypeFont : PdfFont {
+        public PdfTrueTypeFont(string baseFont) : base(baseFont) { }
+        public byte[] OpenTypeFontFileData => null;
+        public byte[] FontFileData => null;
+    }
+
+    // Two-byte fonts: the stand-in reads every font as a simple font, so these are never made.
+    public class PdfType0Font : PdfFont {
+        PdfType0Font() : base(null) { }
+    }
+
+    public class PdfCIDType0Font : PdfFont {
+        PdfCIDType0Font() : base(null) { }
+        public byte[] OpenTypeFontFileData => null;
+        public byte[] CompactFontFileData => null;
+        public byte[] FontFileData => null;
+    }
+
+    public class PdfCIDType2Font : PdfFont {
+        PdfCIDType2Font() : base(null) { }
+        public byte[] OpenTypeFontFileData => null;
+        public byte[] FontFileData => null;
+    }
+}
+
+namespace DevExpress.Pdf.Native {
+    using UglyToad.PdfPig.Fonts.AdobeFontMetrics;
+
+    public interface IPdfRenderingFontInfoProvider { }
+
+    public interface IPdfExportFontProvider {
+        PdfExportFont GetExportFont(string fontFamily, DXFontStyle fontStyle);
+    }
+
+    // Maps family names to the standard 14 fonts: Courier and mono names to Courier, Times and serif names to Times, the rest to Helvetica.
+    public class PdfExportFontProvider : IPdfExportFontProvider {
+        readonly Dictionary<string, PdfExportFont> fonts = new Dictionary<string, PdfExportFont>();
+        public PdfExportFont GetExportFont(string fontFamily, DXFontStyle fontStyle) {
+            string name = GetStandard14Name(fontFamily, fontStyle);
+            if(!fonts.TryGetValue(name, out PdfExportFont font))
+                fonts[name] = font = new PdfExportFont(PdfFont.GetStandard14Font(name));
+            return font;
+        }
+        internal static string GetStandard14Name(string fontFamily, DXFontStyle fontStyle) {
+            string name = (fontFamily ?? string.Empty).ToLowerInvariant();
+            // A subset font's name starts with six letters and a plus sign.
+            if(name.Length > 7 && name[6] == '+')
+                name = name.Substring(7);
+            bool bold = fontStyle.HasFlag(DXFontStyle.Bold) || name.Contains("bold") || name.Contains("black");
+            bool italic = fontStyle.HasFlag(DXFontStyle.Italic) || name.Contains("italic") || name.Contains("oblique");
+            string styled = bold || italic ? "-" + (bold ? "Bold" : string.Empty) + (italic ? "Oblique" : string.Empty) : string.Empty;
+            if(name.Contains("zapf") || name.Contains("dingbat"))
+                return "ZapfDingbats";
+            if(name.Contains("courier") || name.Contains("mono"))
+                return "Courier" + styled;
+            if(name.Contains("times") || name.Contains("serif") && !name.Contains("sans"))
+                return bold || italic ? "Times-" + styled.Replace("Oblique", "Italic").Substring(1) : "Times-Roman";
+            return "Helvetica" + styled;
+        }
+    }
+
+    public class PdfExportFont {
+        internal PdfExportFont(PdfFont font) {
+            Font = font;
+        }
+        public PdfFont Font { get; }
+        public PdfFontMetricsMetadata Metrics => Font.GetValidatedMetrics(null);
+        internal HashSet<char> Subset { get; } = new HashSet<char>();
+        // Standard 14 fonts are not embedded, so there is no subset to apply.
+        public void UpdateFont() { }
+    }
+
+    public class PdfExportFontInfo {
+        public PdfExportFontInfo(PdfExportFont font, float fontSize, DXFontDecorations decorations) {
+            ExportFont = font;
+            FontSize = fontSize;
+            Decorations = decorations;
+        }
+        public PdfExportFont ExportFont { get; }
+        public float FontSize { get; }
+        public DXFontDecorations Decorations { get; }
+        public void RegisterSubset(string text) => ExportFont.Subset.UnionWith(text);
+    }
+
+    // Ascent and descent in 1/1000 em; lines are spaced by the height of the font's bounding box.
+    public class PdfFontMetricsMetadata {
+        readonly double lineSpacing;
+        internal PdfFontMetricsMetadata(AdobeFontMetrics metrics) {
+            Ascent = metrics.Ascender;
+            Descent = metrics.Descender;
+            lineSpacing = metrics.BoundingBox.Height / 1000;
+        }
+        public double Ascent { get; }
+        public double Descent { get; }
+        public double GetLineSpacing(double fontSize) => lineSpacing * fontSize;
+    }
+
+    public class PdfDocumentFontShaper : IDisposable {
+        readonly PdfFont font;
+        public PdfDocumentFontShaper(byte[] fontData, object options, PdfFont font) {
+            this.font = font;
+        }
+        // A character needs another font when this font has no code for it.
+        public bool IsFallbackNeeded(char ch) => !(font.ActualEncoding is PdfSimpleFontEncoding encoding && encoding.TryGetCharCode(ch, out _));
+        public void Dispose() { }
+    }
+}
+
+namespace DevExpress.Pdf.ContentGeneration {
+    using DevExpress.Pdf.Native;
+
+    public class PdfDocumentLineFormatterFont : IDXLineFormatterFont {
+        readonly PdfFont font;
+        readonly float fontSize;
+        public PdfDocumentLineFormatterFont(PdfFont font, float fontSize, IPdfRenderingFontInfoProvider provider) {
+            this.font = font;
+            this.fontSize = fontSize;
+            PdfFontMetricsMetadata metrics = font.GetValidatedMetrics(provider);
+            Ascent = (float)(metrics.Ascent / 1000 * fontSize);
+            Descent = (float)(metrics.Descent / 1000 * fontSize);
+        }
+        public float Ascent { get; }
+        public float Descent { get; }
+        // A character the font cannot encode gets glyph 0 and no advance.
+        public DXGlyph GetGlyph(int unicode) {
+            if(!(font.ActualEncoding is PdfSimpleFontEncoding encoding) || !encoding.TryGetCharCode(unicode, out byte code))
+                return default;
+            return new DXGlyph(code, (float)(font.GetWidth(code) / 1000 * fontSize));
+        }
+    }
+
+    public class PdfLineFormatterFont : PdfDocumentLineFormatterFont {
+        public PdfLineFormatterFont(PdfExportFontInfo fontInfo) : base(fontInfo.ExportFont.Font, fontInfo.FontSize, null) { }
+    }
+}

@@ -1,0 +1,262 @@
+// Stand-in for the outside PDF engine's reader: hands on to PdfPig and builds the engine's in-memory document in page space.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using DevExpress.Drawing;
+using DevExpress.Pdf.Native;
+using DevExpress.Pdf.Native.Redaction;
+using UglyToad.PdfPig;
+using UglyToad.PdfPig.Content;
+using UglyToad.PdfPig.Core;
+using UglyToad.PdfPig.Filters;
+using UglyToad.PdfPig.Geometry;
+using UglyToad.PdfPig.Graphics;
+using UglyToad.PdfPig.Graphics.Colors;
+using UglyToad.PdfPig.Graphics.Core;
+using UglyToad.PdfPig.Graphics.Operations;
+using UglyToad.PdfPig.Outline.Destinations;
+using UglyToad.PdfPig.Parser;
+using UglyToad.PdfPig.Parser.Parts;
+using UglyToad.PdfPig.PdfFonts;
+using UglyToad.PdfPig.Tokenization.Scanner;
+using UglyToad.PdfPig.Tokens;
+using UglyToad.PdfPig.XObjects;
+using PigDocument = UglyToad.PdfPig.PdfDocument;
+
+namespace DevExpress.Pdf {
+    public static class PdfDocumentReader {
+        public static PdfDocument Read(Stream stream) {
+            using var buffer = new MemoryStream();
+            stream.CopyTo(buffer);
+            PigDocument source = PigDocument.Open(buffer.ToArray());
+            var document = new PdfDocument { Source = source };
+            try {
+                foreach(var entry in source.Information.DocumentInformationDictionary.Data)
+                    if(Text(entry.Value, source.Structure.TokenScanner) is string value)
+                        document.Info[entry.Key] = value;
+                source.AddPageFactory<PdfPage, PageFactory>();
+                var pagesByAnnotation = new Dictionary<long, PdfPage>();
+                for(int number = 1; number <= source.NumberOfPages; number++) {
+                    PdfPage page = source.GetPage<PdfPage>(number);
+                    document.Pages.Add(page);
+                    if(page.SourceDictionary.TryGet(NameToken.Annots, page.Source, out ArrayToken annotations))
+                        foreach(IndirectReferenceToken annotation in annotations.Data.OfType<IndirectReferenceToken>())
+                            pagesByAnnotation[annotation.Data.ObjectNumber] = page;
+                }
+                new FormReader(source.Structure.TokenScanner, document, pagesByAnnotation).Read(source.Structure.Catalog.CatalogDictionary);
+            } catch {
+                source.Dispose();
+                throw;
+            }
+            return document;
+        }
+
+        // A literal or hex string, direct or indirect; null for anything else.
+        internal static string Text(IToken token, IPdfTokenScanner scanner) {
+            if(DirectObjectFinder.TryGet(token, scanner, out StringToken text))
+                return text.Data;
+            return DirectObjectFinder.TryGet(token, scanner, out HexToken hex) ? hex.Data : null;
+        }
+
+        internal static PdfRectangle ToRectangle(UglyToad.PdfPig.Core.PdfRectangle rectangle) => new PdfRectangle(rectangle.Left, rectangle.Bottom, rectangle.Right, rectangle.Top);
+
+        internal static double[] Numbers(DictionaryToken dictionary, NameToken key, IPdfTokenScanner scanner) {
+            if(dictionary == null || !dictionary.TryGet(key, scanner, out ArrayToken array))
+                return null;
+            return array.Data.Select(token => DirectObjectFinder.Get<NumericToken>(token, scanner).Double).ToArray();
+        }
+
+        static PdfRectangle Box(DictionaryToken dictionary, NameToken key, IPdfTokenScanner scanner) {
+            double[] v = Numbers(dictionary, key, scanner);
+            return v?.Length == 4 ? new PdfRectangle(v[0], v[1], v[2], v[3]) : null;
+        }
+
+        // PdfPig builds each page through this factory; everything is read while the page's resources are loaded.
+        sealed class PageFactory : BasePageFactory<PdfPage> {
+            public PageFactory(IPdfTokenScanner pdfScanner, IResourceStore resourceStore, ILookupFilterProvider filterProvider, IPageContentParser pageContentParser, ParsingOptions parsingOptions)
+                : base(pdfScanner, resourceStore, filterProvider, pageContentParser, parsingOptions) { }
+
+            protected override PdfPage ProcessPage(int pageNumber, DictionaryToken dictionary, NamedDestinations namedDestinations, MediaBox mediaBox, CropBox cropBox,
+                UserSpaceUnit userSpaceUnit, PageRotationDegrees rotation, TransformationMatrix initialMatrix, IReadOnlyList<IGraphicsStateOperation> operations) {
+                var page = new PdfPage(ToRectangle(mediaBox.Bounds)) {
+                    CropBox = ToRectangle(cropBox.Bounds),
+                    BleedBox = Box(dictionary, NameToken.BleedBox, PdfScanner),
+                    TrimBox = Box(dictionary, NameToken.TrimBox, PdfScanner),
+                    ArtBox = Box(dictionary, NameToken.ArtBox, PdfScanner),
+                    Rotate = rotation.Value,
+                    Source = PdfScanner,
+                    SourceDictionary = dictionary
+                };
+                // Resources may be inherited from the page tree.
+                for(DictionaryToken node = dictionary; node != null && page.SourceResources == null;) {
+                    if(node.TryGet(NameToken.Resources, out IToken resources))
+                        page.SourceResources = resources;
+                    node = node.TryGet(NameToken.Parent, PdfScanner, out DictionaryToken parent) ? parent : null;
+                }
+                // An identity start matrix leaves out PdfPig's crop-box shift and rotation, so all positions are in page space.
+                var processor = new ContentProcessor(pageNumber, ResourceStore, PdfScanner, PageContentParser, FilterProvider, cropBox, userSpaceUnit, rotation, ParsingOptions);
+                page.ContentElements = processor.Process(pageNumber, operations);
+                page.KeepSourceContent = true;
+                return page;
+            }
+        }
+
+        sealed class ContentProcessor : BaseStreamProcessor<IList<IPdfPageContentElement>> {
+            readonly List<IPdfPageContentElement> elements = new List<IPdfPageContentElement>();
+            readonly Dictionary<IFont, PdfFont> fonts = new Dictionary<IFont, PdfFont>();
+            GraphicsState runState;
+            PdfTransformationMatrix runMatrix;
+            readonly List<byte> runCodes = new List<byte>();
+            PdfPoint runEnd;
+
+            public ContentProcessor(int pageNumber, IResourceStore resourceStore, IPdfTokenScanner pdfScanner, IPageContentParser pageContentParser, ILookupFilterProvider filterProvider,
+                CropBox cropBox, UserSpaceUnit userSpaceUnit, PageRotationDegrees rotation, ParsingOptions parsingOptions)
+                : base(pageNumber, resourceStore, pdfScanner, pageContentParser, filterProvider, cropBox, userSpaceUnit, rotation, TransformationMatrix.Identity, parsingOptions) { }
+
+            public override IList<IPdfPageContentElement> Process(int pageNumberCurrent, IReadOnlyList<IGraphicsStateOperation> operations) {
+                CloneAllStates();
+                ProcessOperations(operations);
+                FlushRun();
+                return elements;
+            }
+
+            // Section markers are kept, in order, as they are written in the content stream.
+            protected override void ProcessOperations(IReadOnlyList<IGraphicsStateOperation> operations) {
+                foreach(IGraphicsStateOperation operation in operations) {
+                    if(operation.Operator is "BX" or "EX" or "BMC" or "BDC" or "EMC") {
+                        FlushRun();
+                        using var written = new MemoryStream();
+                        operation.Write(written);
+                        elements.Add(new PdfPageContentMarkerElement(operation.Operator, Encoding.Latin1.GetString(written.ToArray()).Trim()));
+                    }
+                    operation.Run(this);
+                }
+            }
+
+            // Letters join the current run while font, size, colour, direction and text state stay the same
+            // and each one starts where the previous one ended.
+            public override void RenderGlyph(IFont font, CurrentGraphicsState currentState, double fontSize, double pointSize, int code, string unicode, long currentOffset,
+                in TransformationMatrix renderingMatrix, in TransformationMatrix textMatrix, in TransformationMatrix transformationMatrix, CharacterBoundingBox characterBoundingBox) {
+                TransformationMatrix m = textMatrix.Multiply(transformationMatrix);
+                // The run's size is Tf times the text space's vertical scale; its matrix keeps only origin and direction.
+                double scale = Math.Sqrt(m.C * m.C + m.D * m.D);
+                if(scale == 0)
+                    return;
+                CurrentFontState fontState = currentState.FontState;
+                if(!fonts.TryGetValue(font, out PdfFont pdfFont)) {
+                    string name = font.Name?.Data ?? "Helvetica";
+                    // A subset font's name starts with six letters and a plus sign.
+                    if(name.Length > 7 && name[6] == '+')
+                        name = name.Substring(7);
+                    fonts[font] = pdfFont = font.GetType().Name.Contains("TrueType") ? new PdfTrueTypeFont(name) : new PdfType1Font(name);
+                }
+                double width = characterBoundingBox.Width;
+                int pdfCode = pdfFont.MapCode(code, unicode, width * 1000);
+                if(pdfCode < 0)
+                    return;
+                var state = new GraphicsState {
+                    Font = pdfFont,
+                    FontSize = Math.Round(fontSize * scale, 4),
+                    NonStrokingColorSpace = new PdfDeviceColorSpace(PdfDeviceColorSpaceKind.DeviceRGB),
+                    NonStrokingColor = ToColor(currentState.CurrentNonStrokingColor),
+                    StrokingColorSpace = new PdfDeviceColorSpace(PdfDeviceColorSpaceKind.DeviceRGB),
+                    StrokingColor = ToColor(currentState.CurrentStrokingColor),
+                    TextRenderingMode = (PdfTextRenderingMode)(int)fontState.TextRenderingMode,
+                    CharacterSpacing = NonDefault(fontState.CharacterSpacing * scale, 0),
+                    WordSpacing = NonDefault(fontState.WordSpacing * scale, 0),
+                    HorizontalScaling = NonDefault(fontState.HorizontalScaling, 100),
+                    TextRise = NonDefault(fontState.Rise * scale, 0),
+                    TextLeading = NonDefault(fontState.Leading * scale, 0),
+                    LineWidth = NonDefault(currentState.LineWidth, 1)
+                };
+                var matrix = new PdfTransformationMatrix(m.A / scale, m.B / scale, m.C / scale, m.D / scale, m.E, m.F);
+                if(runState == null || !Continues(state, matrix))
+                    FlushRun();
+                if(runState == null) {
+                    runState = state;
+                    runMatrix = matrix;
+                }
+                runCodes.Add((byte)pdfCode);
+                double advance = (width * fontSize + fontState.CharacterSpacing + (code == 32 ? fontState.WordSpacing : 0)) * fontState.HorizontalScaling / 100;
+                var end = m.Transform(new UglyToad.PdfPig.Core.PdfPoint(advance, 0));
+                runEnd = new PdfPoint(end.X, end.Y);
+            }
+
+            bool Continues(GraphicsState state, PdfTransformationMatrix matrix) {
+                GraphicsState run = runState;
+                double tolerance = 0.01 * state.FontSize.Value;
+                return run.Font == state.Font && run.FontSize == state.FontSize && run.TextRenderingMode == state.TextRenderingMode
+                    && run.NonStrokingColor.Components.SequenceEqual(state.NonStrokingColor.Components) && run.StrokingColor.Components.SequenceEqual(state.StrokingColor.Components)
+                    && run.CharacterSpacing == state.CharacterSpacing && run.WordSpacing == state.WordSpacing && run.HorizontalScaling == state.HorizontalScaling
+                    && run.TextRise == state.TextRise && run.LineWidth == state.LineWidth
+                    && Math.Abs(runMatrix.A - matrix.A) < 1e-6 && Math.Abs(runMatrix.B - matrix.B) < 1e-6 && Math.Abs(runMatrix.C - matrix.C) < 1e-6 && Math.Abs(runMatrix.D - matrix.D) < 1e-6
+                    && Math.Abs(runEnd.X - matrix.E) < tolerance && Math.Abs(runEnd.Y - matrix.F) < tolerance;
+            }
+
+            void FlushRun() {
+                if(runState != null && runCodes.Count > 0)
+                    elements.Add(new PdfPageContentTextElement(PdfPageContentGlyphRun.Create(runState, runMatrix, runCodes.ToArray())));
+                runState = null;
+                runCodes.Clear();
+            }
+
+            static double? NonDefault(double value, double defaultValue) => Math.Abs(value - defaultValue) < 1e-9 ? null : Math.Round(value, 4);
+
+            static PdfColor ToColor(IColor color) {
+                var (r, g, b) = color?.ToRGBValues() ?? (0, 0, 0);
+                return new PdfColor(r, g, b);
+            }
+
+            // Images in a device colour space, or an ICC-based one read as the device space of as many components, are kept.
+            protected override void RenderXObjectImage(XObjectContentRecord xObjectContentRecord) {
+                FlushRun();
+                XObjectImage image = XObjectFactory.ReadImage(xObjectContentRecord, PdfScanner, FilterProvider, ResourceStore);
+                ColorSpaceDetails details = image.ColorSpaceDetails;
+                int components = details?.Type is ColorSpace.DeviceGray or ColorSpace.DeviceRGB or ColorSpace.DeviceCMYK or ColorSpace.ICCBased ? details.NumberOfColorComponents : 0;
+                string colorSpace = components switch { 1 => "DeviceGray", 3 => "DeviceRGB", 4 => "DeviceCMYK", _ => null };
+                if(colorSpace == null || image.IsImageMask)
+                    return;
+                DictionaryToken dictionary = image.ImageDictionary;
+                string filter = dictionary.TryGet(NameToken.Filter, PdfScanner, out NameToken name) ? name.Data
+                    : dictionary.TryGet(NameToken.Filter, PdfScanner, out ArrayToken names) && names.Length == 1 ? DirectObjectFinder.Get<NameToken>(names[0], PdfScanner).Data : null;
+                byte[] data = image.RawBytes.ToArray();
+                string parameters = null;
+                if(filter == null && dictionary.ContainsKey(NameToken.Filter)) {
+                    // A chain of filters is decoded here and written back unfiltered.
+                    if(!image.TryGetBytesAsMemory(out Memory<byte> decoded))
+                        return;
+                    data = decoded.ToArray();
+                } else if(dictionary.TryGet(NameToken.DecodeParms, PdfScanner, out DictionaryToken decodeParameters))
+                    parameters = "<<" + string.Concat(decodeParameters.Data.Select(p => " /" + p.Key + " " + ((NumericToken)p.Value).Data.ToString(CultureInfo.InvariantCulture))) + " >>";
+                var pdfImage = new PdfImage(image.WidthInSamples, image.HeightInSamples, image.BitsPerComponent, colorSpace, filter, parameters, data);
+                if(image.TryGetPng(out byte[] png))
+                    pdfImage.Image = DXImage.FromStream(new MemoryStream(png));
+                TransformationMatrix m = xObjectContentRecord.AppliedTransformation;
+                elements.Add(new PdfPageContentImageElement(pdfImage, new PdfTransformationMatrix(m.A, m.B, m.C, m.D, m.E, m.F)));
+            }
+
+            // Inline images, paths and shadings are not part of the engine's content model.
+            protected override void RenderInlineImage(InlineImage inlineImage) { }
+            public override void BeginSubpath() { }
+            public override UglyToad.PdfPig.Core.PdfPoint? CloseSubpath() => null;
+            public override void StrokePath(bool close) { }
+            public override void FillPath(FillingRule fillingRule, bool close) { }
+            public override void FillStrokePath(FillingRule fillingRule, bool close) { }
+            public override void MoveTo(double x, double y) { }
+            public override void BezierCurveTo(double x2, double y2, double x3, double y3) { }
+            public override void BezierCurveTo(double x1, double y1, double x2, double y2, double x3, double y3) { }
+            public override void LineTo(double x, double y) { }
+            public override void Rectangle(double x, double y, double width, double height) { }
+            public override void EndPath() { }
+            public override void ClosePath() { }
+            public override void ModifyClippingIntersect(FillingRule clippingRule) { }
+            protected override void ClipToRectangle(UglyToad.PdfPig.Core.PdfRectangle rectangle, FillingRule clippingRule) { }
+            public override void BeginMarkedContent(NameToken name, NameToken propertyDictionaryName, DictionaryToken properties) { }
+            public override void EndMarkedContent() { }
+            public override void PaintShading(NameToken shadingName) { }
+        }
+    }
+}
