@@ -1,0 +1,83 @@
+using System.Drawing;
+using System.Linq;
+using DevExpress.Docs.Pdf;
+using DevExpress.Docs.Pdf.Internal;
+using DevExpress.Drawing.Printing;
+using Xunit;
+using EnginePage = DevExpress.Pdf.PdfPage;
+using EngineRectangle = DevExpress.Pdf.PdfRectangle;
+
+namespace Docs.Pdf.Tests {
+    public class DocumentTests {
+        static Page NewPage(float width, float height) => new Page(null) { MediaBox = new RectangleF(0, 0, width, height) };
+
+        [Fact]
+        public void SavedFileHasThePagesInOrderWithTheirBoxes() {
+            using var document = new PdfDocument();
+            document.Pages.Add(DXPaperKind.Letter);
+            document.Pages.Add(300, 400);
+            document.Pages.Insert(0, NewPage(595, 842));
+            document.Pages.RemoveAt(1);
+            document.Pages[1] = NewPage(420, 595);
+            document.Pages[0].CropBox = new RectangleF(10, 20, 500, 700);
+
+            using var saved = TestFiles.Saved(document);
+            Assert.Equal(2, saved.NumberOfPages);
+            var first = saved.GetPage(1);
+            Assert.Equal((0, 0, 595, 842), (first.MediaBox.Bounds.Left, first.MediaBox.Bounds.Bottom, first.MediaBox.Bounds.Right, first.MediaBox.Bounds.Top));
+            Assert.Equal((10, 20, 510, 720), (first.CropBox.Bounds.Left, first.CropBox.Bounds.Bottom, first.CropBox.Bounds.Right, first.CropBox.Bounds.Top));
+            Assert.Equal((420, 595), (saved.GetPage(2).MediaBox.Bounds.Width, saved.GetPage(2).MediaBox.Bounds.Height));
+        }
+
+        [Fact]
+        public void SaveOptionsDecideWhichInfoEntriesAreWritten() {
+            using var document = new PdfDocument();
+            document.Pages.Add(DXPaperKind.A4);
+            var nothing = new SaveOptions { DisableMetadataUpdate = true, DisableModDateUpdate = true, DisableCreationDateUpdate = true };
+            using(var saved = TestFiles.Saved(document, nothing))
+                Assert.Equal((null, null, null), (saved.Information.Producer, saved.Information.CreationDate, saved.Information.ModifiedDate));
+            string created;
+            using(var saved = TestFiles.Saved(document)) {
+                Assert.Equal("Docs.Pdf", saved.Information.Producer);
+                Assert.NotNull(saved.Information.ModifiedDate);
+                created = saved.Information.CreationDate;
+                Assert.NotNull(created);
+            }
+            // Values the document has stay when their update is off.
+            using(var saved = TestFiles.Saved(document, nothing))
+                Assert.Equal(("Docs.Pdf", created), (saved.Information.Producer, saved.Information.CreationDate));
+        }
+
+        [Fact]
+        public void PageModelFillsEmptyBoxesFromTheEnginePageAndPushesTheOthers() {
+            var native = new EnginePage(new EngineRectangle(0, 0, 200, 300));
+            var page = new Page(null) { CropBox = new RectangleF(10, 10, 100, 100) };
+            var model = new PageModel(page, native);
+            Assert.Equal(new RectangleF(0, 0, 200, 300), page.MediaBox);
+            Assert.Equal((10, 110), (native.CropBox.Left, native.CropBox.Top));
+            // The engine's bleed box defaults to the crop box just pushed.
+            Assert.Equal(page.CropBox, page.BleedBox);
+            page.MediaBox = new RectangleF(0, 0, 50, 60);
+            model.OnChange(page, nameof(Page.MediaBox));
+            Assert.Equal((50, 60), (native.MediaBox.Width, native.MediaBox.Height));
+        }
+
+        [Fact]
+        public void ModelsStayAlignedWithPagesThroughInsertRemoveAndClear() {
+            using var document = new PdfDocument();
+            Page removed = document.Pages.Add(100, 100);
+            Page last = document.Pages.Add(200, 200);
+            Page inserted = NewPage(300, 300);
+            document.Pages.Insert(1, inserted);
+            document.Pages.Remove(removed);
+            Assert.Equal(new[] { inserted, last }, document.Pages.Models.Select(model => model.PublicObject));
+            // A removed page no longer changes an engine page.
+            removed.MediaBox = new RectangleF(0, 0, 5, 5);
+            Assert.Equal(new[] { 300.0, 200.0 }, document.Pages.Models.Select(model => model.InnerObject.MediaBox.Width));
+            inserted.MediaBox = new RectangleF(0, 0, 30, 30);
+            Assert.Equal(30, document.Pages.Models[0].InnerObject.MediaBox.Width);
+            document.Pages.Clear();
+            Assert.Empty(document.Pages.Models);
+        }
+    }
+}
