@@ -1,4 +1,4 @@
-// The library's start: builds a document, saves it, and opens it again.
+// The library's start: builds a document, saves it, opens it again and reads its text.
 using System;
 using System.IO;
 using DevExpress.Docs.Pdf;
@@ -16,7 +16,11 @@ using(var document = new PdfDocument()) {
 
 using(FileStream stream = File.OpenRead(file))
 using(var document = new PdfDocument(stream)) {
-    foreach(Page page in document.Pages)
+    foreach(Page page in document.Pages) {
         Console.WriteLine($"Page {page.Width} x {page.Height}");
+        foreach(PageFragment fragment in page.Elements)
+            if(fragment is TextFragment text)
+                Console.WriteLine($"Text \"{text.Text}\" at {text.Location} in {text.Font.Name} {text.Font.Size}");
+    }
 }
 Console.WriteLine($"Written to {output}");
