@@ -1,14 +1,18 @@
-// The library's start: builds a document, saves it, opens it again and reads its text.
+// The library's start: builds a document with text, saves it, opens it again and reads its text.
 using System;
+using System.Drawing;
 using System.IO;
 using DevExpress.Docs.Pdf;
+using DevExpress.Drawing;
 using DevExpress.Drawing.Printing;
 
 string output = Directory.CreateDirectory("example-out").FullName;
 string file = Path.Combine(output, "example.pdf");
 
 using(var document = new PdfDocument()) {
-    document.Pages.Add(DXPaperKind.A4);
+    Page page = document.Pages.Add(DXPaperKind.A4);
+    page.Elements.Add(new TextFragment { Text = "Hello from Docs.Pdf\nA second line", Location = new PointF(72, 760), Font = new DXFont("Helvetica", 14) });
+    page.Elements.Add(new TextFragment { Text = "Bold and red", Location = new PointF(72, 700), Font = new DXFont("Times New Roman", 18, DXFontStyle.Bold), Color = Color.Red });
     document.Pages.Add(DXPaperKind.Letter);
     using(FileStream stream = File.Create(file))
         document.Save(stream);

@@ -209,7 +209,8 @@ namespace DevExpress.Docs.Pdf.Internal {
 		}
 
 		static DXFontStyle GetFontStyle(TextFragment textFragment) {
-			DXFontStyle fontStyle = DXFontStyle.Regular;
+			// Starts from the font's own style, so a bold or italic font picks its bold or italic face.
+			DXFontStyle fontStyle = textFragment.Font.Style;
 			if(textFragment.Strikeout)
 				fontStyle |= DXFontStyle.Strikeout;
 			if(textFragment.Underline)

@@ -1,0 +1,104 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using DevExpress.Docs.Pdf;
+using DevExpress.Docs.Pdf.Internal;
+using DevExpress.Drawing;
+using DevExpress.Drawing.Printing;
+using DevExpress.Pdf.Drawing;
+using DevExpress.Pdf.Native;
+using UglyToad.PdfPig;
+using Letter = UglyToad.PdfPig.Content.Letter;
+using Page = DevExpress.Docs.Pdf.Page;
+using UglyToad.PdfPig.Tokens;
+using Xunit;
+using PdfDocument = DevExpress.Docs.Pdf.PdfDocument;
+
+namespace Docs.Pdf.Tests {
+    public class WriteTests {
+        static double Angle(Letter letter) => Math.Atan2(letter.EndBaseLine.Y - letter.StartBaseLine.Y, letter.EndBaseLine.X - letter.StartBaseLine.X) * 180 / Math.PI;
+
+        [Fact]
+        public void NewTextIsWrittenWithItsFontColourAngleAndScale() {
+            using var document = new PdfDocument();
+            Page page = document.Pages.Add(DXPaperKind.A4);
+            page.Elements.Add(new TextFragment { Text = "First line\nSecond line", Location = new PointF(72, 700), Font = new DXFont("Helvetica", 12) });
+            page.Elements.Add(new TextFragment { Text = "Bold", Location = new PointF(300, 400), Font = new DXFont("Times New Roman", 20, DXFontStyle.Bold), Color = Color.Red, RotationAngle = 45 });
+            page.Elements.Add(new TextFragment { Text = "W", Location = new PointF(72, 200), ScaleX = 2 });
+
+            using var saved = TestFiles.Saved(document);
+            var letters = saved.GetPage(1).Letters;
+            Letter first = letters.First(l => l.Value == "F"), second = letters.First(l => l.Value == "S");
+            Assert.Equal((72, 700, "Helvetica", 12), (first.StartBaseLine.X, first.StartBaseLine.Y, first.FontName, first.PointSize));
+            // Lines are spaced by the height of Helvetica's bounding box.
+            Assert.Equal((72, 700 - 12 * 1.156), (second.StartBaseLine.X, Math.Round(second.StartBaseLine.Y, 3)));
+            Letter bold = letters.First(l => l.Value == "B");
+            Assert.Equal(("Times-Bold", (1.0, 0.0, 0.0), 300, 400, 45), (bold.FontName, bold.FillColor.ToRGBValues(), bold.StartBaseLine.X, bold.StartBaseLine.Y, Math.Round(Angle(bold))));
+            Assert.Equal(2 * 0.944 * 12, letters.First(l => l.Value == "W").Width, 3);
+        }
+
+        [Fact]
+        public void PngAndJpegImagesAreWrittenOnTheirBounds() {
+            using var document = new PdfDocument();
+            Page page = document.Pages.Add(DXPaperKind.A4);
+            page.Elements.Add(new ImageFragment { Image = DXImage.FromStream(new MemoryStream(TestFiles.Png(3, 2, 255, 0, 0))), Bounds = new RectangleF(100, 500, 30, 20) });
+            page.Elements.Add(new ImageFragment { Image = DXImage.FromStream(new MemoryStream(TestFiles.Jpeg)), Bounds = new RectangleF(200, 500, 32, 16) });
+
+            using var saved = TestFiles.Saved(document);
+            var images = saved.GetPage(1).GetImages().ToList();
+            Assert.Equal(((3, 2), (100, 500, 130, 520)), ((images[0].WidthInSamples, images[0].HeightInSamples), (images[0].BoundingBox.Left, images[0].BoundingBox.Bottom, images[0].BoundingBox.Right, images[0].BoundingBox.Top)));
+            Assert.True(images[0].TryGetBytesAsMemory(out Memory<byte> pixels));
+            Assert.Equal(Enumerable.Repeat(new byte[] { 255, 0, 0 }, 6).SelectMany(b => b), pixels.ToArray());
+            Assert.Equal(((16, 8), (200, 500, 232, 516)), ((images[1].WidthInSamples, images[1].HeightInSamples), (images[1].BoundingBox.Left, images[1].BoundingBox.Bottom, images[1].BoundingBox.Right, images[1].BoundingBox.Top)));
+            Assert.Equal("DCTDecode", images[1].ImageDictionary.Get<NameToken>(NameToken.Filter, saved.Structure.TokenScanner).Data);
+        }
+
+        [Fact]
+        public void EditedTextIsSavedAndTheRestOfThePageIsKept() {
+            using var document = new PdfDocument(ReadTests.TextAndImagePdf());
+            document.Pages[0].Elements.OfType<TextFragment>().First().Text = "Hello World";
+            using var saved = TestFiles.Saved(document);
+            var page = saved.GetPage(1);
+            Assert.Equal("Hello WorldRotated 90", page.Text);
+            // Positions are shifted by the crop box, as PdfPig reports them.
+            Assert.Equal((62, 690), (page.Letters[0].StartBaseLine.X, page.Letters[0].StartBaseLine.Y));
+            Assert.Equal(90, Math.Round(Angle(page.Letters.First(l => l.Value == "R"))));
+            Assert.Equal((90, 490), (page.GetImages().Single().BoundingBox.Left, page.GetImages().Single().BoundingBox.Bottom));
+            Assert.Equal("BDC EMC BMC EMC BX EX".Split(' '), page.Operations.Select(op => op.Operator).Where(op => op is "BX" or "EX" or "BMC" or "BDC" or "EMC"));
+        }
+
+        [Fact]
+        public void PageWhoseElementsWereNotReadKeepsItsContent() {
+            using var document = new PdfDocument(ReadTests.TextAndImagePdf());
+            using var saved = TestFiles.Saved(document);
+            using var original = UglyToad.PdfPig.PdfDocument.Open(ReadTests.TextAndImagePdf());
+            Assert.Equal(original.GetPage(1).Operations.Select(op => op.Operator), saved.GetPage(1).Operations.Select(op => op.Operator));
+        }
+
+        static TextFragmentFormatter Formatter() => new TextFragmentFormatter(new PdfExportFontProvider(), new PdfProcessingBackend());
+
+        [Fact]
+        public void FormatterPutsEachLineOnASegmentOfItsOwn() {
+            var segments = Formatter().Format(new TextFragment { Text = "ab\ncd", Font = new DXFont("Arial", 10) });
+            Assert.Equal(new[] { (0, 2, 0, 0.0), (3, 2, 1, -11.56) }, segments.Select(s => (s.OffsetInSource, s.Length, s.LineIndex, Math.Round(s.OffsetY, 3))));
+        }
+
+        [Fact]
+        public void FormatterLeavesWhatTheReadFontCannotEncodeToTheExportFont() {
+            using var document = new PdfDocument(ReadTests.TextAndImagePdf());
+            var fragment = document.Pages[0].Elements.OfType<TextFragment>().First();
+            fragment.GlyphRunOffsets = Enumerable.Repeat(10.0, fragment.GlyphRunOffsets.Length).ToArray();
+            fragment.Text = "Hello Wo";
+            var segments = Formatter().Format(fragment);
+            // "W" is not among the read font's codes; "Hello " is, and keeps the positions it was read with. The rest
+            // follows the width of "Hello " in Helvetica 12.
+            Assert.Equal(new[] { (0, 6, 0.0), (0, 2, 30.672) }, segments.Select(s => (s.OffsetInSource, s.Length, Math.Round(s.OffsetX, 3))));
+            Assert.Same(fragment.InternalFont, segments[0].Run.GraphicsState.Font);
+            Assert.Equal(Enumerable.Repeat(10.0, 6), segments[0].Run.Glyphs.Select(g => g.Delta.X));
+            // A change at the first character leaves no positions to keep.
+            fragment.Text = "eHllo";
+            Assert.Equal(8.664, Formatter().Format(fragment)[0].Run.Glyphs[1].Delta.X, 3);
+        }
+    }
+}
