@@ -1,8 +1,9 @@
-// The library's start: builds a document with text, saves it, opens it again and reads its text.
+// The library's start: builds a document with text and a form field, saves it, opens it again and reads it.
 using System;
 using System.Drawing;
 using System.IO;
 using DevExpress.Docs.Pdf;
+using DevExpress.Docs.Pdf.Internal.Widgets;
 using DevExpress.Drawing;
 using DevExpress.Drawing.Printing;
 
@@ -13,6 +14,9 @@ using(var document = new PdfDocument()) {
     Page page = document.Pages.Add(DXPaperKind.A4);
     page.Elements.Add(new TextFragment { Text = "Hello from Docs.Pdf\nA second line", Location = new PointF(72, 760), Font = new DXFont("Helvetica", 14) });
     page.Elements.Add(new TextFragment { Text = "Bold and red", Location = new PointF(72, 700), Font = new DXFont("Times New Roman", 18, DXFontStyle.Bold), Color = Color.Red });
+    var agree = new CheckBoxField("agree") { Checked = true };
+    document.Fields.Add(agree);
+    page.Widgets.Add(new CheckBoxWidget(agree) { Bounds = new RectangleF(72, 640, 14, 14) });
     document.Pages.Add(DXPaperKind.Letter);
     using(FileStream stream = File.Create(file))
         document.Save(stream);
@@ -26,5 +30,6 @@ using(var document = new PdfDocument(stream)) {
             if(fragment is TextFragment text)
                 Console.WriteLine($"Text \"{text.Text}\" at {text.Location} in {text.Font.Name} {text.Font.Size}");
     }
+    Console.WriteLine($"Check box \"agree\" is checked: {((CheckBoxField)document.Fields["agree"]).Checked}");
 }
 Console.WriteLine($"Written to {output}");

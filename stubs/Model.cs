@@ -62,7 +62,7 @@ namespace DevExpress.Pdf {
         public void AddInteractiveFormField(PdfInteractiveFormField field) => Fields.Add(field);
     }
 
-    public enum PdfFormFieldType { Text, Button, CheckBox, RadioGroup, ListBox, ComboBox, Signature }
+    public enum PdfFormFieldType { Text, CheckBox, RadioGroup, ListBox, ComboBox, Signature }
 
     [Flags]
     public enum PdfInteractiveFormFieldFlags { None = 0, ReadOnly = 1, Required = 2, NoExport = 4, Multiline = 0x1000, Password = 0x2000, NoToggleToOff = 0x4000, Radio = 0x8000, PushButton = 0x10000, Combo = 0x20000, Edit = 0x40000, MultiSelect = 0x200000 }

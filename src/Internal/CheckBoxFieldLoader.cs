@@ -14,8 +14,8 @@ namespace DevExpress.Docs.Pdf.Internal {
 		/// <param name="baseField">The PDF interactive form field to convert</param>
 		/// <returns>A CheckBoxField instance or null if the field is not a checkbox</returns>
 		public override FormField CreateFromBaseField(PdfInteractiveFormField baseField) {
-			// Any button-type field is accepted, including push buttons and radio buttons.
-			if(baseField is not PdfButtonFormField pdfButton || pdfButton.Type != PdfFormFieldType.Button)
+			// Only check-box fields are accepted; radio groups have a loader of their own.
+			if(baseField is not PdfButtonFormField pdfButton || pdfButton.Type != PdfFormFieldType.CheckBox)
 				return null;
 			var checkboxField = new CheckBoxField(baseField.Name);
 			MapFromBaseField(checkboxField, pdfButton);

@@ -16,10 +16,10 @@ namespace DevExpress.Docs.Pdf.Internal {
 		/// <param name="formField">The associated form field</param>
 		/// <returns>A CheckBoxWidget instance or null if the widget is not a checkbox</returns>
 		public override BaseWidget CreateFromWidgetAnnotation(PdfWidgetAnnotation widgetAnnotation, FormField formField) {
-			// Widgets without a field or with a non-button field are skipped.
+			// Widgets without a field or with a field other than a check box are skipped.
 			if(widgetAnnotation?.InteractiveFormField == null)
 				return null;
-			if(widgetAnnotation.InteractiveFormField.Type != PdfFormFieldType.Button)
+			if(widgetAnnotation.InteractiveFormField.Type != PdfFormFieldType.CheckBox)
 				return null;
 
 			var rect = widgetAnnotation.Rect;
