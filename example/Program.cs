@@ -1,4 +1,5 @@
-// The library's start: builds a document with text and a form field, saves it, opens it again and reads it.
+// The library's start: builds a document with text and a form field, finds text in it, saves it, opens it again
+// and reads it.
 using System;
 using System.Drawing;
 using System.IO;
@@ -18,6 +19,9 @@ using(var document = new PdfDocument()) {
     document.Fields.Add(agree);
     page.Widgets.Add(new CheckBoxWidget(agree) { Bounds = new RectangleF(72, 640, 14, 14) });
     document.Pages.Add(DXPaperKind.Letter);
+
+    TextSearchResult found = document.FindText("second");
+    Console.WriteLine($"Found \"{found.Parts[0].Text}\" on page {found.PageIndex + 1}");
     using(FileStream stream = File.Create(file))
         document.Save(stream);
 }

@@ -191,7 +191,16 @@ namespace DevExpress.Docs.Pdf.Internal
                 endPosition = iterator.Cursor;
             }
 
-            // Segments still open when the input ends are never added to the result.
+            // The word still open when the input ends is added too, so a page's last word can be found.
+            if (startPosition.Fragment >= 0)
+            {
+                currentWordParts.Add(CreateWordPart(startPosition, endPosition));
+                resultList.Add(new WordData
+                {
+                    Text = string.Concat(currentWordParts.Select(p => p.Text)),
+                    Segments = currentWordParts
+                });
+            }
             return resultList;
         }
     }

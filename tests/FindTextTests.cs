@@ -1,0 +1,53 @@
+using System.Drawing;
+using System.Linq;
+using DevExpress.Docs.Pdf;
+using DevExpress.Docs.Pdf.Internal;
+using DevExpress.Drawing.Printing;
+using DevExpress.Pdf.Drawing;
+using DevExpress.Pdf.Native;
+using Xunit;
+
+namespace Docs.Pdf.Tests {
+    public class FindTextTests {
+        // Page 1 is read from a file, with a phrase split over two fragments; page 2 has new text, not yet saved.
+        static PdfDocument TwoPages() {
+            var document = new PdfDocument(TestFiles.OnePage(string.Empty, "BT /F1 12 Tf 72 700 Td (The quick ) Tj ET BT /F1 12 Tf 130 700 Td (brown foxes like PDF) Tj ET"));
+            Page page = document.Pages.Add(DXPaperKind.A4);
+            page.Elements.Add(new TextFragment { Text = "fox pdf quick\nbrown pdf", Location = new PointF(72, 700) });
+            page.Elements.Add(new TextFragment { Text = "rotated", Location = new PointF(300, 300), RotationAngle = 90 });
+            return document;
+        }
+
+        static (int, string) Match(TextSearchResult result) => (result.PageIndex, string.Join("|", result.Parts.Select(part => part.Text)));
+
+        [Fact]
+        public void EachCallFindsTheNextMatchAcrossPagesThenStartsOver() {
+            using var document = TwoPages();
+            Assert.Equal((0, "PDF"), Match(document.FindText("pdf")));
+            Assert.Equal((1, "pdf"), Match(document.FindText("pdf")));
+            Assert.Equal((1, "pdf"), Match(document.FindText("pdf")));
+            Assert.Equal(TextSearchResultType.NotFound, document.FindText("pdf").ResultType);
+            Assert.Equal((0, "PDF"), Match(document.FindText("pdf")));
+            Assert.Equal((1, "pdf"), Match(document.FindText("pdf", new TextSearchOptions(matchCase: true))));
+
+            Assert.Equal((0, "quick|brown"), Match(document.FindText("quick brown")));
+            Assert.Equal((1, "quick|brown"), Match(document.FindText("quick brown")));
+            Assert.Equal((0, "foxes"), Match(document.FindText("fox")));
+            Assert.Equal((1, "fox"), Match(document.FindText("fox", new TextSearchOptions(wholeWordOnly: true))));
+
+            TextSearchResult rotated = document.FindText("rotated");
+            Assert.Equal((1, 90.0), (rotated.PageIndex, rotated.Parts.Single().Rectangle.Angle));
+            Assert.Equal(TextSearchResultType.NotFound, document.FindText(string.Empty).ResultType);
+        }
+
+        [Fact]
+        public void ScannerMergesAMatchPerLineAndFragmentAndSkipsBlankWords() {
+            var page = new Page(null);
+            page.Elements.Add(new TextFragment { Text = "one  brown fox", Location = new PointF(10, 10) });
+            var scanner = new PageTextScanner(new PdfProcessingBackend(), new PdfExportFontProvider(), page, 0, "one brown fox", new TextSearchOptions());
+            TextSearchResultPart part = scanner.Next().Parts.Single();
+            Assert.Equal((0, 14, "one  brown fox"), (part.Offset, part.Length, part.Text));
+            Assert.Equal(TextSearchResultType.NotFound, scanner.Next().ResultType);
+        }
+    }
+}
