@@ -2,6 +2,8 @@
 using System.Collections.Generic;
 using DevExpress.Drawing;
 using DevExpress.Pdf.Native;
+using UglyToad.PdfPig.Tokenization.Scanner;
+using UglyToad.PdfPig.Tokens;
 
 namespace DevExpress.Pdf {
     public enum PdfTextRenderingMode { Fill = 0, Stroke = 1, FillAndStroke = 2, Invisible = 3, FillAndClip = 4, StrokeAndClip = 5, FillAndStrokeAndClip = 6, Clip = 7 }
@@ -50,6 +52,12 @@ namespace DevExpress.Pdf.Native {
         public PdfColor StrokingColor { get; set; }
         public PdfTextRenderingMode TextRenderingMode { get; set; }
         public double? LineWidth { get; set; }
+        public int? LineCap { get; set; }
+        public int? LineJoin { get; set; }
+        public double? MiterLimit { get; set; }
+        // The dash array and phase; no array is a solid line.
+        public double[] DashArray { get; set; }
+        public double DashPhase { get; set; }
         public double? CharacterSpacing { get; set; }
         public double? WordSpacing { get; set; }
         public double? HorizontalScaling { get; set; }
@@ -86,6 +94,21 @@ namespace DevExpress.Pdf.Native.Redaction {
         }
         public string Operator { get; }
         public string Content { get; }
+    }
+
+    // A painted path, shading or inline image: its operators as written, with the transformation, the graphics state and
+    // the clipping paths (each with its own transformation) it was painted in. A shading keeps the resource it names, as read.
+    public class PdfPageContentPathElement : IPdfPageContentElement {
+        public PdfPageContentPathElement(string content, PdfTransformationMatrix matrix, GraphicsState graphicsState) {
+            Content = content;
+            Matrix = matrix;
+            GraphicsState = graphicsState;
+        }
+        public string Content { get; }
+        public PdfTransformationMatrix Matrix { get; }
+        public GraphicsState GraphicsState { get; }
+        public IReadOnlyList<(string Content, PdfTransformationMatrix Matrix)> Clips { get; init; } = new List<(string, PdfTransformationMatrix)>();
+        internal (string Name, IPdfTokenScanner Source, IToken Resource)? Shading { get; set; }
     }
 
     public class PdfPageContentGlyph {

@@ -16,6 +16,7 @@ using UglyToad.PdfPig.Geometry;
 using UglyToad.PdfPig.Graphics;
 using UglyToad.PdfPig.Graphics.Colors;
 using UglyToad.PdfPig.Graphics.Operations;
+using UglyToad.PdfPig.Graphics.Operations.InlineImages;
 using UglyToad.PdfPig.Outline.Destinations;
 using UglyToad.PdfPig.Parser;
 using UglyToad.PdfPig.Parser.Parts;
@@ -24,6 +25,7 @@ using UglyToad.PdfPig.Tokenization.Scanner;
 using UglyToad.PdfPig.Tokens;
 using UglyToad.PdfPig.XObjects;
 using PigDocument = UglyToad.PdfPig.PdfDocument;
+using ShadingOperation = UglyToad.PdfPig.Graphics.Operations.PaintShading;
 
 namespace DevExpress.Pdf {
     public static class PdfDocumentReader {
@@ -96,7 +98,9 @@ namespace DevExpress.Pdf {
                     node = node.TryGet(NameToken.Parent, PdfScanner, out DictionaryToken parent) ? parent : null;
                 }
                 // An identity start matrix leaves out PdfPig's crop-box shift and rotation, so all positions are in page space.
-                var processor = new ContentProcessor(pageNumber, ResourceStore, PdfScanner, PageContentParser, FilterProvider, cropBox, userSpaceUnit, rotation, ParsingOptions);
+                var processor = new ContentProcessor(pageNumber, ResourceStore, PdfScanner, PageContentParser, FilterProvider, cropBox, userSpaceUnit, rotation, ParsingOptions) {
+                    PageResources = DirectObjectFinder.TryGet(page.SourceResources, PdfScanner, out DictionaryToken pageResources) ? pageResources : null
+                };
                 page.ContentElements = processor.Process(pageNumber, operations);
                 page.KeepSourceContent = true;
                 return page;
@@ -105,6 +109,10 @@ namespace DevExpress.Pdf {
 
         sealed class ContentProcessor : BaseStreamProcessor<IList<IPdfPageContentElement>> {
             readonly List<IPdfPageContentElement> elements = new List<IPdfPageContentElement>();
+            readonly StringBuilder painted = new StringBuilder();
+            readonly Stack<IReadOnlyList<(string, PdfTransformationMatrix)>> savedClips = new Stack<IReadOnlyList<(string, PdfTransformationMatrix)>>();
+            IReadOnlyList<(string, PdfTransformationMatrix)> clips = new List<(string, PdfTransformationMatrix)>();
+            string clipping;
             readonly Dictionary<IFont, PdfFont> fonts = new Dictionary<IFont, PdfFont>();
             GraphicsState runState;
             PdfTransformationMatrix runMatrix;
@@ -115,6 +123,8 @@ namespace DevExpress.Pdf {
                 CropBox cropBox, UserSpaceUnit userSpaceUnit, PageRotationDegrees rotation, ParsingOptions parsingOptions)
                 : base(pageNumber, resourceStore, pdfScanner, pageContentParser, filterProvider, cropBox, userSpaceUnit, rotation, TransformationMatrix.Identity, parsingOptions) { }
 
+            public DictionaryToken PageResources { get; init; }
+
             public override IList<IPdfPageContentElement> Process(int pageNumberCurrent, IReadOnlyList<IGraphicsStateOperation> operations) {
                 CloneAllStates();
                 ProcessOperations(operations);
@@ -122,17 +132,72 @@ namespace DevExpress.Pdf {
                 return elements;
             }
 
-            // Section markers are kept, in order, as they are written in the content stream.
+            // Section markers are kept, in order, as they are written in the content stream. Path construction and inline
+            // image operators wait for the operator that paints them. A clipping path joins the clips in force until the
+            // graphics state it was set in is restored; they go with each path painted meanwhile.
             protected override void ProcessOperations(IReadOnlyList<IGraphicsStateOperation> operations) {
                 foreach(IGraphicsStateOperation operation in operations) {
-                    if(operation.Operator is "BX" or "EX" or "BMC" or "BDC" or "EMC") {
+                    string op = operation.Operator;
+                    if(op is "BX" or "EX" or "BMC" or "BDC" or "EMC") {
                         FlushRun();
-                        using var written = new MemoryStream();
-                        operation.Write(written);
-                        elements.Add(new PdfPageContentMarkerElement(operation.Operator, Encoding.Latin1.GetString(written.ToArray()).Trim()));
+                        elements.Add(new PdfPageContentMarkerElement(op, Written(operation)));
+                    } else if(op is "m" or "l" or "c" or "v" or "y" or "h" or "re" or "BI" or "ID")
+                        painted.Append(Written(operation)).Append('\n');
+                    else if(op is "W" or "W*")
+                        clipping = op;
+                    else if(op is "n" or "S" or "s" or "f" or "F" or "f*" or "B" or "B*" or "b" or "b*" or "sh" or "EI") {
+                        if(clipping != null)
+                            clips = new List<(string, PdfTransformationMatrix)>(clips) { (painted + clipping + " n", Matrix(CurrentTransformationMatrix)) };
+                        if(op != "n") {
+                            FlushRun();
+                            // The data of an inline image is not written with its operator.
+                            painted.Append(operation is EndInlineImage image ? Encoding.Latin1.GetString(image.ImageData.Span) + "\nEI" : Written(operation));
+                            elements.Add(Painted(painted.ToString(), operation as ShadingOperation));
+                        }
+                        painted.Clear();
+                        clipping = null;
                     }
                     operation.Run(this);
                 }
+            }
+
+            public override void PushState() {
+                base.PushState();
+                savedClips.Push(clips);
+            }
+
+            public override void PopState() {
+                base.PopState();
+                if(savedClips.Count > 0)
+                    clips = savedClips.Pop();
+            }
+
+            static PdfTransformationMatrix Matrix(TransformationMatrix m) => new PdfTransformationMatrix(m.A, m.B, m.C, m.D, m.E, m.F);
+
+            static string Written(IGraphicsStateOperation operation) {
+                using var written = new MemoryStream();
+                operation.Write(written);
+                return Encoding.Latin1.GetString(written.ToArray()).Trim();
+            }
+
+            // The element keeps the transformation, colours and line state in force when it is painted.
+            PdfPageContentPathElement Painted(string content, ShadingOperation shading) {
+                CurrentGraphicsState state = GetCurrentState();
+                var element = new PdfPageContentPathElement(content, Matrix(state.CurrentTransformationMatrix), new GraphicsState {
+                    NonStrokingColor = ToColor(state.CurrentNonStrokingColor),
+                    StrokingColor = ToColor(state.CurrentStrokingColor),
+                    LineWidth = state.LineWidth,
+                    LineCap = (int)state.CapStyle,
+                    LineJoin = (int)state.JoinStyle,
+                    MiterLimit = state.MiterLimit,
+                    DashArray = state.LineDashPattern.Array?.ToArray(),
+                    DashPhase = state.LineDashPattern.Phase
+                }) { Clips = clips };
+                // A shading is taken from the page's resources as written, else as PdfPig read it (a form's own resources).
+                if(shading != null)
+                    element.Shading = (shading.Name.Data, PdfScanner, PageResources != null && PageResources.TryGet(NameToken.Shading, PdfScanner, out DictionaryToken shadings)
+                        && shadings.TryGet(shading.Name, out IToken resource) ? resource : ResourceStore.GetShading(shading.Name).ShadingDictionary);
+                return element;
             }
 
             // Letters join the current run while font, size, colour, direction and text state stay the same
@@ -233,11 +298,10 @@ namespace DevExpress.Pdf {
                 var pdfImage = new PdfImage(image.WidthInSamples, image.HeightInSamples, image.BitsPerComponent, colorSpace, filter, parameters, data);
                 if(image.TryGetPng(out byte[] png))
                     pdfImage.Image = DXImage.FromStream(new MemoryStream(png));
-                TransformationMatrix m = xObjectContentRecord.AppliedTransformation;
-                elements.Add(new PdfPageContentImageElement(pdfImage, new PdfTransformationMatrix(m.A, m.B, m.C, m.D, m.E, m.F)));
+                elements.Add(new PdfPageContentImageElement(pdfImage, Matrix(xObjectContentRecord.AppliedTransformation)));
             }
 
-            // Inline images, paths and shadings are not part of the engine's content model.
+            // Paths, shadings and inline images are kept from their operators (ProcessOperations): PdfPig's own reading of them is not needed.
             protected override void RenderInlineImage(InlineImage inlineImage) { }
             public override void BeginSubpath() { }
             public override UglyToad.PdfPig.Core.PdfPoint? CloseSubpath() => null;

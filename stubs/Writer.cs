@@ -135,7 +135,7 @@ namespace DevExpress.Pdf {
                 string resources = page.SourceResources != null ? Copy(page.Source, page.SourceResources) : "<< >>";
                 return $" /Resources {resources}" + (page.SourceDictionary.TryGet(NameToken.Contents, out IToken source) ? $" /Contents {Copy(page.Source, source)}" : string.Empty);
             }
-            var resourceEntries = new Dictionary<string, Dictionary<string, string>> { ["Font"] = new(), ["XObject"] = new() };
+            var resourceEntries = new Dictionary<string, Dictionary<string, string>> { ["Font"] = new(), ["XObject"] = new(), ["Shading"] = new() };
             // Marked-content sections may name property lists; fonts and images are written anew.
             string properties = page.Source != null && Resolve(page.Source, page.SourceResources) is DictionaryToken sourceResources
                 && sourceResources.TryGet(NameToken.Properties, out IToken propertyLists) ? $" /Properties {Copy(page.Source, propertyLists)}" : string.Empty;
@@ -149,6 +149,20 @@ namespace DevExpress.Pdf {
                         string name = "SIm" + (resourceEntries["XObject"].Count + 1);
                         resourceEntries["XObject"][name] = $"{Image(pdfImage)} 0 R";
                         content.Append($"q {Matrix(image.Matrix)} cm /{name} Do Q\n");
+                        break;
+                    case PdfPageContentPathElement path:
+                        // Each clipping path, then the path, is set in its own transformation, reached from the one before.
+                        var current = new PdfTransformationMatrix();
+                        content.Append("q\n");
+                        foreach(var (clip, clipMatrix) in path.Clips) {
+                            content.Append($"{Matrix(Relative(clipMatrix, current))} cm {clip}\n");
+                            current = clipMatrix;
+                        }
+                        content.Append($"{Matrix(Relative(path.Matrix, current))} cm\n");
+                        State(content, path.GraphicsState);
+                        if(path.Shading is var (shadingName, source, resource))
+                            resourceEntries["Shading"][shadingName] = Copy(source, resource);
+                        content.Append(path.Content).Append("\nQ\n");
                         break;
                     case PdfPageContentMarkerElement marker:
                         content.Append(marker.Content).Append('\n');
@@ -171,19 +185,14 @@ namespace DevExpress.Pdf {
             if(resource == null)
                 fontResources[resource = "SF" + (fontResources.Count + 1)] = $"{Font(standardName)} 0 R";
             double size = state.FontSize ?? 1, scale = (state.HorizontalScaling ?? 100) / 100;
-            content.Append("q\n").Append(Color(state.NonStrokingColor, "g", "rg", "k")).Append(Color(state.StrokingColor, "G", "RG", "K"));
-            if(state.LineWidth != null)
-                content.Append($"{Number(state.LineWidth.Value)} w\n");
+            content.Append("q\n");
+            State(content, state);
             content.Append($"BT\n/{resource} {Number(size)} Tf\n");
-            void Operator(double? value, string op) {
-                if(value != null)
-                    content.Append($"{Number(value.Value)} {op}\n");
-            }
-            Operator(state.CharacterSpacing, "Tc");
-            Operator(state.WordSpacing, "Tw");
-            Operator(state.HorizontalScaling, "Tz");
-            Operator(state.TextRise, "Ts");
-            Operator(state.TextLeading, "TL");
+            Operator(content, state.CharacterSpacing, "Tc");
+            Operator(content, state.WordSpacing, "Tw");
+            Operator(content, state.HorizontalScaling, "Tz");
+            Operator(content, state.TextRise, "Ts");
+            Operator(content, state.TextLeading, "TL");
             if(state.TextRenderingMode != PdfTextRenderingMode.Fill)
                 content.Append($"{(int)state.TextRenderingMode} Tr\n");
             content.Append($"{Matrix(run.Matrix)} Tm\n[(");
@@ -202,6 +211,22 @@ namespace DevExpress.Pdf {
                     pending -= shift;
             }
             content.Append(")] TJ\nET\nQ\n");
+        }
+
+        static void Operator(StringBuilder content, double? value, string op) {
+            if(value != null)
+                content.Append($"{Number(value.Value)} {op}\n");
+        }
+
+        // Colours and line state; what the state leaves unset stays as it is.
+        static void State(StringBuilder content, GraphicsState state) {
+            content.Append(Color(state.NonStrokingColor, "g", "rg", "k")).Append(Color(state.StrokingColor, "G", "RG", "K"));
+            Operator(content, state.LineWidth, "w");
+            Operator(content, state.LineCap, "J");
+            Operator(content, state.LineJoin, "j");
+            Operator(content, state.MiterLimit, "M");
+            if(state.DashArray?.Length > 0)
+                content.Append($"[{string.Join(" ", state.DashArray.Select(Number))}] {Number(state.DashPhase)} d\n");
         }
 
         static string Color(PdfColor color, string gray, string rgb, string cmyk) {
@@ -369,6 +394,12 @@ namespace DevExpress.Pdf {
         static IToken Resolve(IPdfTokenScanner source, IToken token) => token is IndirectReferenceToken reference ? source.Get(reference.Data)?.Data : token;
 
         static string Box(PdfRectangle r) => $"[{Number(r.Left)} {Number(r.Bottom)} {Number(r.Right)} {Number(r.Top)}]";
+
+        // The matrix that, set with cm on top of from, gives m.
+        static PdfTransformationMatrix Relative(PdfTransformationMatrix m, PdfTransformationMatrix from) {
+            double det = from.A * from.D - from.B * from.C;
+            return PdfTransformationMatrix.Multiply(m, new PdfTransformationMatrix(from.D / det, -from.B / det, -from.C / det, from.A / det, (from.C * from.F - from.D * from.E) / det, (from.B * from.E - from.A * from.F) / det));
+        }
 
         static string Matrix(PdfTransformationMatrix m) => string.Join(" ", new[] { m.A, m.B, m.C, m.D, m.E, m.F }.Select(Number));
 

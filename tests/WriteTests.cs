@@ -76,6 +76,18 @@ namespace Docs.Pdf.Tests {
             Assert.Equal(original.GetPage(1).Operations.Select(op => op.Operator), saved.GetPage(1).Operations.Select(op => op.Operator));
         }
 
+        [Fact]
+        public void LoadedPageKeepsItsPathsInTheirPlacesAndColours() {
+            using var document = new PdfDocument(TestFiles.OnePage(string.Empty, "BT /F1 12 Tf 72 700 Td (Paths) Tj ET\nq 1 0 0 1 10 20 cm 0 0 1 RG 3 w 72 600 m 300 600 l S Q\n1 0 0 rg 72 500 100 50 re W n 72 500 100 50 re f"));
+            Assert.Equal(new[] { "Text", "Unknown", "Unknown" }, document.Pages[0].Elements.Select(e => e.GetType().Name.Replace("Fragment", string.Empty)));
+            using var saved = TestFiles.Saved(document);
+            // The clipping path is kept with the filled one.
+            var paths = saved.GetPage(1).Paths.Where(path => !path.IsClipping).ToList();
+            Assert.Equal((2, 1), (paths.Count, saved.GetPage(1).Paths.Count(path => path.IsClipping)));
+            Assert.Equal((true, (0.0, 0.0, 1.0), 3.0, 82.0, 620.0), (paths[0].IsStroked, paths[0].StrokeColor.ToRGBValues(), paths[0].LineWidth, paths[0].GetBoundingRectangle().Value.Left, paths[0].GetBoundingRectangle().Value.Bottom));
+            Assert.Equal((true, (1.0, 0.0, 0.0), 72.0, 500.0), (paths[1].IsFilled, paths[1].FillColor.ToRGBValues(), paths[1].GetBoundingRectangle().Value.Left, paths[1].GetBoundingRectangle().Value.Bottom));
+        }
+
         static TextFragmentFormatter Formatter() => new TextFragmentFormatter(new PdfExportFontProvider(), new PdfProcessingBackend());
 
         [Fact]

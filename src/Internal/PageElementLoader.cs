@@ -31,7 +31,8 @@ namespace DevExpress.Docs.Pdf.Internal {
 				PdfPageContentImageElement image => imageLoader.LoadElements(image, backend, allElements),
 				PdfPageContentMarkerElement { Operator: "BX" } => compatibilityGroupLoader.LoadElements(element, backend, allElements),
 				PdfPageContentMarkerElement { Operator: "BMC" or "BDC" } => markedContentLoader.LoadElements(element, backend, allElements),
-				// Section ends (EX, EMC) are kept as they are, so writing back keeps the sections balanced.
+				// Section ends (EX, EMC) are kept as they are, so writing back keeps the sections balanced; so are paths,
+				// shadings and inline images.
 				_ => new List<PageFragment> { new UnknownFragment { Element = element } }
 			};
 		}
