@@ -162,16 +162,22 @@ namespace DevExpress.Pdf.Native {
         public void RegisterSubset(string text) => ExportFont.Subset.UnionWith(text);
     }
 
-    // Ascent and descent in 1/1000 em; lines are spaced by the height of the font's bounding box.
+    // Ascent, descent, x-height and underline in 1/1000 em; lines are spaced by the height of the font's bounding box.
     public class PdfFontMetricsMetadata {
         readonly double lineSpacing;
         internal PdfFontMetricsMetadata(AdobeFontMetrics metrics) {
             Ascent = metrics.Ascender;
             Descent = metrics.Descender;
+            XHeight = metrics.XHeight;
+            UnderlinePosition = metrics.UnderlinePosition;
+            UnderlineThickness = metrics.UnderlineThickness;
             lineSpacing = metrics.BoundingBox.Height / 1000;
         }
         public double Ascent { get; }
         public double Descent { get; }
+        public double XHeight { get; }
+        public double UnderlinePosition { get; }
+        public double UnderlineThickness { get; }
         public double GetLineSpacing(double fontSize) => lineSpacing * fontSize;
     }
 

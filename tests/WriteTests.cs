@@ -77,6 +77,16 @@ namespace Docs.Pdf.Tests {
         }
 
         [Fact]
+        public void UnderlineAndStrikeoutAreDrawnUnderAndThroughEachLineInTheirColours() {
+            using var document = new PdfDocument();
+            document.Pages.Add(DXPaperKind.A4).Elements.Add(new TextFragment { Text = "Under\nlined", Location = new PointF(72, 700), Font = new DXFont("Helvetica", 12), Underline = true, UnderlineColor = Color.Red, Strikeout = true, StrikeoutColor = Color.Blue });
+            using var saved = TestFiles.Saved(document);
+            var bars = saved.GetPage(1).Paths.Select(path => (path.FillColor.ToRGBValues(), Math.Round(path.GetBoundingRectangle().Value.Bottom, 2), Math.Round(path.GetBoundingRectangle().Value.Width, 2)));
+            // Helvetica's underline lies 100/1000 em under the baseline and is 50/1000 em thick; its x-height is 523/1000 em.
+            Assert.Equal(new[] { ((1.0, 0.0, 0.0), 698.5, 32.68), ((0.0, 0.0, 1.0), 702.84, 32.68), ((1.0, 0.0, 0.0), 684.63, 25.34), ((0.0, 0.0, 1.0), 688.97, 25.34) }, bars);
+        }
+
+        [Fact]
         public void LoadedPageKeepsItsPathsInTheirPlacesAndColours() {
             using var document = new PdfDocument(TestFiles.OnePage(string.Empty, "BT /F1 12 Tf 72 700 Td (Paths) Tj ET\nq 1 0 0 1 10 20 cm 0 0 1 RG 3 w 72 600 m 300 600 l S Q\n1 0 0 rg 72 500 100 50 re W n 72 500 100 50 re f"));
             Assert.Equal(new[] { "Text", "Unknown", "Unknown" }, document.Pages[0].Elements.Select(e => e.GetType().Name.Replace("Fragment", string.Empty)));

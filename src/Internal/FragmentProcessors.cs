@@ -13,12 +13,32 @@ using DevExpress.Pdf.Native.Redaction;
 
 namespace DevExpress.Docs.Pdf.Internal {
     /// <summary>
-    /// Writes a text fragment as the glyph runs its formatter lays out.
+    /// Writes a text fragment as the glyph runs its formatter lays out, each followed by its underline and strike-out.
     /// </summary>
     internal class TextFragmentProcessor : IPdfObjectProcessor<TextFragment> {
         public IList<IPdfPageContentElement> Process(TextFragment shape, IDocumentProcessingContext documentProcessingContext) {
             var formatter = new TextFragmentFormatter(documentProcessingContext.FontProvider, documentProcessingContext.WidthProvider, documentProcessingContext);
-            return formatter.Format(shape).Select(segment => (IPdfPageContentElement)new PdfPageContentTextElement(segment.Run)).ToList();
+            var elements = new List<IPdfPageContentElement>();
+            foreach(TextLineSegment segment in formatter.Format(shape)) {
+                elements.Add(new PdfPageContentTextElement(segment.Run));
+                PdfFontMetricsMetadata metrics = segment.Run.GraphicsState.Font.GetValidatedMetrics(documentProcessingContext.WidthProvider);
+                if(shape.Underline)
+                    elements.Add(CreateLine(segment.Run, metrics.UnderlinePosition, metrics.UnderlineThickness, shape.UnderlineColor));
+                if(shape.Strikeout)
+                    elements.Add(CreateLine(segment.Run, metrics.XHeight / 2, metrics.UnderlineThickness, shape.StrikeoutColor));
+            }
+            return elements;
+        }
+
+        /// <summary>
+        /// A filled bar as long as the run, centred at the given height above the baseline (in 1/1000 em), drawn in the
+        /// run's own text matrix so that it turns, scales and skews with the text.
+        /// </summary>
+        static PdfPageContentPathElement CreateLine(PdfPageContentGlyphRun run, double position, double thickness, Color color) {
+            double fontSize = run.GraphicsState.FontSize ?? 1, height = thickness / 1000 * fontSize;
+            double bottom = position / 1000 * fontSize - height / 2 + (run.GraphicsState.TextRise ?? 0);
+            string content = FormattableString.Invariant($"0 {bottom:0.####} {run.Glyphs.Sum(glyph => glyph.Delta.X):0.####} {height:0.####} re f");
+            return new PdfPageContentPathElement(content, run.Matrix, new GraphicsState { NonStrokingColor = new PdfColor(color.R / 255.0, color.G / 255.0, color.B / 255.0) });
         }
     }
 
