@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using DevExpress.Pdf.Native.Bridge;
 using DevExpress.Pdf.Native.Redaction;
+using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Tokenization.Scanner;
 using UglyToad.PdfPig.Tokens;
 
@@ -34,6 +35,9 @@ namespace DevExpress.Pdf {
         internal DictionaryToken SourceDictionary { get; set; }
         internal IToken SourceResources { get; set; }
         internal bool KeepSourceContent { get; set; }
+        // Links to the page lead to it as written; its annotations other than widgets are written as read.
+        internal IndirectReference? SourceReference { get; set; }
+        internal List<IToken> SourceAnnotations { get; } = new List<IToken>();
     }
 
     public class PdfDocument : IPdfDocument, IDisposable {

@@ -23,6 +23,7 @@ using UglyToad.PdfPig.Parser.Parts;
 using UglyToad.PdfPig.PdfFonts;
 using UglyToad.PdfPig.Tokenization.Scanner;
 using UglyToad.PdfPig.Tokens;
+using UglyToad.PdfPig.Util;
 using UglyToad.PdfPig.XObjects;
 using PigDocument = UglyToad.PdfPig.PdfDocument;
 using ShadingOperation = UglyToad.PdfPig.Graphics.Operations.PaintShading;
@@ -40,12 +41,21 @@ namespace DevExpress.Pdf {
                         document.Info[entry.Key] = value;
                 source.AddPageFactory<PdfPage, PageFactory>();
                 var pagesByAnnotation = new Dictionary<long, PdfPage>();
+                var references = new List<IndirectReference>();
+                CollectPages(source.Structure.Catalog.CatalogDictionary.Data["Pages"], source.Structure.TokenScanner, references);
                 for(int number = 1; number <= source.NumberOfPages; number++) {
                     PdfPage page = source.GetPage<PdfPage>(number);
                     document.Pages.Add(page);
+                    if(references.Count == source.NumberOfPages)
+                        page.SourceReference = references[number - 1];
                     if(page.SourceDictionary.TryGet(NameToken.Annots, page.Source, out ArrayToken annotations))
-                        foreach(IndirectReferenceToken annotation in annotations.Data.OfType<IndirectReferenceToken>())
-                            pagesByAnnotation[annotation.Data.ObjectNumber] = page;
+                        foreach(IToken annotation in annotations.Data) {
+                            if(annotation is IndirectReferenceToken reference)
+                                pagesByAnnotation[reference.Data.ObjectNumber] = page;
+                            // Widgets are read with the form; the other annotations are kept as they are.
+                            if(DirectObjectFinder.TryGet(annotation, page.Source, out DictionaryToken dictionary) && dictionary.GetNameOrDefault(NameToken.Subtype)?.Data != "Widget")
+                                page.SourceAnnotations.Add(annotation);
+                        }
                 }
                 new FormReader(source.Structure.TokenScanner, document, pagesByAnnotation).Read(source.Structure.Catalog.CatalogDictionary);
             } catch {
@@ -53,6 +63,15 @@ namespace DevExpress.Pdf {
                 throw;
             }
             return document;
+        }
+
+        // The page tree's leaves, in order.
+        static void CollectPages(IToken node, IPdfTokenScanner scanner, List<IndirectReference> pages) {
+            if(DirectObjectFinder.Get<DictionaryToken>(node, scanner).TryGet(NameToken.Kids, scanner, out ArrayToken kids))
+                foreach(IToken kid in kids.Data)
+                    CollectPages(kid, scanner, pages);
+            else if(node is IndirectReferenceToken reference)
+                pages.Add(reference.Data);
         }
 
         // A literal or hex string, direct or indirect; null for anything else.

@@ -13,9 +13,10 @@ using DevExpress.Pdf.Native.Redaction;
 using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Tokenization.Scanner;
 using UglyToad.PdfPig.Tokens;
+using UglyToad.PdfPig.Util;
 
 namespace DevExpress.Pdf {
-    // Writes the given pages in order, with their widgets, the form's fields, an Info dictionary and, when asked, a signature.
+    // Writes the given pages in order, with their widgets and other annotations, the form's fields, an Info dictionary and, when asked, a signature.
     // Pages copied as read keep their content streams and resources; the others are written from their content elements
     // with standard 14 fonts in WinAnsi encoding.
     public sealed class PdfDocumentWriter {
@@ -67,8 +68,11 @@ namespace DevExpress.Pdf {
                     fieldNumbers[node] = node == field && SingleWidget(field, widgetNumbers) is PdfWidgetAnnotation widget ? widgetNumbers[widget] : Allocate();
             int signatureField = signature != null ? Allocate() : 0;
 
+            foreach(PdfPage page in pages.Where(page => page.SourceReference != null))
+                copies.TryAdd((page.Source, page.SourceReference.Value), pageNumbers[page]);
+
             foreach(PdfPage page in pages) {
-                string annotations = string.Join(" ", page.Widgets.Select(widget => $"{widgetNumbers[widget]} 0 R"));
+                string annotations = string.Join(" ", page.Widgets.Select(widget => $"{widgetNumbers[widget]} 0 R").Concat(page.SourceAnnotations.Select(annotation => Copy(page.Source, annotation))));
                 if(page == pages[0] && signature != null)
                     annotations += $" {signatureField} 0 R";
                 Object(pageNumbers[page], $"<< /Type /Page /Parent {pageTree} 0 R /MediaBox {Box(page.MediaBox)} /CropBox {Box(page.CropBox)} /BleedBox {Box(page.BleedBox)} /TrimBox {Box(page.TrimBox)} /ArtBox {Box(page.ArtBox)}"
@@ -359,13 +363,17 @@ namespace DevExpress.Pdf {
             Encoding.Latin1.GetBytes(Convert.ToHexString(signature)).CopyTo(bytes, contentsOffset + 1);
         }
 
-        // Copies a token read from a file; an indirect object is copied once and written as a new object.
+        // Copies a token read from a file; an indirect object is copied once and written as a new object, and a read page
+        // that is written is named by its new number.
         string Copy(IPdfTokenScanner source, IToken token) {
             switch(token) {
                 case IndirectReferenceToken reference:
                     if(!copies.TryGetValue((source, reference.Data), out int number)) {
-                        copies[(source, reference.Data)] = number = Allocate();
                         IToken data = source.Get(reference.Data)?.Data;
+                        // A page is written only as one of the pages: one that is not is left out of what names it.
+                        if(data is DictionaryToken node && node.GetNameOrDefault(NameToken.Type)?.Data is "Page" or "Pages")
+                            return "null";
+                        copies[(source, reference.Data)] = number = Allocate();
                         if(data is StreamToken stream)
                             Stream(number, string.Concat(stream.StreamDictionary.Data.Where(pair => pair.Key != "Length").Select(pair => $" {Name(pair.Key)} {Copy(source, pair.Value)}")), stream.Data.ToArray());
                         else

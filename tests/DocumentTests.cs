@@ -3,6 +3,9 @@ using System.Linq;
 using DevExpress.Docs.Pdf;
 using DevExpress.Docs.Pdf.Internal;
 using DevExpress.Drawing.Printing;
+using UglyToad.PdfPig;
+using PdfDocument = DevExpress.Docs.Pdf.PdfDocument;
+using UglyToad.PdfPig.Tokens;
 using Xunit;
 using EnginePage = DevExpress.Pdf.PdfPage;
 using EngineRectangle = DevExpress.Pdf.PdfRectangle;
@@ -27,6 +30,30 @@ namespace Docs.Pdf.Tests {
             Assert.Equal((0, 0, 595, 842), (first.MediaBox.Bounds.Left, first.MediaBox.Bounds.Bottom, first.MediaBox.Bounds.Right, first.MediaBox.Bounds.Top));
             Assert.Equal((10, 20, 510, 720), (first.CropBox.Bounds.Left, first.CropBox.Bounds.Bottom, first.CropBox.Bounds.Right, first.CropBox.Bounds.Top));
             Assert.Equal((420, 595), (saved.GetPage(2).MediaBox.Bounds.Width, saved.GetPage(2).MediaBox.Bounds.Height));
+        }
+
+        [Fact]
+        public void AnnotationsThatAreNotWidgetsAreSavedWithTheirPage() {
+            using var document = new PdfDocument(TestFiles.Pdf(
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Annots [4 0 R 5 0 R 6 0 R] /Contents 7 0 R >>",
+                "<< /Type /Annot /Subtype /Link /Rect [72 700 172 720] /P 3 0 R /A << /S /URI /URI (https://example.org/) >> >>",
+                "<< /Type /Annot /Subtype /Text /Rect [72 600 92 620] /Contents (A note) /Popup 6 0 R >>",
+                "<< /Type /Annot /Subtype /Popup /Rect [100 550 250 650] /Parent 5 0 R >>",
+                TestFiles.Stream("0 0 m 10 10 l S")));
+            // Loading the page's elements leaves its annotations as they are.
+            document.FindText("note");
+            using var saved = TestFiles.Saved(document);
+            var annotations = saved.GetPage(1).GetAnnotations().ToList();
+            Assert.Equal(new[] { ("Link", 72.0, 700.0, null), ("Text", 72.0, 600.0, "A note"), ("Popup", 100.0, 550.0, null) }, annotations.Select(a => (a.Type.ToString(), a.Rectangle.Left, a.Rectangle.Bottom, a.Content)));
+            // The link's page is the saved page, and the note and its popup name each other.
+            var scanner = saved.Structure.TokenScanner;
+            long Number(IToken token) => ((IndirectReferenceToken)token).Data.ObjectNumber;
+            var pages = saved.Structure.Catalog.CatalogDictionary.Get<DictionaryToken>(NameToken.Pages, scanner).Get<ArrayToken>(NameToken.Kids, scanner);
+            var references = saved.GetPage(1).Dictionary.Get<ArrayToken>(NameToken.Annots, scanner).Data.Select(Number).ToList();
+            Assert.Equal((Number(pages.Data[0]), references[2], references[1]),
+                (Number(annotations[0].AnnotationDictionary.Data["P"]), Number(annotations[1].AnnotationDictionary.Data["Popup"]), Number(annotations[2].AnnotationDictionary.Data["Parent"])));
         }
 
         [Fact]
