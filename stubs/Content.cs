@@ -33,6 +33,8 @@ namespace DevExpress.Pdf {
         public byte[] Data { get; }
         // The picture as a PNG or JPEG, when one is known.
         public DXImage Image { get; set; }
+        // An 8-bit grey image of the same size whose samples are the image's opacity, or null.
+        public PdfImage SoftMask { get; set; }
     }
 }
 

@@ -297,11 +297,17 @@ namespace DevExpress.Pdf {
             protected override void RenderXObjectImage(XObjectContentRecord xObjectContentRecord) {
                 FlushRun();
                 XObjectImage image = XObjectFactory.ReadImage(xObjectContentRecord, PdfScanner, FilterProvider, ResourceStore);
+                if(ToPdfImage(image) is PdfImage pdfImage)
+                    elements.Add(new PdfPageContentImageElement(pdfImage, Matrix(xObjectContentRecord.AppliedTransformation)));
+            }
+
+            // A JPEG's picture is its own bytes; other pictures are made PNGs by PdfPig. The soft mask is kept with the image.
+            PdfImage ToPdfImage(XObjectImage image) {
                 ColorSpaceDetails details = image.ColorSpaceDetails;
                 int components = details?.Type is ColorSpace.DeviceGray or ColorSpace.DeviceRGB or ColorSpace.DeviceCMYK or ColorSpace.ICCBased ? details.NumberOfColorComponents : 0;
                 string colorSpace = components switch { 1 => "DeviceGray", 3 => "DeviceRGB", 4 => "DeviceCMYK", _ => null };
                 if(colorSpace == null || image.IsImageMask)
-                    return;
+                    return null;
                 DictionaryToken dictionary = image.ImageDictionary;
                 string filter = dictionary.TryGet(NameToken.Filter, PdfScanner, out NameToken name) ? name.Data
                     : dictionary.TryGet(NameToken.Filter, PdfScanner, out ArrayToken names) && names.Length == 1 ? DirectObjectFinder.Get<NameToken>(names[0], PdfScanner).Data : null;
@@ -310,14 +316,18 @@ namespace DevExpress.Pdf {
                 if(filter == null && dictionary.ContainsKey(NameToken.Filter)) {
                     // A chain of filters is decoded here and written back unfiltered.
                     if(!image.TryGetBytesAsMemory(out Memory<byte> decoded))
-                        return;
+                        return null;
                     data = decoded.ToArray();
                 } else if(dictionary.TryGet(NameToken.DecodeParms, PdfScanner, out DictionaryToken decodeParameters))
                     parameters = "<<" + string.Concat(decodeParameters.Data.Select(p => " /" + p.Key + " " + ((NumericToken)p.Value).Data.ToString(CultureInfo.InvariantCulture))) + " >>";
-                var pdfImage = new PdfImage(image.WidthInSamples, image.HeightInSamples, image.BitsPerComponent, colorSpace, filter, parameters, data);
-                if(image.TryGetPng(out byte[] png))
+                var pdfImage = new PdfImage(image.WidthInSamples, image.HeightInSamples, image.BitsPerComponent, colorSpace, filter, parameters, data) {
+                    SoftMask = image.MaskImage is XObjectImage mask ? ToPdfImage(mask) : null
+                };
+                if(filter == "DCTDecode")
+                    pdfImage.Image = DXImage.FromStream(new MemoryStream(data));
+                else if(image.TryGetPng(out byte[] png))
                     pdfImage.Image = DXImage.FromStream(new MemoryStream(png));
-                elements.Add(new PdfPageContentImageElement(pdfImage, Matrix(xObjectContentRecord.AppliedTransformation)));
+                return pdfImage;
             }
 
             // Paths, shadings and inline images are kept from their operators (ProcessOperations): PdfPig's own reading of them is not needed.

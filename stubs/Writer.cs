@@ -250,9 +250,10 @@ namespace DevExpress.Pdf {
 
         int Image(PdfImage image) {
             if(!images.TryGetValue(image, out int number)) {
+                string mask = image.SoftMask != null ? $" /SMask {Image(image.SoftMask)} 0 R" : string.Empty;
                 images[image] = number = Allocate();
                 Stream(number, $" /Type /XObject /Subtype /Image /Width {image.Width} /Height {image.Height} /BitsPerComponent {image.BitsPerComponent} /ColorSpace /{image.ColorSpace}"
-                    + (image.Filter != null ? $" /Filter /{image.Filter}" : string.Empty) + (image.DecodeParameters != null ? $" /DecodeParms {image.DecodeParameters}" : string.Empty), image.Data);
+                    + (image.Filter != null ? $" /Filter /{image.Filter}" : string.Empty) + (image.DecodeParameters != null ? $" /DecodeParms {image.DecodeParameters}" : string.Empty) + mask, image.Data);
             }
             return number;
         }

@@ -1,6 +1,7 @@
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Text;
 using DevExpress.Docs.Pdf;
 using DevExpress.Docs.Pdf.Internal;
 using DevExpress.Pdf;
@@ -30,6 +31,17 @@ namespace Docs.Pdf.Tests {
             var image = (ImageFragment)page.Elements[7];
             Assert.Equal(new RectangleF(100, 500, 20, 20), image.Bounds);
             Assert.NotNull(image.Image);
+        }
+
+        [Fact]
+        public void ReadJpegKeepsItsBytesAndItsSoftMask() {
+            const string entries = " /Type /XObject /Subtype /Image /Width 16 /Height 8 /ColorSpace /DeviceGray /BitsPerComponent 8";
+            using var document = new PdfDocument(TestFiles.OnePage(string.Empty, "q 32 0 0 16 100 500 cm /Im1 Do Q",
+                TestFiles.Stream(Encoding.Latin1.GetString(TestFiles.Jpeg), entries + " /Filter /DCTDecode /SMask 7 0 R"), TestFiles.Stream(new string('\x80', 128), entries)));
+            Assert.Equal(TestFiles.Jpeg, Assert.IsType<ImageFragment>(Assert.Single(document.Pages[0].Elements)).Image.Data);
+            using var saved = TestFiles.Saved(document);
+            Assert.True(saved.GetPage(1).GetImages().Single().MaskImage.TryGetBytesAsMemory(out var alpha));
+            Assert.Equal(Enumerable.Repeat((byte)0x80, 128), alpha.ToArray());
         }
 
         [Fact]

@@ -26,8 +26,9 @@ namespace Docs.Pdf.Tests {
 
         public static string Stream(string content, string entries = "") => $"<<{entries} /Length {content.Length} >>\nstream\n{content}\nendstream";
 
-        // One page, its media box inherited, with Helvetica as /F1 and an image as /Im1 when one is given.
-        public static MemoryStream OnePage(string pageEntries, string content, string image = null) {
+        // One page, its media box inherited, with Helvetica as /F1, an image as /Im1 when one is given, and more objects
+        // from number 7 on.
+        public static MemoryStream OnePage(string pageEntries, string content, string image = null, params string[] more) {
             var objects = new List<string> {
                 "<< /Type /Catalog /Pages 2 0 R >>",
                 "<< /Type /Pages /Kids [3 0 R] /Count 1 /MediaBox [0 0 595 842] >>",
@@ -36,17 +37,19 @@ namespace Docs.Pdf.Tests {
                 Stream(content)
             };
             objects.Add(image ?? "null");
+            objects.AddRange(more);
             return Pdf(objects.ToArray());
         }
 
-        // An 8-bit RGB PNG of one colour; the chunk checksums are left zero, as nothing here reads them.
-        public static byte[] Png(int width, int height, byte r, byte g, byte b) {
+        // An 8-bit PNG of the given colour type whose pixels all have the given samples, with the given chunks (such as a
+        // palette) before its data; the chunk checksums are left zero, as nothing here reads them.
+        public static byte[] Png(int width, int height, byte colorType, byte[] pixel, params (string Type, byte[] Data)[] chunks) {
             var rows = new MemoryStream();
             using(var zlib = new ZLibStream(rows, CompressionLevel.Optimal, true))
                 for(int y = 0; y < height; y++) {
                     zlib.WriteByte(0);
                     for(int x = 0; x < width; x++)
-                        zlib.Write(new[] { r, g, b });
+                        zlib.Write(pixel);
                 }
             var png = new MemoryStream();
             png.Write(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G', 13, 10, 26, 10 });
@@ -56,7 +59,9 @@ namespace Docs.Pdf.Tests {
                 png.Write(data);
                 png.Write(new byte[4]);
             }
-            Chunk("IHDR", new byte[] { 0, 0, 0, (byte)width, 0, 0, 0, (byte)height, 8, 2, 0, 0, 0 });
+            Chunk("IHDR", new byte[] { 0, 0, 0, (byte)width, 0, 0, 0, (byte)height, 8, colorType, 0, 0, 0 });
+            foreach(var (type, data) in chunks)
+                Chunk(type, data);
             Chunk("IDAT", rows.ToArray());
             Chunk("IEND", Array.Empty<byte>());
             return png.ToArray();

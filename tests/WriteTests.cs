@@ -42,16 +42,24 @@ namespace Docs.Pdf.Tests {
         public void PngAndJpegImagesAreWrittenOnTheirBounds() {
             using var document = new PdfDocument();
             Page page = document.Pages.Add(DXPaperKind.A4);
-            page.Elements.Add(new ImageFragment { Image = DXImage.FromStream(new MemoryStream(TestFiles.Png(3, 2, 255, 0, 0))), Bounds = new RectangleF(100, 500, 30, 20) });
-            page.Elements.Add(new ImageFragment { Image = DXImage.FromStream(new MemoryStream(TestFiles.Jpeg)), Bounds = new RectangleF(200, 500, 32, 16) });
+            static DXImage Image(byte[] data) => DXImage.FromStream(new MemoryStream(data));
+            page.Elements.Add(new ImageFragment { Image = Image(TestFiles.Png(3, 2, 6, new byte[] { 255, 0, 0, 128 })), Bounds = new RectangleF(100, 500, 30, 20) });
+            page.Elements.Add(new ImageFragment { Image = Image(TestFiles.Jpeg), Bounds = new RectangleF(200, 500, 32, 16) });
+            page.Elements.Add(new ImageFragment { Image = Image(TestFiles.Png(2, 1, 3, new byte[] { 0 }, ("PLTE", new byte[] { 0, 0, 255 }))), Bounds = new RectangleF(300, 500, 20, 10) });
 
             using var saved = TestFiles.Saved(document);
             var images = saved.GetPage(1).GetImages().ToList();
             Assert.Equal(((3, 2), (100, 500, 130, 520)), ((images[0].WidthInSamples, images[0].HeightInSamples), (images[0].BoundingBox.Left, images[0].BoundingBox.Bottom, images[0].BoundingBox.Right, images[0].BoundingBox.Top)));
             Assert.True(images[0].TryGetBytesAsMemory(out Memory<byte> pixels));
             Assert.Equal(Enumerable.Repeat(new byte[] { 255, 0, 0 }, 6).SelectMany(b => b), pixels.ToArray());
+            // The PNG's alpha is the image's soft mask.
+            Assert.True(images[0].MaskImage.TryGetBytesAsMemory(out Memory<byte> alpha));
+            Assert.Equal(Enumerable.Repeat((byte)128, 6), alpha.ToArray());
             Assert.Equal(((16, 8), (200, 500, 232, 516)), ((images[1].WidthInSamples, images[1].HeightInSamples), (images[1].BoundingBox.Left, images[1].BoundingBox.Bottom, images[1].BoundingBox.Right, images[1].BoundingBox.Top)));
             Assert.Equal("DCTDecode", images[1].ImageDictionary.Get<NameToken>(NameToken.Filter, saved.Structure.TokenScanner).Data);
+            Assert.True(images[2].TryGetBytesAsMemory(out Memory<byte> palette));
+            Assert.Equal(new byte[] { 0, 0, 255, 0, 0, 255 }, palette.ToArray());
+            Assert.Null(images[2].MaskImage);
         }
 
         [Fact]

@@ -1,15 +1,15 @@
 using System;
-using System.Buffers.Binary;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
-using System.Text;
 using DevExpress.Drawing;
 using DevExpress.Pdf;
 using DevExpress.Pdf.Drawing;
 using DevExpress.Pdf.Native;
 using DevExpress.Pdf.Native.Redaction;
+using StbImageSharp;
 
 namespace DevExpress.Docs.Pdf.Internal {
     /// <summary>
@@ -82,8 +82,9 @@ namespace DevExpress.Docs.Pdf.Internal {
         }
 
         /// <summary>
-        /// A JPEG goes in as it is, with the DCT filter. A PNG's compressed data goes in with the Flate filter and PNG
-        /// predictors; only 8-bit grey or RGB PNGs without interlacing can be taken this way.
+        /// A JPEG goes in as it is, with the DCT filter. Any other picture StbImageSharp reads (PNG of any kind among them)
+        /// goes in as 8-bit grey or RGB with the Flate filter, and its alpha, where any pixel is not fully opaque, as the
+        /// image's soft mask.
         /// </summary>
         static PdfImage CreateImage(DXImage image) {
             byte[] data = image.Data;
@@ -96,26 +97,31 @@ namespace DevExpress.Docs.Pdf.Internal {
                     i += 2 + (data[i + 2] << 8 | data[i + 3]);
                 }
             }
-            if(data.Length > 8 && Encoding.ASCII.GetString(data, 1, 3) == "PNG") {
-                using var compressed = new MemoryStream();
-                int width = 0, height = 0, colors = 0;
-                for(int i = 8; i + 8 <= data.Length;) {
-                    int length = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(i));
-                    string type = Encoding.ASCII.GetString(data, i + 4, 4);
-                    if(type == "IHDR") {
-                        width = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(i + 8));
-                        height = BinaryPrimitives.ReadInt32BigEndian(data.AsSpan(i + 12));
-                        byte depth = data[i + 16], colorType = data[i + 17], interlace = data[i + 20];
-                        if(depth != 8 || interlace != 0 || colorType != 0 && colorType != 2)
-                            throw new NotSupportedException("Only 8-bit grey or RGB PNG images without interlacing can be placed on a page.");
-                        colors = colorType == 2 ? 3 : 1;
-                    } else if(type == "IDAT")
-                        compressed.Write(data, i + 8, length);
-                    i += 12 + length;
-                }
-                return new PdfImage(width, height, 8, ColorSpace(colors), "FlateDecode", $"<< /Predictor 15 /Colors {colors} /BitsPerComponent 8 /Columns {width} >>", compressed.ToArray()) { Image = image };
+            ImageResult picture;
+            try {
+                picture = ImageResult.FromMemory(data);
+            } catch(Exception e) {
+                throw new NotSupportedException("The image cannot be placed on a page: it is not a JPEG, and it cannot be decoded as a PNG or another known picture format.", e);
             }
-            throw new NotSupportedException("Only JPEG and PNG images can be placed on a page.");
+            int channels = (int)picture.Comp, colors = channels < 3 ? 1 : 3, pixels = picture.Width * picture.Height;
+            var color = new byte[pixels * colors];
+            var alpha = new byte[pixels];
+            for(int i = 0; i < pixels; i++) {
+                Array.Copy(picture.Data, i * channels, color, i * colors, colors);
+                // Grey with alpha and RGB with alpha have the alpha last.
+                alpha[i] = channels % 2 == 0 ? picture.Data[i * channels + channels - 1] : (byte)255;
+            }
+            return new PdfImage(picture.Width, picture.Height, 8, ColorSpace(colors), "FlateDecode", null, Deflate(color)) {
+                Image = image,
+                SoftMask = Array.Exists(alpha, value => value != 255) ? new PdfImage(picture.Width, picture.Height, 8, "DeviceGray", "FlateDecode", null, Deflate(alpha)) : null
+            };
+        }
+
+        static byte[] Deflate(byte[] data) {
+            using var output = new MemoryStream();
+            using(var zlib = new ZLibStream(output, CompressionLevel.Optimal))
+                zlib.Write(data);
+            return output.ToArray();
         }
 
         static string ColorSpace(int components) => components switch { 1 => "DeviceGray", 4 => "DeviceCMYK", _ => "DeviceRGB" };
