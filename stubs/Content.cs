@@ -1,5 +1,6 @@
 // Stand-in for the outside PDF engine's page content model: glyph runs, images and section markers with their graphics state.
 using System.Collections.Generic;
+using System.Linq;
 using DevExpress.Drawing;
 using DevExpress.Pdf.Native;
 using UglyToad.PdfPig.Tokenization.Scanner;
@@ -133,16 +134,19 @@ namespace DevExpress.Pdf.Native.Redaction {
         // The text matrix: origin and direction of the run; the font size stays in the graphics state.
         public PdfTransformationMatrix Matrix { get; }
         public IReadOnlyList<PdfPageContentGlyph> Glyphs { get; }
-        // Each code is one glyph; a given offset replaces the advance computed from the font.
+        // Each code (one byte, or two in a two-byte font) is one glyph. Given offsets stand one per byte: a glyph's advance
+        // is the sum of its bytes' offsets where there are any, else it is computed from the font.
         public static PdfPageContentGlyphRun Create(GraphicsState graphicsState, PdfTransformationMatrix matrix, byte[] text, double[] glyphOffsets = null) {
             double fontSize = graphicsState.FontSize ?? 1;
             double scale = (graphicsState.HorizontalScaling ?? 100) / 100;
-            var glyphs = new List<PdfPageContentGlyph>(text.Length);
-            for(int i = 0; i < text.Length; i++) {
+            int length = graphicsState.Font.CodeLength;
+            var glyphs = new List<PdfPageContentGlyph>(text.Length / length);
+            for(int i = 0; i + length <= text.Length; i += length) {
+                int code = length == 2 ? text[i] << 8 | text[i + 1] : text[i];
                 double advance = glyphOffsets != null && i < glyphOffsets.Length
-                    ? glyphOffsets[i]
-                    : (graphicsState.Font.GetWidth(text[i]) / 1000 * fontSize + (graphicsState.CharacterSpacing ?? 0) + (text[i] == 32 ? graphicsState.WordSpacing ?? 0 : 0)) * scale;
-                glyphs.Add(new PdfPageContentGlyph(text[i], new PdfPoint(advance, 0)));
+                    ? glyphOffsets.Skip(i).Take(length).Sum()
+                    : (graphicsState.Font.GetWidth(code) / 1000 * fontSize + (graphicsState.CharacterSpacing ?? 0) + (code == 32 && length == 1 ? graphicsState.WordSpacing ?? 0 : 0)) * scale;
+                glyphs.Add(new PdfPageContentGlyph(code, new PdfPoint(advance, 0)));
             }
             return new PdfPageContentGlyphRun(graphicsState, matrix, glyphs);
         }

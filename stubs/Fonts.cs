@@ -10,51 +10,51 @@ using DevExpress.Pdf.Native;
 using UglyToad.PdfPig.Fonts;
 using UglyToad.PdfPig.Fonts.Encodings;
 using UglyToad.PdfPig.Fonts.Standard14Fonts;
+using UglyToad.PdfPig.Tokenization.Scanner;
+using UglyToad.PdfPig.Tokens;
 
 namespace DevExpress.Pdf {
-    public class PdfEncoding { }
-
-    public class PdfSimpleFontEncoding : PdfEncoding {
-        // Unicode code point -> one-byte code.
-        internal readonly Dictionary<int, byte> Codes = new Dictionary<int, byte>();
-        public bool TryGetCharCode(int unicode, out byte code) => Codes.TryGetValue(unicode, out code);
+    // Unicode code point -> code; a two-byte font's encoding is this base class.
+    public class PdfEncoding {
+        internal readonly Dictionary<int, int> Codes = new Dictionary<int, int>();
     }
 
-    // A simple (one-byte) font that knows, per code, its Unicode text and width in 1/1000 em.
+    public class PdfSimpleFontEncoding : PdfEncoding {
+        public bool TryGetCharCode(int unicode, out byte code) {
+            bool found = Codes.TryGetValue(unicode, out int value);
+            code = (byte)value;
+            return found;
+        }
+    }
+
+    // A font that knows, per code, its Unicode text and width in 1/1000 em. A font read from a file keeps its codes as read
+    // and the file's font object, which the writer copies.
     public abstract class PdfFont {
         static readonly ConcurrentDictionary<string, PdfFont> standardFonts = new ConcurrentDictionary<string, PdfFont>();
         readonly Dictionary<int, string> unicodes = new Dictionary<int, string>();
         readonly Dictionary<int, double> widths = new Dictionary<int, double>();
-        readonly Dictionary<int, int> sourceCodes = new Dictionary<int, int>();
-        readonly PdfSimpleFontEncoding encoding = new PdfSimpleFontEncoding();
+        readonly PdfEncoding encoding;
         PdfFontMetricsMetadata metrics;
-        protected PdfFont(string baseFont) {
+        protected PdfFont(string baseFont, PdfEncoding encoding = null) {
             BaseFont = baseFont;
+            this.encoding = encoding ?? new PdfSimpleFontEncoding();
         }
         public string BaseFont { get; }
-        // The standard 14 font that gives this font its metrics and stands for it in a written file.
+        // The standard 14 font that gives this font its metrics and stands for it where it is not copied.
         internal string Standard14Name => PdfExportFontProvider.GetStandard14Name(BaseFont, DXFontStyle.Regular);
+        internal (IPdfTokenScanner Scanner, IToken Font)? Source { get; set; }
+        // Bytes per code.
+        internal virtual int CodeLength => 1;
         public PdfEncoding ActualEncoding => encoding;
         public PdfFontMetricsMetadata GetValidatedMetrics(IPdfRenderingFontInfoProvider provider) => metrics ??= new PdfFontMetricsMetadata(Standard14.GetAdobeFontMetrics(Standard14Name));
         public string GetCharacterUnicode(int charCode) => unicodes.TryGetValue(charCode, out string unicode) ? unicode : string.Empty;
         internal double GetWidth(int code) => widths.TryGetValue(code, out double width) ? width : 0;
-        // A code read from a file keeps its value where it fits in one byte and is free; otherwise it gets the first free one.
-        // Returns -1 when all 256 codes are taken.
-        internal int MapCode(int sourceCode, string unicode, double width) {
-            if(sourceCodes.TryGetValue(sourceCode, out int code))
-                return code;
-            code = sourceCode < 256 && !unicodes.ContainsKey(sourceCode) ? sourceCode : Enumerable.Range(0, 256).FirstOrDefault(c => !unicodes.ContainsKey(c), -1);
-            if(code >= 0) {
-                sourceCodes[sourceCode] = code;
-                AddGlyph(code, unicode, width);
-            }
-            return code;
-        }
+        internal bool TryGetCode(int unicode, out int code) => encoding.Codes.TryGetValue(unicode, out code);
         internal void AddGlyph(int code, string unicode, double width) {
             unicodes[code] = unicode;
             widths[code] = width;
-            if(code < 256 && !string.IsNullOrEmpty(unicode) && (unicode.Length == 1 || unicode.Length == 2 && char.IsSurrogatePair(unicode, 0)))
-                encoding.Codes.TryAdd(char.ConvertToUtf32(unicode, 0), (byte)code);
+            if(!string.IsNullOrEmpty(unicode) && (unicode.Length == 1 || unicode.Length == 2 && char.IsSurrogatePair(unicode, 0)))
+                encoding.Codes.TryAdd(char.ConvertToUtf32(unicode, 0), code);
         }
         // Standard 14 fonts are made once and shared: nothing changes them after they are made.
         internal static PdfFont GetStandard14Font(string name) => standardFonts.GetOrAdd(name, CreateStandard14);
@@ -70,9 +70,9 @@ namespace DevExpress.Pdf {
         }
     }
 
+    // Font programs are not read: a read font is copied with its file's font object.
     public class PdfType1Font : PdfFont {
         public PdfType1Font(string baseFont) : base(baseFont) { }
-        // Font programs are not read: the writer uses the standard 14 fonts.
         public byte[] OpenTypeFontFileData => null;
         public byte[] CompactFontFileData => null;
         public byte[] FontFileData => null;
@@ -84,11 +84,13 @@ namespace DevExpress.Pdf {
         public byte[] FontFileData => null;
     }
 
-    // Two-byte fonts: the stand-in reads every font as a simple font, so these are never made.
+    // A composite font: two-byte codes.
     public class PdfType0Font : PdfFont {
-        PdfType0Font() : base(null) { }
+        internal PdfType0Font(string baseFont) : base(baseFont, new PdfEncoding()) { }
+        internal override int CodeLength => 2;
     }
 
+    // CIDFonts are read only as part of their Type0 font, so these are never made.
     public class PdfCIDType0Font : PdfFont {
         PdfCIDType0Font() : base(null) { }
         public byte[] OpenTypeFontFileData => null;
@@ -187,7 +189,7 @@ namespace DevExpress.Pdf.Native {
             this.font = font;
         }
         // A character needs another font when this font has no code for it.
-        public bool IsFallbackNeeded(char ch) => !(font.ActualEncoding is PdfSimpleFontEncoding encoding && encoding.TryGetCharCode(ch, out _));
+        public bool IsFallbackNeeded(char ch) => !font.TryGetCode(ch, out _);
         public void Dispose() { }
     }
 }
@@ -207,11 +209,11 @@ namespace DevExpress.Pdf.ContentGeneration {
         }
         public float Ascent { get; }
         public float Descent { get; }
-        // A character the font cannot encode gets glyph 0 and no advance.
+        // The glyph index is the character's code; a character the font cannot encode gets glyph 0 and no advance.
         public DXGlyph GetGlyph(int unicode) {
-            if(!(font.ActualEncoding is PdfSimpleFontEncoding encoding) || !encoding.TryGetCharCode(unicode, out byte code))
+            if(!font.TryGetCode(unicode, out int code))
                 return default;
-            return new DXGlyph(code, (float)(font.GetWidth(code) / 1000 * fontSize));
+            return new DXGlyph((ushort)code, (float)(font.GetWidth(code) / 1000 * fontSize));
         }
     }
 

@@ -136,7 +136,8 @@ namespace DevExpress.Pdf {
             GraphicsState runState;
             PdfTransformationMatrix runMatrix;
             readonly List<byte> runCodes = new List<byte>();
-            PdfPoint runEnd;
+            readonly List<double> runStarts = new List<double>();
+            double runEnd;
 
             public ContentProcessor(int pageNumber, IResourceStore resourceStore, IPdfTokenScanner pdfScanner, IPageContentParser pageContentParser, ILookupFilterProvider filterProvider,
                 CropBox cropBox, UserSpaceUnit userSpaceUnit, PageRotationDegrees rotation, ParsingOptions parsingOptions)
@@ -219,8 +220,9 @@ namespace DevExpress.Pdf {
                 return element;
             }
 
-            // Letters join the current run while font, size, colour, direction and text state stay the same
-            // and each one starts where the previous one ended.
+            // Letters join the current run while font, size, colour, direction and text state stay the same and each one
+            // starts on the run's baseline, near where the previous one ended: kerning and small adjustments keep the run
+            // going, and the positions are kept as the run's glyph offsets.
             public override void RenderGlyph(IFont font, CurrentGraphicsState currentState, double fontSize, double pointSize, int code, string unicode, long currentOffset,
                 in TransformationMatrix renderingMatrix, in TransformationMatrix textMatrix, in TransformationMatrix transformationMatrix, CharacterBoundingBox characterBoundingBox) {
                 TransformationMatrix m = textMatrix.Multiply(transformationMatrix);
@@ -234,12 +236,14 @@ namespace DevExpress.Pdf {
                     // A subset font's name starts with six letters and a plus sign.
                     if(name.Length > 7 && name[6] == '+')
                         name = name.Substring(7);
-                    fonts[font] = pdfFont = font.GetType().Name.Contains("TrueType") ? new PdfTrueTypeFont(name) : new PdfType1Font(name);
+                    string type = font.GetType().Name;
+                    fonts[font] = pdfFont = type == "Type0Font" ? new PdfType0Font(name) : type.Contains("TrueType") ? new PdfTrueTypeFont(name) : new PdfType1Font(name);
+                    // The font object is copied from this file when the font is written.
+                    if(font.Details?.FontDictionaryReference is IndirectReference reference)
+                        pdfFont.Source = (PdfScanner, new IndirectReferenceToken(reference));
                 }
                 double width = characterBoundingBox.Width;
-                int pdfCode = pdfFont.MapCode(code, unicode, width * 1000);
-                if(pdfCode < 0)
-                    return;
+                pdfFont.AddGlyph(code, unicode, width * 1000);
                 var state = new GraphicsState {
                     Font = pdfFont,
                     FontSize = Math.Round(fontSize * scale, 4),
@@ -256,34 +260,48 @@ namespace DevExpress.Pdf {
                     LineWidth = NonDefault(currentState.LineWidth, 1)
                 };
                 var matrix = new PdfTransformationMatrix(m.A / scale, m.B / scale, m.C / scale, m.D / scale, m.E, m.F);
-                if(runState == null || !Continues(state, matrix))
-                    FlushRun();
+                // The glyph's origin in the run's own units (text space times scale), from the run's origin.
+                double x = 0;
+                if(runState != null) {
+                    PdfTransformationMatrix r = runMatrix;
+                    double dx = m.E - r.E, dy = m.F - r.F, det = r.A * r.D - r.B * r.C, y = (dy * r.A - dx * r.B) / det, size = state.FontSize.Value;
+                    x = (dx * r.D - dy * r.C) / det;
+                    if(!Continues(state, matrix) || Math.Abs(y) > 0.01 * size || x - runEnd < -0.3 * size || x - runEnd > 0.15 * size) {
+                        FlushRun();
+                        x = 0;
+                    }
+                }
                 if(runState == null) {
                     runState = state;
                     runMatrix = matrix;
                 }
-                runCodes.Add((byte)pdfCode);
-                double advance = (width * fontSize + fontState.CharacterSpacing + (code == 32 ? fontState.WordSpacing : 0)) * fontState.HorizontalScaling / 100;
-                var end = m.Transform(new UglyToad.PdfPig.Core.PdfPoint(advance, 0));
-                runEnd = new PdfPoint(end.X, end.Y);
+                for(int i = pdfFont.CodeLength - 1; i >= 0; i--)
+                    runCodes.Add((byte)(code >> 8 * i));
+                runStarts.Add(x);
+                runEnd = x + (width * fontSize + fontState.CharacterSpacing + (code == 32 && pdfFont.CodeLength == 1 ? fontState.WordSpacing : 0)) * fontState.HorizontalScaling / 100 * scale;
             }
 
             bool Continues(GraphicsState state, PdfTransformationMatrix matrix) {
                 GraphicsState run = runState;
-                double tolerance = 0.01 * state.FontSize.Value;
                 return run.Font == state.Font && run.FontSize == state.FontSize && run.TextRenderingMode == state.TextRenderingMode
                     && run.NonStrokingColor.Components.SequenceEqual(state.NonStrokingColor.Components) && run.StrokingColor.Components.SequenceEqual(state.StrokingColor.Components)
                     && run.CharacterSpacing == state.CharacterSpacing && run.WordSpacing == state.WordSpacing && run.HorizontalScaling == state.HorizontalScaling
                     && run.TextRise == state.TextRise && run.LineWidth == state.LineWidth
-                    && Math.Abs(runMatrix.A - matrix.A) < 1e-6 && Math.Abs(runMatrix.B - matrix.B) < 1e-6 && Math.Abs(runMatrix.C - matrix.C) < 1e-6 && Math.Abs(runMatrix.D - matrix.D) < 1e-6
-                    && Math.Abs(runEnd.X - matrix.E) < tolerance && Math.Abs(runEnd.Y - matrix.F) < tolerance;
+                    && Math.Abs(runMatrix.A - matrix.A) < 1e-6 && Math.Abs(runMatrix.B - matrix.B) < 1e-6 && Math.Abs(runMatrix.C - matrix.C) < 1e-6 && Math.Abs(runMatrix.D - matrix.D) < 1e-6;
             }
 
+            // Each glyph's offset is the distance to the next one's start, the last one's its own advance; a two-byte
+            // code's offset stands on its first byte.
             void FlushRun() {
-                if(runState != null && runCodes.Count > 0)
-                    elements.Add(new PdfPageContentTextElement(PdfPageContentGlyphRun.Create(runState, runMatrix, runCodes.ToArray())));
+                if(runState != null && runCodes.Count > 0) {
+                    var offsets = new double[runCodes.Count];
+                    for(int i = 0; i < runStarts.Count; i++)
+                        offsets[i * runState.Font.CodeLength] = (i + 1 < runStarts.Count ? runStarts[i + 1] : runEnd) - runStarts[i];
+                    elements.Add(new PdfPageContentTextElement(PdfPageContentGlyphRun.Create(runState, runMatrix, runCodes.ToArray(), offsets)));
+                }
                 runState = null;
                 runCodes.Clear();
+                runStarts.Clear();
             }
 
             static double? NonDefault(double value, double defaultValue) => Math.Abs(value - defaultValue) < 1e-9 ? null : Math.Round(value, 4);

@@ -17,8 +17,8 @@ using UglyToad.PdfPig.Util;
 
 namespace DevExpress.Pdf {
     // Writes the given pages in order, with their widgets and other annotations, the form's fields, an Info dictionary and, when asked, a signature.
-    // Pages copied as read keep their content streams and resources; the others are written from their content elements
-    // with standard 14 fonts in WinAnsi encoding.
+    // Pages copied as read keep their content streams and resources; the others are written from their content elements,
+    // text in the fonts it was read in or in standard 14 fonts in WinAnsi encoding.
     public sealed class PdfDocumentWriter {
         const int SignatureSize = 8192;
         readonly MemoryStream output = new MemoryStream();
@@ -180,14 +180,16 @@ namespace DevExpress.Pdf {
             return $" /Resources <<{resourceText}{properties} >> /Contents {contents} 0 R";
         }
 
-        // Each run is re-encoded through its Unicode text to WinAnsi, and TJ adjustments keep the run's own glyph advances.
+        // A run in a font read from a file is written with that font object, copied once, and its codes as read; any other
+        // run is re-encoded through its Unicode text to a standard 14 font in WinAnsi. TJ adjustments keep the run's own
+        // glyph advances.
         void WriteRun(StringBuilder content, PdfPageContentGlyphRun run, Dictionary<string, string> fontResources) {
             GraphicsState state = run.GraphicsState;
-            string standardName = state.Font.Standard14Name;
-            PdfFont standardFont = PdfFont.GetStandard14Font(standardName);
-            string resource = fontResources.FirstOrDefault(pair => pair.Value == $"{Font(standardName)} 0 R").Key;
+            PdfFont font = state.Font, written = font.Source != null ? font : PdfFont.GetStandard14Font(font.Standard14Name);
+            string reference = font.Source is var (scanner, fontObject) ? Copy(scanner, fontObject) : $"{Font(font.Standard14Name)} 0 R";
+            string resource = fontResources.FirstOrDefault(pair => pair.Value == reference).Key;
             if(resource == null)
-                fontResources[resource = "SF" + (fontResources.Count + 1)] = $"{Font(standardName)} 0 R";
+                fontResources[resource = "SF" + (fontResources.Count + 1)] = reference;
             double size = state.FontSize ?? 1, scale = (state.HorizontalScaling ?? 100) / 100;
             content.Append("q\n");
             State(content, state);
@@ -199,22 +201,22 @@ namespace DevExpress.Pdf {
             Operator(content, state.TextLeading, "TL");
             if(state.TextRenderingMode != PdfTextRenderingMode.Fill)
                 content.Append($"{(int)state.TextRenderingMode} Tr\n");
-            content.Append($"{Matrix(run.Matrix)} Tm\n[(");
-            var encoding = (PdfSimpleFontEncoding)standardFont.ActualEncoding;
+            content.Append($"{Matrix(run.Matrix)} Tm\n[<");
             double pending = 0;
             foreach(PdfPageContentGlyph glyph in run.Glyphs) {
-                string unicode = state.Font.GetCharacterUnicode(glyph.CharCode);
+                string unicode = font.GetCharacterUnicode(glyph.CharCode);
+                int code = glyph.CharCode;
                 double shift = glyph.Delta.X * 1000 / (size * scale);
-                if(unicode.Length > 0 && encoding.TryGetCharCode(char.ConvertToUtf32(unicode, 0), out byte code)) {
+                if(written == font || unicode.Length > 0 && written.TryGetCode(char.ConvertToUtf32(unicode, 0), out code)) {
                     if(Math.Abs(pending) > 0.01)
-                        content.Append($") {Number(pending)} (");
-                    content.Append(code is (byte)'(' or (byte)')' or (byte)'\\' ? "\\" + (char)code : code < 32 ? $"\\{Convert.ToString(code, 8).PadLeft(3, '0')}" : ((char)code).ToString());
-                    double natural = (standardFont.GetWidth(code) / 1000 * size + (state.CharacterSpacing ?? 0) + (code == 32 ? state.WordSpacing ?? 0 : 0)) * scale;
+                        content.Append($"> {Number(pending)} <");
+                    content.Append(code.ToString(written.CodeLength == 2 ? "X4" : "X2"));
+                    double natural = (written.GetWidth(code) / 1000 * size + (state.CharacterSpacing ?? 0) + (code == 32 && written.CodeLength == 1 ? state.WordSpacing ?? 0 : 0)) * scale;
                     pending = natural * 1000 / (size * scale) - shift;
                 } else
                     pending -= shift;
             }
-            content.Append(")] TJ\nET\nQ\n");
+            content.Append(">] TJ\nET\nQ\n");
         }
 
         static void Operator(StringBuilder content, double? value, string op) {

@@ -106,6 +106,29 @@ namespace Docs.Pdf.Tests {
             Assert.Equal((true, (1.0, 0.0, 0.0), 72.0, 500.0), (paths[1].IsFilled, paths[1].FillColor.ToRGBValues(), paths[1].GetBoundingRectangle().Value.Left, paths[1].GetBoundingRectangle().Value.Bottom));
         }
 
+        [Fact]
+        public void TextReadInACompositeFontKeepsItsFontCodesAndPositions() {
+            const string toUnicode = "/CIDInit /ProcSet findresource begin 12 dict begin begincmap 1 begincodespacerange <0000> <FFFF> endcodespacerange\n"
+                + "3 beginbfchar <0001> <0048> <0002> <0069> <0003> <0416> endbfchar endcmap CMapName currentdict /CMap defineresource pop end end";
+            using var document = new PdfDocument(TestFiles.Pdf(
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F2 4 0 R >> >> /Contents 5 0 R >>",
+                "<< /Type /Font /Subtype /Type0 /BaseFont /ABCDEF+Test /Encoding /Identity-H /DescendantFonts [6 0 R] /ToUnicode 7 0 R >>",
+                TestFiles.Stream("BT /F2 10 Tf 72 700 Td [<00010002> -50 <0003>] TJ ET"),
+                "<< /Type /Font /Subtype /CIDFontType2 /BaseFont /ABCDEF+Test /CIDSystemInfo << /Registry (Adobe) /Ordering (Identity) /Supplement 0 >> /W [1 [600 500 400]] /FontDescriptor 8 0 R >>",
+                TestFiles.Stream(toUnicode),
+                "<< /Type /FontDescriptor /FontName /ABCDEF+Test /Flags 4 /FontBBox [0 -200 1000 800] /ItalicAngle 0 /Ascent 800 /Descent -200 /CapHeight 700 /StemV 80 >>"));
+            // The adjustment does not break the line.
+            var line = Assert.IsType<TextFragment>(Assert.Single(document.Pages[0].Elements));
+            line.Text = "Hii\u0416z";
+            using var saved = TestFiles.Saved(document);
+            // The font is copied and the codes kept, the unchanged "Hi" with its positions; the font has no "z", which follows
+            // the line's laid-out width.
+            Assert.Equal(new[] { ("H", "ABCDEF+Test", 72.0), ("i", "ABCDEF+Test", 78.0), ("i", "ABCDEF+Test", 83.5), ("\u0416", "ABCDEF+Test", 88.5), ("z", "Helvetica", 92.0) },
+                saved.GetPage(1).Letters.Select(l => (l.Value, l.FontName, Math.Round(l.StartBaseLine.X, 3))));
+        }
+
         static TextFragmentFormatter Formatter() => new TextFragmentFormatter(new PdfExportFontProvider(), new PdfProcessingBackend());
 
         [Fact]

@@ -64,7 +64,7 @@ namespace DevExpress.Docs.Pdf.Internal {
     }
 
     /// <summary>
-    /// The engine writes every font as a standard 14 font, so a font from any document can be used as it is. An image
+    /// The engine copies a font read from a file from that file, so a font from any document can be used as it is. An image
     /// is made once from the fragment's picture and kept in the fragment.
     /// </summary>
     internal class DocumentProcessingContext : IDocumentProcessingContext {

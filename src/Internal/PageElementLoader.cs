@@ -66,7 +66,8 @@ namespace DevExpress.Docs.Pdf.Internal {
 				TextLeading = state.TextLeading,
 				InternalFont = state.Font,
 				InternalElement = element,
-				GlyphRunOffsets = run.Glyphs.Select(glyph => glyph.Delta.X).ToArray()
+				// A two-byte font's offsets stand one per byte, the glyph's on its first.
+				GlyphRunOffsets = run.Glyphs.SelectMany(glyph => state.Font is PdfType0Font ? new[] { glyph.Delta.X, 0 } : new[] { glyph.Delta.X }).ToArray()
 			};
 			return new List<PageFragment> { fragment };
 		}
