@@ -100,7 +100,7 @@ namespace DevExpress.Pdf.Native.Redaction {
     }
 
     // A painted path, shading or inline image: its operators as written, with the transformation, the graphics state and
-    // the clipping paths (each with its own transformation) it was painted in. A shading keeps the resource it names, as read.
+    // the clipping paths (each with its own transformation) it was painted in.
     public class PdfPageContentPathElement : IPdfPageContentElement {
         public PdfPageContentPathElement(string content, PdfTransformationMatrix matrix, GraphicsState graphicsState) {
             Content = content;
@@ -111,7 +111,8 @@ namespace DevExpress.Pdf.Native.Redaction {
         public PdfTransformationMatrix Matrix { get; }
         public GraphicsState GraphicsState { get; }
         public IReadOnlyList<(string Content, PdfTransformationMatrix Matrix)> Clips { get; init; } = new List<(string, PdfTransformationMatrix)>();
-        internal (string Name, IPdfTokenScanner Source, IToken Resource)? Shading { get; set; }
+        // The resources the content names (a pattern or a shading), by kind and name, as read.
+        internal IReadOnlyList<(string Kind, string Name, IPdfTokenScanner Source, IToken Resource)> Resources { get; init; } = new List<(string, string, IPdfTokenScanner, IToken)>();
     }
 
     public class PdfPageContentGlyph {

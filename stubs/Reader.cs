@@ -200,10 +200,23 @@ namespace DevExpress.Pdf {
                 return Encoding.Latin1.GetString(written.ToArray()).Trim();
             }
 
-            // The element keeps the transformation, colours and line state in force when it is painted.
+            // The element keeps the transformation, colours and line state in force when it is painted. A pattern colour is
+            // set in the element's own content. A pattern or shading goes with its resource, taken from the page's resources
+            // as written, else as PdfPig read it (a form's own resources).
             PdfPageContentPathElement Painted(string content, ShadingOperation shading) {
                 CurrentGraphicsState state = GetCurrentState();
-                var element = new PdfPageContentPathElement(content, Matrix(state.CurrentTransformationMatrix), new GraphicsState {
+                var resources = new List<(string, string, IPdfTokenScanner, IToken)>();
+                string Use(string kind, NameToken name, IToken read) {
+                    resources.Add((kind, name.Data, PdfScanner, PageResources != null && PageResources.TryGet(NameToken.Create(kind), PdfScanner, out DictionaryToken named)
+                        && named.TryGet(name, out IToken resource) ? resource : read));
+                    return "/" + name.Data;
+                }
+                string Pattern(IColor color, string space, string op) => color is PatternColor pattern && ResourceStore.GetPatterns().FirstOrDefault(pair => pair.Value == pattern).Key is NameToken name
+                    ? $"/Pattern {space} {Use("Pattern", name, pattern.PatternDictionary)} {op}\n" : string.Empty;
+                if(shading != null)
+                    Use("Shading", shading.Name, ResourceStore.GetShading(shading.Name).ShadingDictionary);
+                content = Pattern(state.CurrentNonStrokingColor, "cs", "scn") + Pattern(state.CurrentStrokingColor, "CS", "SCN") + content;
+                return new PdfPageContentPathElement(content, Matrix(state.CurrentTransformationMatrix), new GraphicsState {
                     NonStrokingColor = ToColor(state.CurrentNonStrokingColor),
                     StrokingColor = ToColor(state.CurrentStrokingColor),
                     LineWidth = state.LineWidth,
@@ -212,12 +225,7 @@ namespace DevExpress.Pdf {
                     MiterLimit = state.MiterLimit,
                     DashArray = state.LineDashPattern.Array?.ToArray(),
                     DashPhase = state.LineDashPattern.Phase
-                }) { Clips = clips };
-                // A shading is taken from the page's resources as written, else as PdfPig read it (a form's own resources).
-                if(shading != null)
-                    element.Shading = (shading.Name.Data, PdfScanner, PageResources != null && PageResources.TryGet(NameToken.Shading, PdfScanner, out DictionaryToken shadings)
-                        && shadings.TryGet(shading.Name, out IToken resource) ? resource : ResourceStore.GetShading(shading.Name).ShadingDictionary);
-                return element;
+                }) { Clips = clips, Resources = resources };
             }
 
             // Letters join the current run while font, size, colour, direction and text state stay the same and each one
@@ -306,7 +314,10 @@ namespace DevExpress.Pdf {
 
             static double? NonDefault(double value, double defaultValue) => Math.Abs(value - defaultValue) < 1e-9 ? null : Math.Round(value, 4);
 
+            // A pattern has no colour of its own: no colour is set for it.
             static PdfColor ToColor(IColor color) {
+                if(color is PatternColor)
+                    return new PdfColor();
                 var (r, g, b) = color?.ToRGBValues() ?? (0, 0, 0);
                 return new PdfColor(r, g, b);
             }

@@ -139,7 +139,7 @@ namespace DevExpress.Pdf {
                 string resources = page.SourceResources != null ? Copy(page.Source, page.SourceResources) : "<< >>";
                 return $" /Resources {resources}" + (page.SourceDictionary.TryGet(NameToken.Contents, out IToken source) ? $" /Contents {Copy(page.Source, source)}" : string.Empty);
             }
-            var resourceEntries = new Dictionary<string, Dictionary<string, string>> { ["Font"] = new(), ["XObject"] = new(), ["Shading"] = new() };
+            var resourceEntries = new Dictionary<string, Dictionary<string, string>> { ["Font"] = new(), ["XObject"] = new(), ["Shading"] = new(), ["Pattern"] = new() };
             // Marked-content sections may name property lists; fonts and images are written anew.
             string properties = page.Source != null && Resolve(page.Source, page.SourceResources) is DictionaryToken sourceResources
                 && sourceResources.TryGet(NameToken.Properties, out IToken propertyLists) ? $" /Properties {Copy(page.Source, propertyLists)}" : string.Empty;
@@ -164,8 +164,8 @@ namespace DevExpress.Pdf {
                         }
                         content.Append($"{Matrix(Relative(path.Matrix, current))} cm\n");
                         State(content, path.GraphicsState);
-                        if(path.Shading is var (shadingName, source, resource))
-                            resourceEntries["Shading"][shadingName] = Copy(source, resource);
+                        foreach(var (kind, resourceName, source, resource) in path.Resources)
+                            resourceEntries[kind][resourceName] = Copy(source, resource);
                         content.Append(path.Content).Append("\nQ\n");
                         break;
                     case PdfPageContentMarkerElement marker:

@@ -11,6 +11,7 @@ using DevExpress.Pdf.Native;
 using UglyToad.PdfPig;
 using Letter = UglyToad.PdfPig.Content.Letter;
 using Page = DevExpress.Docs.Pdf.Page;
+using UglyToad.PdfPig.Graphics.Colors;
 using UglyToad.PdfPig.Tokens;
 using Xunit;
 using PdfDocument = DevExpress.Docs.Pdf.PdfDocument;
@@ -82,6 +83,19 @@ namespace Docs.Pdf.Tests {
             using var saved = TestFiles.Saved(document);
             using var original = UglyToad.PdfPig.PdfDocument.Open(ReadTests.TextAndImagePdf());
             Assert.Equal(original.GetPage(1).Operations.Select(op => op.Operator), saved.GetPage(1).Operations.Select(op => op.Operator));
+        }
+
+        [Fact]
+        public void PatternFilledPathIsSavedWithItsPattern() {
+            using var document = new PdfDocument(TestFiles.Pdf(
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Pattern << /P1 5 0 R >> >> /Contents 4 0 R >>",
+                TestFiles.Stream("/Pattern cs /P1 scn 72 500 200 100 re f"),
+                "<< /PatternType 2 /Shading << /ShadingType 2 /ColorSpace /DeviceRGB /Coords [72 0 272 0] /Function << /FunctionType 2 /Domain [0 1] /C0 [1 0 0] /C1 [0 0 1] /N 1 >> >> >>"));
+            document.Pages[0].ForceLoadElements();
+            using var saved = TestFiles.Saved(document);
+            Assert.IsType<ShadingPatternColor>(Assert.Single(saved.GetPage(1).Paths).FillColor);
         }
 
         [Fact]
