@@ -206,15 +206,15 @@ namespace DevExpress.Pdf {
             PdfPageContentPathElement Painted(string content, ShadingOperation shading) {
                 CurrentGraphicsState state = GetCurrentState();
                 var resources = new List<(string, string, IPdfTokenScanner, IToken)>();
-                string Use(string kind, NameToken name, IToken read) {
+                string Use(string kind, NameToken name, Func<IToken> read) {
                     resources.Add((kind, name.Data, PdfScanner, PageResources != null && PageResources.TryGet(NameToken.Create(kind), PdfScanner, out DictionaryToken named)
-                        && named.TryGet(name, out IToken resource) ? resource : read));
+                        && named.TryGet(name, out IToken resource) ? resource : read()));
                     return "/" + name.Data;
                 }
                 string Pattern(IColor color, string space, string op) => color is PatternColor pattern && ResourceStore.GetPatterns().FirstOrDefault(pair => pair.Value == pattern).Key is NameToken name
-                    ? $"/Pattern {space} {Use("Pattern", name, pattern.PatternDictionary)} {op}\n" : string.Empty;
+                    ? $"/Pattern {space} {Use("Pattern", name, () => pattern.PatternDictionary)} {op}\n" : string.Empty;
                 if(shading != null)
-                    Use("Shading", shading.Name, ResourceStore.GetShading(shading.Name).ShadingDictionary);
+                    Use("Shading", shading.Name, () => ResourceStore.GetShading(shading.Name).ShadingDictionary);
                 content = Pattern(state.CurrentNonStrokingColor, "cs", "scn") + Pattern(state.CurrentStrokingColor, "CS", "SCN") + content;
                 return new PdfPageContentPathElement(content, Matrix(state.CurrentTransformationMatrix), new GraphicsState {
                     NonStrokingColor = ToColor(state.CurrentNonStrokingColor),
