@@ -56,6 +56,10 @@ namespace DevExpress.Pdf {
         }
         public static PdfTransformationMatrix Translate(PdfTransformationMatrix m, double dx, double dy) => new PdfTransformationMatrix(m.A, m.B, m.C, m.D, m.E + dx, m.F + dy);
         public PdfPoint Transform(double x, double y) => new PdfPoint(A * x + C * y + E, B * x + D * y + F);
+        internal PdfTransformationMatrix Invert() {
+            double det = A * D - B * C;
+            return new PdfTransformationMatrix(D / det, -B / det, -C / det, A / det, (C * F - D * E) / det, (B * E - A * F) / det);
+        }
     }
 
     public class PdfColor {

@@ -271,10 +271,10 @@ namespace DevExpress.Pdf {
                 // The glyph's origin in the run's own units (text space times scale), from the run's origin.
                 double x = 0;
                 if(runState != null) {
-                    PdfTransformationMatrix r = runMatrix;
-                    double dx = m.E - r.E, dy = m.F - r.F, det = r.A * r.D - r.B * r.C, y = (dy * r.A - dx * r.B) / det, size = state.FontSize.Value;
-                    x = (dx * r.D - dy * r.C) / det;
-                    if(!Continues(state, matrix) || Math.Abs(y) > 0.01 * size || x - runEnd < -0.3 * size || x - runEnd > 0.15 * size) {
+                    PdfPoint local = runMatrix.Invert().Transform(m.E, m.F);
+                    double size = state.FontSize.Value;
+                    x = local.X;
+                    if(!Continues(state, matrix) || Math.Abs(local.Y) > 0.01 * size || x - runEnd < -0.3 * size || x - runEnd > 0.15 * size) {
                         FlushRun();
                         x = 0;
                     }

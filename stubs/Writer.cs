@@ -407,10 +407,7 @@ namespace DevExpress.Pdf {
         static string Box(PdfRectangle r) => $"[{Number(r.Left)} {Number(r.Bottom)} {Number(r.Right)} {Number(r.Top)}]";
 
         // The matrix that, set with cm on top of from, gives m.
-        static PdfTransformationMatrix Relative(PdfTransformationMatrix m, PdfTransformationMatrix from) {
-            double det = from.A * from.D - from.B * from.C;
-            return PdfTransformationMatrix.Multiply(m, new PdfTransformationMatrix(from.D / det, -from.B / det, -from.C / det, from.A / det, (from.C * from.F - from.D * from.E) / det, (from.B * from.E - from.A * from.F) / det));
-        }
+        static PdfTransformationMatrix Relative(PdfTransformationMatrix m, PdfTransformationMatrix from) => PdfTransformationMatrix.Multiply(m, from.Invert());
 
         static string Matrix(PdfTransformationMatrix m) => string.Join(" ", new[] { m.A, m.B, m.C, m.D, m.E, m.F }.Select(Number));
 
