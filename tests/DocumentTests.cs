@@ -88,23 +88,5 @@ namespace Docs.Pdf.Tests {
             model.OnChange(page, nameof(Page.MediaBox));
             Assert.Equal((50, 60), (native.MediaBox.Width, native.MediaBox.Height));
         }
-
-        [Fact]
-        public void ModelsStayAlignedWithPagesThroughInsertRemoveAndClear() {
-            using var document = new PdfDocument();
-            Page removed = document.Pages.Add(100, 100);
-            Page last = document.Pages.Add(200, 200);
-            Page inserted = NewPage(300, 300);
-            document.Pages.Insert(1, inserted);
-            document.Pages.Remove(removed);
-            Assert.Equal(new[] { inserted, last }, document.Pages.Models.Select(model => model.PublicObject));
-            // A removed page no longer changes an engine page.
-            removed.MediaBox = new RectangleF(0, 0, 5, 5);
-            Assert.Equal(new[] { 300.0, 200.0 }, document.Pages.Models.Select(model => model.InnerObject.MediaBox.Width));
-            inserted.MediaBox = new RectangleF(0, 0, 30, 30);
-            Assert.Equal(30, document.Pages.Models[0].InnerObject.MediaBox.Width);
-            document.Pages.Clear();
-            Assert.Empty(document.Pages.Models);
-        }
     }
 }

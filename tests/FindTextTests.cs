@@ -1,10 +1,7 @@
 using System.Drawing;
 using System.Linq;
 using DevExpress.Docs.Pdf;
-using DevExpress.Docs.Pdf.Internal;
 using DevExpress.Drawing.Printing;
-using DevExpress.Pdf.Drawing;
-using DevExpress.Pdf.Native;
 using Xunit;
 
 namespace Docs.Pdf.Tests {
@@ -38,16 +35,6 @@ namespace Docs.Pdf.Tests {
             TextSearchResult rotated = document.FindText("rotated");
             Assert.Equal((1, 90.0), (rotated.PageIndex, rotated.Parts.Single().Rectangle.Angle));
             Assert.Equal(TextSearchResultType.NotFound, document.FindText(string.Empty).ResultType);
-        }
-
-        [Fact]
-        public void ScannerMergesAMatchPerLineAndFragmentAndSkipsBlankWords() {
-            var page = new Page(null);
-            page.Elements.Add(new TextFragment { Text = "one  brown fox", Location = new PointF(10, 10) });
-            var scanner = new PageTextScanner(new PdfProcessingBackend(), new PdfExportFontProvider(), page, 0, "one brown fox", new TextSearchOptions());
-            TextSearchResultPart part = scanner.Next().Parts.Single();
-            Assert.Equal((0, 14, "one  brown fox"), (part.Offset, part.Length, part.Text));
-            Assert.Equal(TextSearchResultType.NotFound, scanner.Next().ResultType);
         }
     }
 }

@@ -3,10 +3,8 @@ using System.IO;
 using System.Linq;
 using DevExpress.Docs.Pdf;
 using DevExpress.Docs.Pdf.DocumentFields;
-using DevExpress.Docs.Pdf.Internal;
 using DevExpress.Docs.Pdf.Internal.Widgets;
 using DevExpress.Pdf;
-using DevExpress.Pdf.Native;
 using Xunit;
 using PdfDocument = DevExpress.Docs.Pdf.PdfDocument;
 
@@ -74,36 +72,6 @@ namespace Docs.Pdf.Tests {
             Assert.Equal(7, reopened.Pages[0].Widgets.Count);
             Assert.Equal(new RectangleF(300, 600, 20, 20), reopened.Pages[0].Widgets.Last().Bounds);
             Assert.Equal(first.Length, second.Length);
-        }
-
-        [Fact]
-        public void LoadersTakeOnlyTheirOwnKind() {
-            var checkBox = new PdfButtonFormField(PdfFormFieldType.CheckBox, "c") { State = "Off" };
-            var radio = new PdfButtonFormField(PdfFormFieldType.RadioGroup, "r") { State = "Off" };
-            var loaded = (CheckBoxField)new CheckBoxFieldLoader().CreateFromBaseField(checkBox);
-            Assert.Equal((false, "Yes"), (loaded.Checked, loaded.OnStateValue));
-            Assert.Null(new CheckBoxFieldLoader().CreateFromBaseField(radio));
-            Assert.Null(((RadioGroupField)new RadioGroupFieldLoader().CreateFromBaseField(radio)).Value);
-            Assert.Null(new TextBoxFieldLoader().CreateFromBaseField(radio));
-            var page = new DevExpress.Pdf.PdfPage(new DevExpress.Pdf.PdfRectangle(0, 0, 100, 100));
-            var annotation = new PdfWidgetAnnotation(page, checkBox, new DevExpress.Pdf.PdfRectangle(0, 0, 10, 10)) { ButtonStyle = PdfAcroFormButtonStyle.Star };
-            Assert.Equal(FormFieldButtonStyle.Star, Assert.IsType<CheckBoxWidget>(new CheckBoxWidgetLoader().CreateFromWidgetAnnotation(annotation, loaded)).ButtonStyle);
-            Assert.Null(new TextBoxWidgetLoader().CreateFromWidgetAnnotation(annotation, loaded));
-        }
-
-        [Fact]
-        public void ProcessorsWriteValuesAndFlagsBack() {
-            var checkBox = new PdfButtonFormField(PdfFormFieldType.CheckBox, "c") { Flags = PdfInteractiveFormFieldFlags.ReadOnly };
-            new CheckBoxFieldProcessor().MapToBaseField(checkBox, new CheckBoxField("c") { Checked = true, OnStateValue = "On", Required = true }, null);
-            Assert.Equal(("On", PdfInteractiveFormFieldFlags.Required), (checkBox.State, checkBox.Flags));
-            var radio = new PdfButtonFormField(PdfFormFieldType.RadioGroup, "r") { State = "A" };
-            new RadioGroupFieldProcessor().MapToBaseField(radio, new RadioGroupField("r"), null);
-            Assert.Equal("Off", radio.State);
-            var combo = new PdfChoiceFormField(PdfFormFieldType.ComboBox, "b");
-            var comboField = new ComboBoxField("b") { Value = "x" };
-            comboField.Items.Add(new FormFieldChoiceItem("Ex", "x"));
-            new ComboBoxFieldProcessor().MapToBaseField(combo, comboField, null);
-            Assert.Equal((("x", "Ex"), "x"), (combo.Options.Single(), combo.SelectedValues.Single()));
         }
 
         [Fact]

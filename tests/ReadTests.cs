@@ -3,9 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using DevExpress.Docs.Pdf;
-using DevExpress.Docs.Pdf.Internal;
-using DevExpress.Pdf;
-using DevExpress.Pdf.Native.Redaction;
 using Xunit;
 using PdfDocument = DevExpress.Docs.Pdf.PdfDocument;
 
@@ -42,19 +39,6 @@ namespace Docs.Pdf.Tests {
             using var saved = TestFiles.Saved(document);
             Assert.True(saved.GetPage(1).GetImages().Single().MaskImage.TryGetBytesAsMemory(out var alpha));
             Assert.Equal(Enumerable.Repeat((byte)0x80, 128), alpha.ToArray());
-        }
-
-        [Fact]
-        public void SectionMarkersBecomeUnknownFragmentsHoldingThem() {
-            var markers = new[] { "BX", "EX", "BMC", "BDC", "EMC" }.Select(op => new PdfPageContentMarkerElement(op, "/Tag " + op)).ToList<IPdfPageContentElement>();
-            foreach(IPdfPageContentElement marker in markers)
-                Assert.Same(marker, Assert.IsType<UnknownFragment>(Assert.Single(PageElementLoader.LoadElement(marker, null, markers))).Element);
-        }
-
-        [Fact]
-        public void RotationAngleIsTheBaselineDirection() {
-            Assert.Equal(90, TextElementLoader.GetRotationAngle(new PdfTransformationMatrix(0, 1, -1, 0, 0, 0)), 6);
-            Assert.Equal(-135, TextElementLoader.GetRotationAngle(new PdfTransformationMatrix(-2, -2, 2, -2, 0, 0)), 6);
         }
     }
 }

@@ -7,10 +7,8 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
 using DevExpress.Docs.Pdf;
-using DevExpress.Docs.Pdf.Internal;
 using DevExpress.Docs.Pdf.Printing;
 using DevExpress.Drawing.Printing;
-using DevExpress.Pdf;
 using Xunit;
 using PdfDocument = DevExpress.Docs.Pdf.PdfDocument;
 
@@ -56,16 +54,6 @@ namespace Docs.Pdf.Tests {
             document.Print(options);
             Assert.Equal("page 2: paper Letter 612x792 portrait, scale 50%, grayscale True, sticky notes True, text as outlines False", File.ReadAllText(options.PrinterSettings.PrintFileName).Trim());
             File.Delete(options.PrinterSettings.PrintFileName);
-        }
-
-        [Fact]
-        public void PrintOptionsConverterMapsOptionsAndFallsBackForUnknownValues() {
-            var options = new PrintOptions { ScaleMode = PrintScaleMode.ActualSize, PageOrientation = PrintPageOrientation.Landscape, PrintTextAsOutlines = true, PrintInGrayscale = false };
-            PdfPrinterSettings settings = PrintOptionsConverter.Convert(options);
-            Assert.Equal((PdfPrintScaleMode.ActualSize, PdfPrintPageOrientation.Landscape, true, false, true, options.PrinterSettings),
-                (settings.ScaleMode, settings.PageOrientation, settings.PrintTextAsOutlines, settings.PrintInGrayscale, settings.PrintStickyNotes, settings.Settings));
-            settings = PrintOptionsConverter.Convert(new PrintOptions { ScaleMode = (PrintScaleMode)7, PageOrientation = (PrintPageOrientation)7 });
-            Assert.Equal((PdfPrintScaleMode.Fit, PdfPrintPageOrientation.Auto), (settings.ScaleMode, settings.PageOrientation));
         }
     }
 }

@@ -26,8 +26,7 @@ namespace Docs.Pdf.Tests {
 
         public static string Stream(string content, string entries = "") => $"<<{entries} /Length {content.Length} >>\nstream\n{content}\nendstream";
 
-        // One page, its media box inherited, with Helvetica as /F1, an image as /Im1 when one is given, and more objects
-        // from number 7 on.
+        // One page, its media box inherited, with Helvetica as /F1, an image as /Im1, and more objects from 7 on.
         public static MemoryStream OnePage(string pageEntries, string content, string image = null, params string[] more) {
             var objects = new List<string> {
                 "<< /Type /Catalog /Pages 2 0 R >>",
@@ -41,8 +40,8 @@ namespace Docs.Pdf.Tests {
             return Pdf(objects.ToArray());
         }
 
-        // An 8-bit PNG of the given colour type whose pixels all have the given samples, with the given chunks (such as a
-        // palette) before its data; the chunk checksums are left zero, as nothing here reads them.
+        // An 8-bit PNG whose pixels all have the given samples, with the given chunks (a palette) before its data; the
+        // checksums are left zero.
         public static byte[] Png(int width, int height, byte colorType, byte[] pixel, params (string Type, byte[] Data)[] chunks) {
             var rows = new MemoryStream();
             using(var zlib = new ZLibStream(rows, CompressionLevel.Optimal, true))

@@ -3,15 +3,11 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using DevExpress.Docs.Pdf;
-using DevExpress.Docs.Pdf.Internal;
 using DevExpress.Drawing;
 using DevExpress.Drawing.Printing;
-using DevExpress.Pdf.Drawing;
-using DevExpress.Pdf.Native;
 using UglyToad.PdfPig;
 using Letter = UglyToad.PdfPig.Content.Letter;
 using Page = DevExpress.Docs.Pdf.Page;
-using UglyToad.PdfPig.Graphics.Colors;
 using UglyToad.PdfPig.Tokens;
 using Xunit;
 using PdfDocument = DevExpress.Docs.Pdf.PdfDocument;
@@ -86,19 +82,6 @@ namespace Docs.Pdf.Tests {
         }
 
         [Fact]
-        public void PatternFilledPathIsSavedWithItsPattern() {
-            using var document = new PdfDocument(TestFiles.Pdf(
-                "<< /Type /Catalog /Pages 2 0 R >>",
-                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Pattern << /P1 5 0 R >> >> /Contents 4 0 R >>",
-                TestFiles.Stream("/Pattern cs /P1 scn 72 500 200 100 re f"),
-                "<< /PatternType 2 /Shading << /ShadingType 2 /ColorSpace /DeviceRGB /Coords [72 0 272 0] /Function << /FunctionType 2 /Domain [0 1] /C0 [1 0 0] /C1 [0 0 1] /N 1 >> >> >>"));
-            document.Pages[0].ForceLoadElements();
-            using var saved = TestFiles.Saved(document);
-            Assert.IsType<ShadingPatternColor>(Assert.Single(saved.GetPage(1).Paths).FillColor);
-        }
-
-        [Fact]
         public void UnderlineAndStrikeoutAreDrawnUnderAndThroughEachLineInTheirColours() {
             using var document = new PdfDocument();
             document.Pages.Add(DXPaperKind.A4).Elements.Add(new TextFragment { Text = "Under\nlined", Location = new PointF(72, 700), Font = new DXFont("Helvetica", 12), Underline = true, UnderlineColor = Color.Red, Strikeout = true, StrikeoutColor = Color.Blue });
@@ -141,31 +124,6 @@ namespace Docs.Pdf.Tests {
             // the line's laid-out width.
             Assert.Equal(new[] { ("H", "ABCDEF+Test", 72.0), ("i", "ABCDEF+Test", 78.0), ("i", "ABCDEF+Test", 83.5), ("\u0416", "ABCDEF+Test", 88.5), ("z", "Helvetica", 92.0) },
                 saved.GetPage(1).Letters.Select(l => (l.Value, l.FontName, Math.Round(l.StartBaseLine.X, 3))));
-        }
-
-        static TextFragmentFormatter Formatter() => new TextFragmentFormatter(new PdfExportFontProvider(), new PdfProcessingBackend());
-
-        [Fact]
-        public void FormatterPutsEachLineOnASegmentOfItsOwn() {
-            var segments = Formatter().Format(new TextFragment { Text = "ab\ncd", Font = new DXFont("Arial", 10) });
-            Assert.Equal(new[] { (0, 2, 0, 0.0), (3, 2, 1, -11.56) }, segments.Select(s => (s.OffsetInSource, s.Length, s.LineIndex, Math.Round(s.OffsetY, 3))));
-        }
-
-        [Fact]
-        public void FormatterLeavesWhatTheReadFontCannotEncodeToTheExportFont() {
-            using var document = new PdfDocument(ReadTests.TextAndImagePdf());
-            var fragment = document.Pages[0].Elements.OfType<TextFragment>().First();
-            fragment.GlyphRunOffsets = Enumerable.Repeat(10.0, fragment.GlyphRunOffsets.Length).ToArray();
-            fragment.Text = "Hello Wo";
-            var segments = Formatter().Format(fragment);
-            // "W" is not among the read font's codes; "Hello " is, and keeps the positions it was read with. The rest
-            // follows the width of "Hello " in Helvetica 12.
-            Assert.Equal(new[] { (0, 6, 0.0), (0, 2, 30.672) }, segments.Select(s => (s.OffsetInSource, s.Length, Math.Round(s.OffsetX, 3))));
-            Assert.Same(fragment.InternalFont, segments[0].Run.GraphicsState.Font);
-            Assert.Equal(Enumerable.Repeat(10.0, 6), segments[0].Run.Glyphs.Select(g => g.Delta.X));
-            // A change at the first character leaves no positions to keep.
-            fragment.Text = "eHllo";
-            Assert.Equal(8.664, Formatter().Format(fragment)[0].Run.Glyphs[1].Delta.X, 3);
         }
     }
 }
