@@ -34,7 +34,7 @@ namespace DevExpress.Docs.Pdf {
         public bool ShouldGeneratePressedAppearance { get; set; } = true;
     }
     /// <summary>
-    /// An item of a list box or combo box: the text shown and the value stored when it is selected.
+    /// An item of a list box or combo box: the text shown and the value stored.
     /// </summary>
     public class FormFieldChoiceItem {
         public FormFieldChoiceItem(string text, string exportValue = null) {

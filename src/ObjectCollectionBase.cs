@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace DevExpress.Docs.Pdf {
     /// <summary>
-    /// A list that tells its listeners of every insert and removal, so a document can follow what is removed.
+    /// A list that tells its listeners of every insert and removal.
     /// </summary>
     public class ObjectCollectionBase<T> : IEnumerable<T>, IObjectCollection<T> {
         readonly List<T> items = new List<T>();

@@ -2,7 +2,7 @@ using System.Security.Cryptography.X509Certificates;
 
 namespace DevExpress.Docs.Pdf {
     /// <summary>
-    /// By default saving updates the producer, the modification date and, when the document has none, the creation date.
+    /// By default saving updates the producer, the modification date and a missing creation date.
     /// </summary>
     public class SaveOptions {
         public bool DisableMetadataUpdate { get; set; }

@@ -5,8 +5,7 @@ using System.Drawing;
 
 namespace DevExpress.Docs.Pdf {
     /// <summary>
-    /// Boxes keep PDF coordinates: X is the left edge and Y the bottom edge. Each box setter tells the listeners its
-    /// property name. Elements are loaded once, on first use; a page without a loader starts empty.
+    /// Boxes keep PDF coordinates: X is the left edge and Y the bottom edge. Elements are loaded on first use.
     /// </summary>
     public class Page : IPropertyChangeNotifier {
         readonly IPageElementLoader loader;

@@ -13,8 +13,7 @@ using DevExpress.Pdf.Native.Redaction;
 
 namespace DevExpress.Docs.Pdf {
     /// <summary>
-    /// A PDF document: its pages and form fields. Saving writes exactly the pages of Pages, in order. Once disposed,
-    /// the document refuses every operation.
+    /// A PDF document: its pages and form fields. Once disposed, it refuses every operation.
     /// </summary>
     public class PdfDocument : IDisposable, ICollectionChangeListener<FormField>, ICollectionChangeListener<BaseWidget> {
         static readonly Dictionary<PdfFormFieldType, BaseFieldLoader> fieldLoaders = new Dictionary<PdfFormFieldType, BaseFieldLoader> {
@@ -37,9 +36,7 @@ namespace DevExpress.Docs.Pdf {
         bool disposed;
 
         public PdfDocument() : this(new DevExpress.Pdf.PdfDocument()) { }
-        /// <summary>
-        /// Reads the whole stream. Fields are loaded first, so each page's widgets find their fields.
-        /// </summary>
+        // Fields are loaded first, so each page's widgets find their fields.
         public PdfDocument(Stream stream) : this(PdfDocumentReader.Read(stream)) {
             foreach(PdfInteractiveFormField baseField in document.DocumentCatalog.InteractiveForm?.Fields ?? new List<PdfInteractiveFormField>()) {
                 FormField field = fieldLoaders[baseField.Type].CreateFromBaseField(baseField);
@@ -69,9 +66,6 @@ namespace DevExpress.Docs.Pdf {
             Write(stream, SaveOptionsConverter.Convert(options ?? new SaveOptions()), null);
         }
 
-        /// <summary>
-        /// Saves the document as Save does, signed with the options' certificate.
-        /// </summary>
         public void Sign(Stream stream, SignatureOptions options) {
             Write(stream, new PdfSaveOptions(), SignatureOptionsConverter.Convert(options));
         }
@@ -82,8 +76,7 @@ namespace DevExpress.Docs.Pdf {
         }
 
         /// <summary>
-        /// Each call returns the next match, page after page. Past the last page it returns NotFound and starts over; a
-        /// new text or new options start over too.
+        /// Each call returns the next match. Past the last page it returns NotFound and starts over.
         /// </summary>
         public TextSearchResult FindText(string text, TextSearchOptions options = null) {
             CheckNotDisposed();
@@ -112,10 +105,7 @@ namespace DevExpress.Docs.Pdf {
             document.Dispose();
         }
 
-        /// <summary>
-        /// Pages whose elements were loaded, or which are new, get their content from their fragments; the others keep
-        /// their content as read. Then the form fields are written to the engine's form.
-        /// </summary>
+        // Pages whose elements were loaded get their content from their fragments; the others keep theirs as read.
         void Write(Stream stream, PdfSaveOptions saveOptions, PdfSignature signature) {
             CheckNotDisposed();
             var context = new DocumentProcessingContext(fontProvider, backend);
@@ -144,7 +134,7 @@ namespace DevExpress.Docs.Pdf {
 
         void ICollectionChangeListener<FormField>.OnItemInserted(int index, FormField item) { }
 
-        // The collection still maps the field here: its interactive form field and widgets leave the document.
+        // The collection still maps the field here.
         void ICollectionChangeListener<FormField>.OnItemRemoved(int index, FormField item) {
             if(!Fields.TryGetBaseField(item, out PdfInteractiveFormField baseField))
                 return;

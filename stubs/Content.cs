@@ -1,8 +1,7 @@
-// Stand-in for the outside PDF engine's page content model: glyph runs, images and section markers with their graphics state.
+// Stand-in for the outside PDF engine's page content: glyph runs, images, paths and section markers with their graphics state.
 using System.Collections.Generic;
 using System.Linq;
 using DevExpress.Drawing;
-using DevExpress.Pdf.Native;
 using UglyToad.PdfPig.Tokenization.Scanner;
 using UglyToad.PdfPig.Tokens;
 
@@ -11,7 +10,7 @@ namespace DevExpress.Pdf {
 
     public class PdfXObject { }
 
-    // An image XObject as stored in a file: encoded data with its filter and decode parameters.
+    // An image XObject as stored in a file.
     public class PdfImage : PdfXObject {
         public PdfImage(int width, int height, int bitsPerComponent, string colorSpace, string filter, string decodeParameters, byte[] data) {
             Width = width;
@@ -25,16 +24,14 @@ namespace DevExpress.Pdf {
         public int Width { get; }
         public int Height { get; }
         public int BitsPerComponent { get; }
-        // A device colour space name, such as DeviceRGB.
         public string ColorSpace { get; }
-        // The filter name, such as DCTDecode, or null for unfiltered data.
         public string Filter { get; }
-        // The decode parameters in PDF syntax, or null.
+        // In PDF syntax.
         public string DecodeParameters { get; }
         public byte[] Data { get; }
         // The picture as a PNG or JPEG, when one is known.
         public DXImage Image { get; set; }
-        // An 8-bit grey image of the same size whose samples are the image's opacity, or null.
+        // 8-bit grey opacity of the same size.
         public PdfImage SoftMask { get; set; }
     }
 }
@@ -58,7 +55,7 @@ namespace DevExpress.Pdf.Native {
         public int? LineCap { get; set; }
         public int? LineJoin { get; set; }
         public double? MiterLimit { get; set; }
-        // The dash array and phase; no array is a solid line.
+        // No dash array is a solid line.
         public double[] DashArray { get; set; }
         public double DashPhase { get; set; }
         public double? CharacterSpacing { get; set; }
@@ -79,7 +76,7 @@ namespace DevExpress.Pdf.Native.Redaction {
         public PdfPageContentGlyphRun GlyphRun { get; }
     }
 
-    // An image placed by its matrix, which maps the unit square onto the page.
+    // The matrix maps the unit square onto the page.
     public class PdfPageContentImageElement : IPdfPageContentElement {
         public PdfPageContentImageElement(PdfXObject image, PdfTransformationMatrix matrix) {
             Image = image;
@@ -89,7 +86,7 @@ namespace DevExpress.Pdf.Native.Redaction {
         public PdfTransformationMatrix Matrix { get; }
     }
 
-    // A section marker (BX, EX, BMC, BDC or EMC) with its operands, kept as written in the content stream.
+    // A section marker (BX, EX, BMC, BDC or EMC) as written.
     public class PdfPageContentMarkerElement : IPdfPageContentElement {
         public PdfPageContentMarkerElement(string op, string content) {
             Operator = op;
@@ -99,8 +96,7 @@ namespace DevExpress.Pdf.Native.Redaction {
         public string Content { get; }
     }
 
-    // A painted path, shading or inline image: its operators as written, with the transformation, the graphics state and
-    // the clipping paths (each with its own transformation) it was painted in.
+    // A painted path, shading or inline image as written, with the transformation, state and clips it was painted in.
     public class PdfPageContentPathElement : IPdfPageContentElement {
         public PdfPageContentPathElement(string content, PdfTransformationMatrix matrix, GraphicsState graphicsState) {
             Content = content;
@@ -111,7 +107,7 @@ namespace DevExpress.Pdf.Native.Redaction {
         public PdfTransformationMatrix Matrix { get; }
         public GraphicsState GraphicsState { get; }
         public IReadOnlyList<(string Content, PdfTransformationMatrix Matrix)> Clips { get; init; } = new List<(string, PdfTransformationMatrix)>();
-        // The resources the content names (a pattern or a shading), by kind and name, as read.
+        // The patterns and shadings it names, as read.
         internal IReadOnlyList<(string Kind, string Name, IPdfTokenScanner Source, IToken Resource)> Resources { get; init; } = new List<(string, string, IPdfTokenScanner, IToken)>();
     }
 
@@ -121,7 +117,7 @@ namespace DevExpress.Pdf.Native.Redaction {
             Delta = delta;
         }
         public int CharCode { get; }
-        // The advance to the next glyph, in unscaled text space units.
+        // The advance to the next glyph.
         public PdfPoint Delta { get; }
     }
 
@@ -132,11 +128,10 @@ namespace DevExpress.Pdf.Native.Redaction {
             Glyphs = glyphs;
         }
         public GraphicsState GraphicsState { get; }
-        // The text matrix: origin and direction of the run; the font size stays in the graphics state.
+        // Origin and direction; the size stays in the graphics state.
         public PdfTransformationMatrix Matrix { get; }
         public IReadOnlyList<PdfPageContentGlyph> Glyphs { get; }
-        // Each code (one byte, or two in a two-byte font) is one glyph. Given offsets stand one per byte: a glyph's advance
-        // is the sum of its bytes' offsets where there are any, else it is computed from the font.
+        // Given offsets stand one per byte, and a glyph's advance is its bytes' sum; else the font gives it.
         public static PdfPageContentGlyphRun Create(GraphicsState graphicsState, PdfTransformationMatrix matrix, byte[] text, double[] glyphOffsets = null) {
             double fontSize = graphicsState.FontSize ?? 1;
             double scale = (graphicsState.HorizontalScaling ?? 100) / 100;

@@ -1,8 +1,7 @@
-// Stand-in for the outside PDF engine's fonts: standard 14 fonts with WinAnsi encoding and metrics from PdfPig, and fonts read from a file.
+// Stand-in for the outside PDF engine's fonts: standard 14 fonts in WinAnsi with PdfPig's metrics, and fonts read from a file.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using System.Linq;
 using DevExpress.Drawing;
 using DevExpress.Drawing.Internal;
 using DevExpress.Drawing.Internal.Fonts;
@@ -27,8 +26,7 @@ namespace DevExpress.Pdf {
         }
     }
 
-    // A font that knows, per code, its Unicode text and width in 1/1000 em. A font read from a file keeps its codes as read
-    // and the file's font object, which the writer copies.
+    // Per code, its Unicode text and width in 1/1000 em. A read font keeps its codes and its file's font object.
     public abstract class PdfFont {
         static readonly ConcurrentDictionary<string, PdfFont> standardFonts = new ConcurrentDictionary<string, PdfFont>();
         readonly Dictionary<int, string> unicodes = new Dictionary<int, string>();
@@ -40,7 +38,7 @@ namespace DevExpress.Pdf {
             this.encoding = encoding ?? new PdfSimpleFontEncoding();
         }
         public string BaseFont { get; }
-        // The standard 14 font that gives this font its metrics and stands for it where it is not copied.
+        // Gives the metrics, and stands for a font that is not copied.
         internal string Standard14Name => PdfExportFontProvider.GetStandard14Name(BaseFont, DXFontStyle.Regular);
         internal (IPdfTokenScanner Scanner, IToken Font)? Source { get; set; }
         // Bytes per code.
@@ -56,7 +54,7 @@ namespace DevExpress.Pdf {
             if(!string.IsNullOrEmpty(unicode) && (unicode.Length == 1 || unicode.Length == 2 && char.IsSurrogatePair(unicode, 0)))
                 encoding.Codes.TryAdd(char.ConvertToUtf32(unicode, 0), code);
         }
-        // Standard 14 fonts are made once and shared: nothing changes them after they are made.
+        // Standard 14 fonts are shared: nothing changes them once made.
         internal static PdfFont GetStandard14Font(string name) => standardFonts.GetOrAdd(name, CreateStandard14);
         static PdfFont CreateStandard14(string name) {
             var font = new PdfType1Font(name);
@@ -90,7 +88,7 @@ namespace DevExpress.Pdf {
         internal override int CodeLength => 2;
     }
 
-    // CIDFonts are read only as part of their Type0 font, so these are never made.
+    // CIDFonts are read only within their Type0 font.
     public class PdfCIDType0Font : PdfFont {
         PdfCIDType0Font() : base(null) { }
         public byte[] OpenTypeFontFileData => null;
@@ -114,7 +112,7 @@ namespace DevExpress.Pdf.Native {
         PdfExportFont GetExportFont(string fontFamily, DXFontStyle fontStyle);
     }
 
-    // Maps family names to the standard 14 fonts: Courier and mono names to Courier, Times and serif names to Times, the rest to Helvetica.
+    // Mono names map to Courier, serif names to Times, the rest to Helvetica.
     public class PdfExportFontProvider : IPdfExportFontProvider {
         readonly Dictionary<string, PdfExportFont> fonts = new Dictionary<string, PdfExportFont>();
         public PdfExportFont GetExportFont(string fontFamily, DXFontStyle fontStyle) {
@@ -147,8 +145,7 @@ namespace DevExpress.Pdf.Native {
         }
         public PdfFont Font { get; }
         public PdfFontMetricsMetadata Metrics => Font.GetValidatedMetrics(null);
-        internal HashSet<char> Subset { get; } = new HashSet<char>();
-        // Standard 14 fonts are not embedded, so there is no subset to apply.
+        // Standard 14 fonts are not embedded: there is no subset.
         public void UpdateFont() { }
     }
 
@@ -161,10 +158,10 @@ namespace DevExpress.Pdf.Native {
         public PdfExportFont ExportFont { get; }
         public float FontSize { get; }
         public DXFontDecorations Decorations { get; }
-        public void RegisterSubset(string text) => ExportFont.Subset.UnionWith(text);
+        public void RegisterSubset(string text) { }
     }
 
-    // Ascent, descent, x-height and underline in 1/1000 em; lines are spaced by the height of the font's bounding box.
+    // In 1/1000 em; lines are spaced by the font's bounding box height.
     public class PdfFontMetricsMetadata {
         readonly double lineSpacing;
         internal PdfFontMetricsMetadata(AdobeFontMetrics metrics) {
@@ -209,7 +206,7 @@ namespace DevExpress.Pdf.ContentGeneration {
         }
         public float Ascent { get; }
         public float Descent { get; }
-        // The glyph index is the character's code; a character the font cannot encode gets glyph 0 and no advance.
+        // The glyph index is the character's code.
         public DXGlyph GetGlyph(int unicode) {
             if(!font.TryGetCode(unicode, out int code))
                 return default;

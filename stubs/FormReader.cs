@@ -1,4 +1,4 @@
-// Stand-in for the outside PDF engine's form reader: fields and widgets read from the interactive form's dictionaries through PdfPig.
+// Stand-in for the outside PDF engine's form reader: fields and widgets from the form's dictionaries, through PdfPig.
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -11,6 +11,12 @@ namespace DevExpress.Pdf {
     sealed class FormReader {
         // Field type, flags, value, default appearance and justification pass from a field to its kids.
         record struct Inherited(string Type, int Flags, IToken Value, string Appearance, int Justification);
+
+        // A check box's caption is a ZapfDingbats character.
+        internal static readonly Dictionary<string, PdfAcroFormButtonStyle> Captions = new Dictionary<string, PdfAcroFormButtonStyle> {
+            ["4"] = PdfAcroFormButtonStyle.Check, ["l"] = PdfAcroFormButtonStyle.Circle, ["8"] = PdfAcroFormButtonStyle.Cross,
+            ["u"] = PdfAcroFormButtonStyle.Diamond, ["n"] = PdfAcroFormButtonStyle.Square, ["H"] = PdfAcroFormButtonStyle.Star
+        };
 
         readonly IPdfTokenScanner scanner;
         readonly PdfDocument document;
@@ -104,7 +110,7 @@ namespace DevExpress.Pdf {
             }
         }
 
-        // Returns the widget's appearance state. A widget that no page lists is not read.
+        // Returns the appearance state. A widget that no page lists is not read.
         string ReadWidget(IToken token, PdfInteractiveFormField field) {
             long number = token is IndirectReferenceToken reference ? reference.Data.ObjectNumber : 0;
             if(!pagesByAnnotation.TryGetValue(number, out PdfPage page) || !DirectObjectFinder.TryGet(token, scanner, out DictionaryToken dictionary))
@@ -120,16 +126,7 @@ namespace DevExpress.Pdf {
                     BackgroundColor = Color(characteristics, NameToken.Bg),
                     BorderColor = Color(characteristics, NameToken.Bc)
                 };
-                // The caption is a ZapfDingbats character.
-                widget.ButtonStyle = Text(characteristics, NameToken.Ca) switch {
-                    "4" => PdfAcroFormButtonStyle.Check,
-                    "l" => PdfAcroFormButtonStyle.Circle,
-                    "8" => PdfAcroFormButtonStyle.Cross,
-                    "u" => PdfAcroFormButtonStyle.Diamond,
-                    "n" => PdfAcroFormButtonStyle.Square,
-                    "H" => PdfAcroFormButtonStyle.Star,
-                    _ => null
-                };
+                widget.ButtonStyle = Text(characteristics, NameToken.Ca) is string caption && Captions.TryGetValue(caption, out var style) ? style : null;
             }
             if(dictionary.TryGet(NameToken.Bs, scanner, out DictionaryToken border)) {
                 if(border.TryGet(NameToken.W, scanner, out NumericToken width))
@@ -144,7 +141,7 @@ namespace DevExpress.Pdf {
             return dictionary.TryGet(NameToken.As, scanner, out NameToken state) ? state.Data : null;
         }
 
-        // A default appearance such as "/Helv 10 Tf 0 0 1 rg": the font resource is named by its base font.
+        // Such as "/Helv 10 Tf 0 0 1 rg"; the font is named by its base font.
         PdfAppearanceTextParameters ReadAppearance(string appearance) {
             if(appearance == null)
                 return null;

@@ -1,4 +1,4 @@
-// Stand-in for the outside PDF engine's geometry and colour types: rectangles, points, matrices, colours, paper sizes.
+// Stand-in for the outside PDF engine's rectangles, points, matrices, colours and paper sizes.
 using System;
 using System.Drawing;
 using DevExpress.Drawing.Printing;
@@ -74,10 +74,7 @@ namespace DevExpress.Pdf {
     public enum PdfDeviceColorSpaceKind { DeviceGray = 0, DeviceRGB = 1, DeviceCMYK = 2 }
 
     public class PdfDeviceColorSpace : PdfColorSpace {
-        public PdfDeviceColorSpace(PdfDeviceColorSpaceKind kind) {
-            Kind = kind;
-        }
-        public PdfDeviceColorSpaceKind Kind { get; }
+        public PdfDeviceColorSpace(PdfDeviceColorSpaceKind kind) { }
     }
 
     public static class PdfColorsConverter {

@@ -1,4 +1,4 @@
-// Stand-in for the outside drawing library's line formatter: lines split at line breaks, one cluster and glyph per character.
+// Stand-in for the outside drawing library's line formatter: lines split at breaks, one glyph per character.
 using System.Collections;
 using System.Collections.Generic;
 
@@ -75,7 +75,7 @@ namespace DevExpress.Drawing.Internal.Fonts {
     }
 
     public static class DXLineFormatter {
-        // Right-to-left text keeps its logical order; the standard 14 fonts have no kerning pairs to apply.
+        // Text keeps its logical order, with no kerning.
         public static IList<DXTextLine> FormatLines(string text, DXLineFormatterOptions options, IDXLineFormatterFont font, DXStringFormat format, DXKerningMode kerningMode = DXKerningMode.Normal) {
             bool measureTrailingSpaces = format != null && format.FormatFlags.HasFlag(DXStringFormatFlags.MeasureTrailingSpaces);
             var lines = new List<DXTextLine>();

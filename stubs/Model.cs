@@ -1,4 +1,4 @@
-// Stand-in for the outside PDF engine's in-memory document: pages with their boxes, content and widgets, and the catalog's interactive form.
+// Stand-in for the outside PDF engine's in-memory document: pages, widgets and the interactive form.
 using System;
 using System.Collections.Generic;
 using DevExpress.Pdf.Native.Bridge;
@@ -14,14 +14,14 @@ namespace DevExpress.Pdf {
         public PdfPage(PdfRectangle mediaBox) {
             MediaBox = mediaBox;
         }
-        // The crop box defaults to the media box; bleed, trim and art boxes default to the crop box.
+        // Unset boxes default as PDF says.
         public PdfRectangle MediaBox { get; set; }
         public PdfRectangle CropBox { get => cropBox ?? MediaBox; set => cropBox = value; }
         public PdfRectangle BleedBox { get => bleedBox ?? CropBox; set => bleedBox = value; }
         public PdfRectangle TrimBox { get => trimBox ?? CropBox; set => trimBox = value; }
         public PdfRectangle ArtBox { get => artBox ?? CropBox; set => artBox = value; }
         public int Rotate { get; set; }
-        // Setting the elements replaces the content streams read from the file.
+        // Setting the elements replaces the content read.
         public IList<IPdfPageContentElement> ContentElements {
             get => contentElements;
             set {
@@ -30,12 +30,12 @@ namespace DevExpress.Pdf {
             }
         }
         public List<PdfWidgetAnnotation> Widgets { get; } = new List<PdfWidgetAnnotation>();
-        // What the reader keeps so the writer can copy the page as read: its file, dictionary and resources.
+        // What the writer copies a page as read from.
         internal IPdfTokenScanner Source { get; set; }
         internal DictionaryToken SourceDictionary { get; set; }
         internal IToken SourceResources { get; set; }
         internal bool KeepSourceContent { get; set; }
-        // Links to the page lead to it as written; its annotations other than widgets are written as read.
+        // Links lead to the page as written; other annotations than widgets are copied.
         internal IndirectReference? SourceReference { get; set; }
         internal List<IToken> SourceAnnotations { get; } = new List<IToken>();
     }
@@ -43,9 +43,9 @@ namespace DevExpress.Pdf {
     public class PdfDocument : IPdfDocument, IDisposable {
         public List<PdfPage> Pages { get; } = new List<PdfPage>();
         public PdfDocumentCatalog DocumentCatalog { get; } = new PdfDocumentCatalog();
-        // Document information entries as text; dates in PDF date syntax.
+        // Dates in PDF syntax.
         public Dictionary<string, string> Info { get; } = new Dictionary<string, string>();
-        // The read file stays open while its pages may be copied from it.
+        // The read file stays open for copying.
         internal IDisposable Source { get; set; }
         public PdfPage AddPage(PdfRectangle mediaBox) {
             var page = new PdfPage(mediaBox);
@@ -61,7 +61,7 @@ namespace DevExpress.Pdf {
     }
 
     public class PdfInteractiveForm {
-        // Terminal fields; their parents are reached through Parent.
+        // Terminal fields.
         public List<PdfInteractiveFormField> Fields { get; } = new List<PdfInteractiveFormField>();
         public void AddInteractiveFormField(PdfInteractiveFormField field) => Fields.Add(field);
     }
@@ -94,21 +94,21 @@ namespace DevExpress.Pdf {
         public string Text { get; set; }
     }
 
-    // A check box or a radio group; State is the selected on-state name, or Off.
+    // State is the selected on state, or Off.
     public class PdfButtonFormField : PdfInteractiveFormField {
         public PdfButtonFormField(PdfFormFieldType type, string name) : base(type, name) { }
         public string OnState { get; set; }
         public string State { get; set; }
     }
 
-    // A list box or a combo box; the selection holds export values.
+    // The selection holds export values.
     public class PdfChoiceFormField : PdfInteractiveFormField {
         public PdfChoiceFormField(PdfFormFieldType type, string name) : base(type, name) { }
         public List<(string ExportValue, string Text)> Options { get; } = new List<(string, string)>();
         public List<string> SelectedValues { get; } = new List<string>();
     }
 
-    // Font and colour of a field's text, as in its default appearance string.
+    // As in a default appearance string.
     public class PdfAppearanceTextParameters {
         public PdfAppearanceTextParameters(string fontName, double fontSize, PdfColor fontColor) {
             FontName = fontName;
@@ -153,20 +153,19 @@ namespace DevExpress.Pdf {
         public PdfPage Page { get; }
         public PdfInteractiveFormField InteractiveFormField { get; }
         public PdfRectangle Rect { get; set; }
-        // The object number in the file the widget was read from; 0 for a new widget.
+        // 0 for a new widget.
         public int ObjectNumber { get; internal set; }
         public PdfAnnotationFlags Flags { get; set; }
         public PdfWidgetAppearanceCharacteristics AppearanceCharacteristics { get; set; }
         public double BorderWidth { get; set; } = 1;
         public PdfAnnotationBorderStyle BorderStyle { get; set; }
         public PdfAcroFormButtonStyle? ButtonStyle { get; set; }
-        // The name of a button widget's on state.
         public string OnState { get; set; }
     }
 }
 
 namespace DevExpress.Pdf.Native {
-    // Fonts are not searched on this machine: form fields use the standard 14 fonts.
+    // Form fields use the standard 14 fonts.
     public class PdfFontSearch { }
 
     public class PdfDocumentStateBase {

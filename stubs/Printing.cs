@@ -1,4 +1,4 @@
-// Stand-in for the outside PDF engine's save, signature and print settings, and for a printer: it writes what it would print to a file.
+// Stand-in for the outside PDF engine's save, signature and print settings, and for a printer, which writes to a file.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -42,7 +42,7 @@ namespace DevExpress.Pdf {
         public bool PrintTextAsOutlines { get; set; }
     }
 
-    // A printer is a device this machine does not have: each printed page becomes one line in the print file.
+    // Each printed page is one line in the print file.
     public static class PdfPrinter {
         public static void Print(IList<PdfPage> pages, PdfPrinterSettings settings) {
             string fileName = settings.Settings?.PrintFileName ?? throw new InvalidOperationException("The printer settings name no print file.");

@@ -1,4 +1,4 @@
-// Stand-in for the outside PDF engine's reader: hands on to PdfPig and builds the engine's in-memory document in page space.
+// Stand-in for the outside PDF engine's reader: builds its document, in page space, from what PdfPig reads.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -52,7 +52,7 @@ namespace DevExpress.Pdf {
                         foreach(IToken annotation in annotations.Data) {
                             if(annotation is IndirectReferenceToken reference)
                                 pagesByAnnotation[reference.Data.ObjectNumber] = page;
-                            // Widgets are read with the form; the other annotations are kept as they are.
+                            // Widgets are read with the form; other annotations are kept as read.
                             if(DirectObjectFinder.TryGet(annotation, page.Source, out DictionaryToken dictionary) && dictionary.GetNameOrDefault(NameToken.Subtype)?.Data != "Widget")
                                 page.SourceAnnotations.Add(annotation);
                         }
@@ -74,7 +74,7 @@ namespace DevExpress.Pdf {
                 pages.Add(reference.Data);
         }
 
-        // A literal or hex string, direct or indirect; null for anything else.
+        // A literal or hex string, else null.
         internal static string Text(IToken token, IPdfTokenScanner scanner) {
             if(DirectObjectFinder.TryGet(token, scanner, out StringToken text))
                 return text.Data;
@@ -94,7 +94,7 @@ namespace DevExpress.Pdf {
             return v?.Length == 4 ? new PdfRectangle(v[0], v[1], v[2], v[3]) : null;
         }
 
-        // PdfPig builds each page through this factory; everything is read while the page's resources are loaded.
+        // Everything is read while PdfPig has the page's resources loaded.
         sealed class PageFactory : BasePageFactory<PdfPage> {
             public PageFactory(IPdfTokenScanner pdfScanner, IResourceStore resourceStore, ILookupFilterProvider filterProvider, IPageContentParser pageContentParser, ParsingOptions parsingOptions)
                 : base(pdfScanner, resourceStore, filterProvider, pageContentParser, parsingOptions) { }
@@ -116,7 +116,7 @@ namespace DevExpress.Pdf {
                         page.SourceResources = resources;
                     node = node.TryGet(NameToken.Parent, PdfScanner, out DictionaryToken parent) ? parent : null;
                 }
-                // An identity start matrix leaves out PdfPig's crop-box shift and rotation, so all positions are in page space.
+                // An identity start matrix keeps PdfPig's crop-box shift and rotation out of page space.
                 var processor = new ContentProcessor(pageNumber, ResourceStore, PdfScanner, PageContentParser, FilterProvider, cropBox, userSpaceUnit, rotation, ParsingOptions) {
                     PageResources = DirectObjectFinder.TryGet(page.SourceResources, PdfScanner, out DictionaryToken pageResources) ? pageResources : null
                 };
@@ -152,9 +152,8 @@ namespace DevExpress.Pdf {
                 return elements;
             }
 
-            // Section markers are kept, in order, as they are written in the content stream. Path construction and inline
-            // image operators wait for the operator that paints them. A clipping path joins the clips in force until the
-            // graphics state it was set in is restored; they go with each path painted meanwhile.
+            // Markers are kept as written; path operators wait for the one that paints them. A clip stays in force until
+            // its graphics state is restored, and goes with each path painted meanwhile.
             protected override void ProcessOperations(IReadOnlyList<IGraphicsStateOperation> operations) {
                 foreach(IGraphicsStateOperation operation in operations) {
                     string op = operation.Operator;
@@ -170,7 +169,7 @@ namespace DevExpress.Pdf {
                             clips = new List<(string, PdfTransformationMatrix)>(clips) { (painted + clipping + " n", Matrix(CurrentTransformationMatrix)) };
                         if(op != "n") {
                             FlushRun();
-                            // The data of an inline image is not written with its operator.
+                            // An inline image's operator does not write its data.
                             painted.Append(operation is EndInlineImage image ? Encoding.Latin1.GetString(image.ImageData.Span) + "\nEI" : Written(operation));
                             elements.Add(Painted(painted.ToString(), operation as ShadingOperation));
                         }
@@ -200,9 +199,8 @@ namespace DevExpress.Pdf {
                 return Encoding.Latin1.GetString(written.ToArray()).Trim();
             }
 
-            // The element keeps the transformation, colours and line state in force when it is painted. A pattern colour is
-            // set in the element's own content. A pattern or shading goes with its resource, taken from the page's resources
-            // as written, else as PdfPig read it (a form's own resources).
+            // A pattern colour is set in the content. A pattern or shading goes with its resource, from the page's
+            // resources, else as PdfPig read it (a form's own).
             PdfPageContentPathElement Painted(string content, ShadingOperation shading) {
                 CurrentGraphicsState state = GetCurrentState();
                 var resources = new List<(string, string, IPdfTokenScanner, IToken)>();
@@ -228,13 +226,12 @@ namespace DevExpress.Pdf {
                 }) { Clips = clips, Resources = resources };
             }
 
-            // Letters join the current run while font, size, colour, direction and text state stay the same and each one
-            // starts on the run's baseline, near where the previous one ended: kerning and small adjustments keep the run
-            // going, and the positions are kept as the run's glyph offsets.
+            // A letter joins the run while its state and direction stay and it starts on the run's baseline near where the
+            // last one ended, so kerning keeps a line one run; positions become the run's glyph offsets.
             public override void RenderGlyph(IFont font, CurrentGraphicsState currentState, double fontSize, double pointSize, int code, string unicode, long currentOffset,
                 in TransformationMatrix renderingMatrix, in TransformationMatrix textMatrix, in TransformationMatrix transformationMatrix, CharacterBoundingBox characterBoundingBox) {
                 TransformationMatrix m = textMatrix.Multiply(transformationMatrix);
-                // The run's size is Tf times the text space's vertical scale; its matrix keeps only origin and direction.
+                // The size takes the text space's vertical scale; the matrix keeps origin and direction.
                 double scale = Math.Sqrt(m.C * m.C + m.D * m.D);
                 if(scale == 0)
                     return;
@@ -246,7 +243,7 @@ namespace DevExpress.Pdf {
                         name = name.Substring(7);
                     string type = font.GetType().Name;
                     fonts[font] = pdfFont = type == "Type0Font" ? new PdfType0Font(name) : type.Contains("TrueType") ? new PdfTrueTypeFont(name) : new PdfType1Font(name);
-                    // The font object is copied from this file when the font is written.
+                    // The writer copies the font object from this file.
                     if(font.Details?.FontDictionaryReference is IndirectReference reference)
                         pdfFont.Source = (PdfScanner, new IndirectReferenceToken(reference));
                 }
@@ -255,9 +252,7 @@ namespace DevExpress.Pdf {
                 var state = new GraphicsState {
                     Font = pdfFont,
                     FontSize = Math.Round(fontSize * scale, 4),
-                    NonStrokingColorSpace = new PdfDeviceColorSpace(PdfDeviceColorSpaceKind.DeviceRGB),
                     NonStrokingColor = ToColor(currentState.CurrentNonStrokingColor),
-                    StrokingColorSpace = new PdfDeviceColorSpace(PdfDeviceColorSpaceKind.DeviceRGB),
                     StrokingColor = ToColor(currentState.CurrentStrokingColor),
                     TextRenderingMode = (PdfTextRenderingMode)(int)fontState.TextRenderingMode,
                     CharacterSpacing = NonDefault(fontState.CharacterSpacing * scale, 0),
@@ -268,7 +263,7 @@ namespace DevExpress.Pdf {
                     LineWidth = NonDefault(currentState.LineWidth, 1)
                 };
                 var matrix = new PdfTransformationMatrix(m.A / scale, m.B / scale, m.C / scale, m.D / scale, m.E, m.F);
-                // The glyph's origin in the run's own units (text space times scale), from the run's origin.
+                // The glyph's origin in the run's units.
                 double x = 0;
                 if(runState != null) {
                     PdfPoint local = runMatrix.Invert().Transform(m.E, m.F);
@@ -291,15 +286,13 @@ namespace DevExpress.Pdf {
 
             bool Continues(GraphicsState state, PdfTransformationMatrix matrix) {
                 GraphicsState run = runState;
-                return run.Font == state.Font && run.FontSize == state.FontSize && run.TextRenderingMode == state.TextRenderingMode
+                return (run.Font, run.FontSize, run.TextRenderingMode, run.CharacterSpacing, run.WordSpacing, run.HorizontalScaling, run.TextRise, run.LineWidth)
+                    == (state.Font, state.FontSize, state.TextRenderingMode, state.CharacterSpacing, state.WordSpacing, state.HorizontalScaling, state.TextRise, state.LineWidth)
                     && run.NonStrokingColor.Components.SequenceEqual(state.NonStrokingColor.Components) && run.StrokingColor.Components.SequenceEqual(state.StrokingColor.Components)
-                    && run.CharacterSpacing == state.CharacterSpacing && run.WordSpacing == state.WordSpacing && run.HorizontalScaling == state.HorizontalScaling
-                    && run.TextRise == state.TextRise && run.LineWidth == state.LineWidth
                     && Math.Abs(runMatrix.A - matrix.A) < 1e-6 && Math.Abs(runMatrix.B - matrix.B) < 1e-6 && Math.Abs(runMatrix.C - matrix.C) < 1e-6 && Math.Abs(runMatrix.D - matrix.D) < 1e-6;
             }
 
-            // Each glyph's offset is the distance to the next one's start, the last one's its own advance; a two-byte
-            // code's offset stands on its first byte.
+            // A glyph's offset reaches the next one's start; a two-byte code's stands on its first byte.
             void FlushRun() {
                 if(runState != null && runCodes.Count > 0) {
                     var offsets = new double[runCodes.Count];
@@ -314,7 +307,7 @@ namespace DevExpress.Pdf {
 
             static double? NonDefault(double value, double defaultValue) => Math.Abs(value - defaultValue) < 1e-9 ? null : Math.Round(value, 4);
 
-            // A pattern has no colour of its own: no colour is set for it.
+            // A pattern has no colour of its own.
             static PdfColor ToColor(IColor color) {
                 if(color is PatternColor)
                     return new PdfColor();
@@ -322,7 +315,7 @@ namespace DevExpress.Pdf {
                 return new PdfColor(r, g, b);
             }
 
-            // Images in a device colour space, or an ICC-based one read as the device space of as many components, are kept.
+            // Images in a device colour space, or an ICC-based one read as such, are kept.
             protected override void RenderXObjectImage(XObjectContentRecord xObjectContentRecord) {
                 FlushRun();
                 XObjectImage image = XObjectFactory.ReadImage(xObjectContentRecord, PdfScanner, FilterProvider, ResourceStore);
@@ -330,7 +323,7 @@ namespace DevExpress.Pdf {
                     elements.Add(new PdfPageContentImageElement(pdfImage, Matrix(xObjectContentRecord.AppliedTransformation)));
             }
 
-            // A JPEG's picture is its own bytes; other pictures are made PNGs by PdfPig. The soft mask is kept with the image.
+            // A JPEG's picture is its own bytes; PdfPig makes others PNGs.
             PdfImage ToPdfImage(XObjectImage image) {
                 ColorSpaceDetails details = image.ColorSpaceDetails;
                 int components = details?.Type is ColorSpace.DeviceGray or ColorSpace.DeviceRGB or ColorSpace.DeviceCMYK or ColorSpace.ICCBased ? details.NumberOfColorComponents : 0;
@@ -343,7 +336,7 @@ namespace DevExpress.Pdf {
                 byte[] data = image.RawBytes.ToArray();
                 string parameters = null;
                 if(filter == null && dictionary.ContainsKey(NameToken.Filter)) {
-                    // A chain of filters is decoded here and written back unfiltered.
+                    // A filter chain is written back decoded.
                     if(!image.TryGetBytesAsMemory(out Memory<byte> decoded))
                         return null;
                     data = decoded.ToArray();
@@ -359,7 +352,7 @@ namespace DevExpress.Pdf {
                 return pdfImage;
             }
 
-            // Paths, shadings and inline images are kept from their operators (ProcessOperations): PdfPig's own reading of them is not needed.
+            // Paths, shadings and inline images are kept from their operators.
             protected override void RenderInlineImage(InlineImage inlineImage) { }
             public override void BeginSubpath() { }
             public override UglyToad.PdfPig.Core.PdfPoint? CloseSubpath() => null;

@@ -30,8 +30,7 @@ namespace DevExpress.Pdf.Native {
         }
     }
 
-    // One search word may lie inside its page word. Of several, the first ends its page word, the middle ones are equal
-    // and the last starts its page word.
+    // Of several words, the first ends its page word, the middle ones equal theirs and the last starts its own.
     public class PdfTextSearchGenericComparer : PdfTextSearchComparer {
         public PdfTextSearchGenericComparer(StringComparison comparison) : base(comparison) { }
         public override bool Compare(IList<string> searchWords, IList<string> words) {

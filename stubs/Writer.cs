@@ -1,4 +1,4 @@
-// Stand-in for the outside PDF engine's writer: our own small PDF writer for the engine's in-memory document.
+// Stand-in for the outside PDF engine's writer: our own small PDF writer for its document.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -11,14 +11,13 @@ using DevExpress.Drawing;
 using DevExpress.Pdf.Native;
 using DevExpress.Pdf.Native.Redaction;
 using UglyToad.PdfPig.Core;
+using UglyToad.PdfPig.Parser.Parts;
 using UglyToad.PdfPig.Tokenization.Scanner;
 using UglyToad.PdfPig.Tokens;
 using UglyToad.PdfPig.Util;
 
 namespace DevExpress.Pdf {
-    // Writes the given pages in order, with their widgets and other annotations, the form's fields, an Info dictionary and, when asked, a signature.
-    // Pages copied as read keep their content streams and resources; the others are written from their content elements,
-    // text in the fonts it was read in or in standard 14 fonts in WinAnsi encoding.
+    // Pages copied as read keep their content streams; the others are written from their content elements.
     public sealed class PdfDocumentWriter {
         const int SignatureSize = 8192;
         readonly MemoryStream output = new MemoryStream();
@@ -61,11 +60,10 @@ namespace DevExpress.Pdf {
             foreach(PdfWidgetAnnotation widget in pages.SelectMany(page => page.Widgets))
                 widgetNumbers[widget] = Allocate();
             List<PdfInteractiveFormField> fields = document.DocumentCatalog.InteractiveForm?.Fields ?? new List<PdfInteractiveFormField>();
-            // A field with a single widget is written as one object with it.
             var fieldNumbers = new Dictionary<PdfInteractiveFormField, int>();
             foreach(PdfInteractiveFormField field in fields)
                 for(PdfInteractiveFormField node = field; node != null && !fieldNumbers.ContainsKey(node); node = node.Parent)
-                    fieldNumbers[node] = node == field && SingleWidget(field, widgetNumbers) is PdfWidgetAnnotation widget ? widgetNumbers[widget] : Allocate();
+                    fieldNumbers[node] = Allocate();
             int signatureField = signature != null ? Allocate() : 0;
 
             foreach(PdfPage page in pages.Where(page => page.SourceReference != null))
@@ -117,7 +115,7 @@ namespace DevExpress.Pdf {
             stream.Write(bytes);
         }
 
-        // Producer, ModDate and CreationDate follow the options; a value the document already has stays when its update is off.
+        // A value the document has stays when its update is off.
         int WriteInfo(PdfDocument document, PdfSaveOptions options) {
             string now = Date(DateTimeOffset.Now);
             if(!options.DisableMetadataUpdate)
@@ -133,15 +131,15 @@ namespace DevExpress.Pdf {
 
         static string Date(DateTimeOffset date) => date.ToString("'D:'yyyyMMddHHmmss", CultureInfo.InvariantCulture) + (date.Offset < TimeSpan.Zero ? "-" : "+") + date.Offset.ToString("hh\\'mm\\'", CultureInfo.InvariantCulture);
 
-        // Returns the page dictionary's resources and contents entries.
+        // The page's resources and contents entries.
         string WritePageContent(PdfPage page) {
             if(page.KeepSourceContent && page.Source != null) {
                 string resources = page.SourceResources != null ? Copy(page.Source, page.SourceResources) : "<< >>";
                 return $" /Resources {resources}" + (page.SourceDictionary.TryGet(NameToken.Contents, out IToken source) ? $" /Contents {Copy(page.Source, source)}" : string.Empty);
             }
             var resourceEntries = new Dictionary<string, Dictionary<string, string>> { ["Font"] = new(), ["XObject"] = new(), ["Shading"] = new(), ["Pattern"] = new() };
-            // Marked-content sections may name property lists; fonts and images are written anew.
-            string properties = page.Source != null && Resolve(page.Source, page.SourceResources) is DictionaryToken sourceResources
+            // Marked-content sections may name property lists.
+            string properties = DirectObjectFinder.TryGet(page.SourceResources, page.Source, out DictionaryToken sourceResources)
                 && sourceResources.TryGet(NameToken.Properties, out IToken propertyLists) ? $" /Properties {Copy(page.Source, propertyLists)}" : string.Empty;
             var content = new StringBuilder();
             foreach(IPdfPageContentElement element in page.ContentElements) {
@@ -155,7 +153,7 @@ namespace DevExpress.Pdf {
                         content.Append($"q {Matrix(image.Matrix)} cm /{name} Do Q\n");
                         break;
                     case PdfPageContentPathElement path:
-                        // Each clipping path, then the path, is set in its own transformation, reached from the one before.
+                        // Each clip, then the path, in its own transformation.
                         var current = new PdfTransformationMatrix();
                         content.Append("q\n");
                         foreach(var (clip, clipMatrix) in path.Clips) {
@@ -180,9 +178,8 @@ namespace DevExpress.Pdf {
             return $" /Resources <<{resourceText}{properties} >> /Contents {contents} 0 R";
         }
 
-        // A run in a font read from a file is written with that font object, copied once, and its codes as read; any other
-        // run is re-encoded through its Unicode text to a standard 14 font in WinAnsi. TJ adjustments keep the run's own
-        // glyph advances.
+        // A read font is copied once and its codes written as read; other runs are re-encoded to a standard 14 font in
+        // WinAnsi. TJ adjustments keep the run's advances.
         void WriteRun(StringBuilder content, PdfPageContentGlyphRun run, Dictionary<string, string> fontResources) {
             GraphicsState state = run.GraphicsState;
             PdfFont font = state.Font, written = font.Source != null ? font : PdfFont.GetStandard14Font(font.Standard14Name);
@@ -224,7 +221,7 @@ namespace DevExpress.Pdf {
                 content.Append($"{Number(value.Value)} {op}\n");
         }
 
-        // Colours and line state; what the state leaves unset stays as it is.
+        // What the state leaves unset stays as it is.
         static void State(StringBuilder content, GraphicsState state) {
             content.Append(Color(state.NonStrokingColor, "g", "rg", "k")).Append(Color(state.StrokingColor, "G", "RG", "K"));
             Operator(content, state.LineWidth, "w");
@@ -260,25 +257,17 @@ namespace DevExpress.Pdf {
             return number;
         }
 
-        static PdfWidgetAnnotation SingleWidget(PdfInteractiveFormField field, Dictionary<PdfWidgetAnnotation, int> widgetNumbers) {
-            var widgets = field.Widgets.Where(widgetNumbers.ContainsKey).Take(2).ToList();
-            return widgets.Count == 1 ? widgets[0] : null;
-        }
-
         string WidgetEntries(PdfWidgetAnnotation widget, int page) {
             var text = new StringBuilder($" /Type /Annot /Subtype /Widget /Rect {Box(widget.Rect)} /F {(int)widget.Flags} /P {page} 0 R");
             PdfWidgetAppearanceCharacteristics characteristics = widget.AppearanceCharacteristics;
-            string caption = widget.ButtonStyle switch {
-                PdfAcroFormButtonStyle.Check => "4", PdfAcroFormButtonStyle.Circle => "l", PdfAcroFormButtonStyle.Cross => "8",
-                PdfAcroFormButtonStyle.Diamond => "u", PdfAcroFormButtonStyle.Square => "n", PdfAcroFormButtonStyle.Star => "H", _ => null
-            };
+            string caption = FormReader.Captions.FirstOrDefault(pair => pair.Value == widget.ButtonStyle).Key;
             text.Append(" /MK <<");
             if(characteristics != null)
                 text.Append($" /R {characteristics.RotationAngle}" + ColorArray(" /BG", characteristics.BackgroundColor) + ColorArray(" /BC", characteristics.BorderColor));
             text.Append((caption != null ? $" /CA {String(caption)}" : string.Empty) + " >>");
             text.Append($" /BS << /W {Number(widget.BorderWidth)}" + (widget.BorderStyle != null ? $" /S {Name(widget.BorderStyle.StyleName)}" : string.Empty) + " >>");
             if(widget.InteractiveFormField is PdfButtonFormField button && widget.OnState != null) {
-                // A button widget is on when its field's state is its own on state.
+                // A button widget is on when its field's state is its on state.
                 int on = Allocate(), off = Allocate();
                 text.Append($" /AS {Name(button.State == widget.OnState ? widget.OnState : "Off")} /AP << /N << {Name(widget.OnState)} {on} 0 R /Off {off} 0 R >> >>");
                 double width = widget.Rect.Width, height = widget.Rect.Height, size = Math.Min(width, height) * 0.8;
@@ -295,17 +284,14 @@ namespace DevExpress.Pdf {
             var text = new StringBuilder($"<< /T {String(name)}");
             if(field.Parent != null)
                 text.Append($" /Parent {fieldNumbers[field.Parent]} 0 R");
-            PdfWidgetAnnotation merged = SingleWidget(field, widgetNumbers);
-            var widgets = field.Widgets.Where(widget => widget != merged && widgetNumbers.ContainsKey(widget)).ToList();
+            var widgets = field.Widgets.Where(widgetNumbers.ContainsKey).ToList();
             var kids = fieldNumbers.Keys.Where(child => child.Parent == field).Select(child => fieldNumbers[child]).Concat(widgets.Select(widget => widgetNumbers[widget])).ToList();
             if(kids.Count > 0)
                 text.Append($" /Kids [{string.Join(" ", kids.Select(kid => $"{kid} 0 R"))}]");
-            if(merged != null)
-                text.Append(WidgetEntries(merged, pageNumbers[merged.Page]));
             foreach(PdfWidgetAnnotation widget in widgets)
                 Object(widgetNumbers[widget], "<<" + WidgetEntries(widget, pageNumbers[widget.Page]) + $" /Parent {number} 0 R >>");
             if(field.Widgets.Count > 0 || field.Parent == null && kids.Count == 0) {
-                // A terminal field: the type's own flag bits are set from its type.
+                // A terminal field: its type sets its type's flag bits.
                 var flags = field.Flags | field.Type switch {
                     PdfFormFieldType.RadioGroup => PdfInteractiveFormFieldFlags.Radio,
                     PdfFormFieldType.ComboBox => PdfInteractiveFormFieldFlags.Combo,
@@ -352,7 +338,7 @@ namespace DevExpress.Pdf {
             return (byteRange, contents);
         }
 
-        // Fills in the byte range that leaves out Contents, then a detached CMS signature over those two ranges.
+        // A detached CMS signature over the file but its Contents.
         static void Sign(byte[] bytes, long byteRangeOffset, long contentsOffset, X509Certificate2 certificate) {
             long contentsEnd = contentsOffset + SignatureSize * 2 + 2;
             string byteRange = $"[0 {contentsOffset} {contentsEnd} {bytes.Length - contentsEnd}]".PadRight(39);
@@ -366,14 +352,13 @@ namespace DevExpress.Pdf {
             Encoding.Latin1.GetBytes(Convert.ToHexString(signature)).CopyTo(bytes, contentsOffset + 1);
         }
 
-        // Copies a token read from a file; an indirect object is copied once and written as a new object, and a read page
-        // that is written is named by its new number.
+        // An indirect object is copied once; a read page that is written is named by its new number.
         string Copy(IPdfTokenScanner source, IToken token) {
             switch(token) {
                 case IndirectReferenceToken reference:
                     if(!copies.TryGetValue((source, reference.Data), out int number)) {
                         IToken data = source.Get(reference.Data)?.Data;
-                        // A page is written only as one of the pages: one that is not is left out of what names it.
+                        // A page that is not written is not copied.
                         if(data is DictionaryToken node && node.GetNameOrDefault(NameToken.Type)?.Data is "Page" or "Pages")
                             return "null";
                         copies[(source, reference.Data)] = number = Allocate();
@@ -402,11 +387,9 @@ namespace DevExpress.Pdf {
             }
         }
 
-        static IToken Resolve(IPdfTokenScanner source, IToken token) => token is IndirectReferenceToken reference ? source.Get(reference.Data)?.Data : token;
-
         static string Box(PdfRectangle r) => $"[{Number(r.Left)} {Number(r.Bottom)} {Number(r.Right)} {Number(r.Top)}]";
 
-        // The matrix that, set with cm on top of from, gives m.
+        // The matrix that, set with cm on from, gives m.
         static PdfTransformationMatrix Relative(PdfTransformationMatrix m, PdfTransformationMatrix from) => PdfTransformationMatrix.Multiply(m, from.Invert());
 
         static string Matrix(PdfTransformationMatrix m) => string.Join(" ", new[] { m.A, m.B, m.C, m.D, m.E, m.F }.Select(Number));
@@ -425,7 +408,7 @@ namespace DevExpress.Pdf {
             return text.ToString();
         }
 
-        // Latin-1 text as a literal string; other text as UTF-16BE with a byte order mark.
+        // Latin-1 text as a literal; other text as UTF-16BE.
         static string String(string text) {
             if(text.Any(c => c > 255))
                 return "<FEFF" + Convert.ToHexString(Encoding.BigEndianUnicode.GetBytes(text)) + ">";

@@ -9,10 +9,7 @@ using DevExpress.Pdf.Drawing.GDI;
 using DevExpress.Pdf.Native;
 
 namespace DevExpress.Docs.Pdf.DocumentFields {
-    /// <summary>
-    /// Writes a field's flags and value to its interactive form field, or builds a new one with a widget annotation for
-    /// each of the field's new widgets on that widget's page.
-    /// </summary>
+    // A new field gets a widget annotation for each new widget, on that widget's page.
     internal abstract class BaseFieldProcessor {
         public void MapToBaseField(PdfInteractiveFormField baseField, FormField field, PdfFontSearch fontSearch) {
             baseField.AlternateName = field.AlternateName;

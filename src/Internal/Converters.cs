@@ -1,10 +1,7 @@
 using DevExpress.Pdf;
 
 namespace DevExpress.Docs.Pdf.Internal {
-	/// <summary>
-	/// Convert gives the engine's style for a public one; ConvertBack gives the public style for the engine's, as the
-	/// widget loaders use it.
-	/// </summary>
+	// Convert: public to engine; ConvertBack: engine to public.
 	internal class FormFieldButtonStyleConverter {
 		public static FormFieldButtonStyleConverter Default { get; } = new FormFieldButtonStyleConverter();
 		// Both enumerations list the same styles in the same order.
@@ -12,10 +9,7 @@ namespace DevExpress.Docs.Pdf.Internal {
 		public FormFieldButtonStyle ConvertBack(PdfAcroFormButtonStyle value) => (FormFieldButtonStyle)value;
 	}
 
-	/// <summary>
-	/// Convert gives the public mode for the engine's; ConvertBack gives the engine's mode for a public one, as the
-	/// formatter uses it.
-	/// </summary>
+	// Convert: engine to public; ConvertBack: public to engine.
 	internal class TextRenderingModeConverter {
 		public static TextRenderingModeConverter Default { get; } = new TextRenderingModeConverter();
 		// Both enumerations number the eight modes of the Tr operator the same way.

@@ -4,10 +4,7 @@ using System.Linq;
 using DevExpress.Pdf;
 
 namespace DevExpress.Docs.Pdf.Internal {
-	/// <summary>
-	/// Loaders for the text box, radio group, list box, combo box and signature fields; each takes only the engine field
-	/// of its own type.
-	/// </summary>
+	// Each loader takes only engine fields of its own type.
 	internal abstract class TypedFieldLoader : BaseFieldLoader {
 		readonly PdfFormFieldType type;
 		protected TypedFieldLoader(PdfFormFieldType type) {

@@ -12,9 +12,6 @@ using DevExpress.Pdf.Native.Redaction;
 using StbImageSharp;
 
 namespace DevExpress.Docs.Pdf.Internal {
-    /// <summary>
-    /// Writes a text fragment as the glyph runs its formatter lays out, each followed by its underline and strike-out.
-    /// </summary>
     internal class TextFragmentProcessor : IPdfObjectProcessor<TextFragment> {
         public IList<IPdfPageContentElement> Process(TextFragment shape, IDocumentProcessingContext documentProcessingContext) {
             var formatter = new TextFragmentFormatter(documentProcessingContext.FontProvider, documentProcessingContext.WidthProvider, documentProcessingContext);
@@ -30,10 +27,7 @@ namespace DevExpress.Docs.Pdf.Internal {
             return elements;
         }
 
-        /// <summary>
-        /// A filled bar as long as the run, centred at the given height above the baseline (in 1/1000 em), drawn in the
-        /// run's own text matrix so that it turns, scales and skews with the text.
-        /// </summary>
+        // A bar centred at the given height (1/1000 em), in the run's matrix so that it turns and skews with the text.
         static PdfPageContentPathElement CreateLine(PdfPageContentGlyphRun run, double position, double thickness, Color color) {
             double fontSize = run.GraphicsState.FontSize ?? 1, height = thickness / 1000 * fontSize;
             double bottom = position / 1000 * fontSize - height / 2 + (run.GraphicsState.TextRise ?? 0);
@@ -42,10 +36,7 @@ namespace DevExpress.Docs.Pdf.Internal {
         }
     }
 
-    /// <summary>
-    /// Places the image on Bounds' size, turned and skewed as the fragment says, at Location, or at Bounds' corner
-    /// when Location is empty.
-    /// </summary>
+    // At Location, or at Bounds' corner when Location is empty.
     internal class ImageFragmentProcessor : IPdfObjectProcessor<ImageFragment> {
         public IList<IPdfPageContentElement> Process(ImageFragment shape, IDocumentProcessingContext documentProcessingContext) {
             PdfXObject image = documentProcessingContext.GetImage(shape);
@@ -63,10 +54,7 @@ namespace DevExpress.Docs.Pdf.Internal {
         }
     }
 
-    /// <summary>
-    /// The engine copies a font read from a file from that file, so a font from any document can be used as it is. An image
-    /// is made once from the fragment's picture and kept in the fragment.
-    /// </summary>
+    // The engine copies a read font from its file, so any font is used as it is.
     internal class DocumentProcessingContext : IDocumentProcessingContext {
         public DocumentProcessingContext(IPdfExportFontProvider fontProvider, PdfProcessingBackend backend) {
             FontProvider = fontProvider;
@@ -81,15 +69,11 @@ namespace DevExpress.Docs.Pdf.Internal {
             return sourceFragment.InternalImage;
         }
 
-        /// <summary>
-        /// A JPEG goes in as it is, with the DCT filter. Any other picture StbImageSharp reads (PNG of any kind among them)
-        /// goes in as 8-bit grey or RGB with the Flate filter, and its alpha, where any pixel is not fully opaque, as the
-        /// image's soft mask.
-        /// </summary>
+        // A JPEG goes in as it is; other pictures as 8-bit Flate data, their alpha as a soft mask.
         static PdfImage CreateImage(DXImage image) {
             byte[] data = image.Data;
             if(data.Length > 4 && data[0] == 0xFF && data[1] == 0xD8) {
-                // The frame header (SOFn, but not DHT, JPG or DAC) holds precision, height, width and components.
+                // The frame header (SOFn, but not DHT, JPG or DAC).
                 for(int i = 2; i + 9 < data.Length;) {
                     byte marker = data[i + 1];
                     if(marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)

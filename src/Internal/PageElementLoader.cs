@@ -9,9 +9,6 @@ using DevExpress.Pdf.Native;
 using DevExpress.Pdf.Native.Redaction;
 
 namespace DevExpress.Docs.Pdf.Internal {
-	/// <summary>
-	/// Turns each content element of a page, in order, into page fragments through the loader for its kind.
-	/// </summary>
 	internal static class PageElementLoader {
 		static readonly TextElementLoader textLoader = new TextElementLoader();
 		static readonly ImageElementLoader imageLoader = new ImageElementLoader();
@@ -31,17 +28,13 @@ namespace DevExpress.Docs.Pdf.Internal {
 				PdfPageContentImageElement image => imageLoader.LoadElements(image, backend, allElements),
 				PdfPageContentMarkerElement { Operator: "BX" } => compatibilityGroupLoader.LoadElements(element, backend, allElements),
 				PdfPageContentMarkerElement { Operator: "BMC" or "BDC" } => markedContentLoader.LoadElements(element, backend, allElements),
-				// Section ends (EX, EMC) are kept as they are, so writing back keeps the sections balanced; so are paths,
-				// shadings and inline images.
+				// Section ends, paths, shadings and inline images are kept as they are.
 				_ => new List<PageFragment> { new UnknownFragment { Element = element } }
 			};
 		}
 	}
 
-	/// <summary>
-	/// Builds a text fragment from a glyph run. The run's matrix gives location, angle and scale; its font and graphics
-	/// state give the rest, and the glyph advances are kept so unchanged text keeps its positions.
-	/// </summary>
+	// The glyph advances are kept so unchanged text keeps its positions.
 	internal class TextElementLoader : IPageElementLoader<PdfPageContentTextElement> {
 		public IList<PageFragment> LoadElements(PdfPageContentTextElement element, PdfProcessingBackend backend, IList<IPdfPageContentElement> allElements) {
 			PdfPageContentGlyphRun run = element.GlyphRun;
@@ -72,18 +65,13 @@ namespace DevExpress.Docs.Pdf.Internal {
 			return new List<PageFragment> { fragment };
 		}
 
-		/// <summary>
-		/// The angle of the baseline, counter-clockwise in degrees from -180 to 180.
-		/// </summary>
+		// Counter-clockwise, in degrees from -180 to 180.
 		internal static double GetRotationAngle(PdfTransformationMatrix matrix) {
 			return Math.Atan2(matrix.B, matrix.A) * 180 / Math.PI;
 		}
 	}
 
-	/// <summary>
-	/// Builds an image fragment placed as the element's matrix places the image: Bounds has the image's size at its
-	/// location, before rotation.
-	/// </summary>
+	// Bounds has the image's size at its location, before rotation.
 	internal class ImageElementLoader : IPageElementLoader<PdfPageContentImageElement> {
 		public IList<PageFragment> LoadElements(PdfPageContentImageElement element, PdfProcessingBackend backend, IList<IPdfPageContentElement> allElements) {
 			PdfTransformationMatrix matrix = element.Matrix;

@@ -3,10 +3,7 @@ using DevExpress.Docs.Pdf.Internal.Widgets;
 using DevExpress.Pdf;
 
 namespace DevExpress.Docs.Pdf.Internal {
-	/// <summary>
-	/// Loaders for text box, radio item, list box, combo box and signature widgets; each takes only widgets whose
-	/// field has its own type.
-	/// </summary>
+	// Each loader takes only widgets whose field has its own type.
 	internal abstract class TypedWidgetLoader : BaseWidgetLoader {
 		readonly PdfFormFieldType type;
 		protected TypedWidgetLoader(PdfFormFieldType type) {
