@@ -133,18 +133,20 @@ namespace DevExpress.Pdf.Native.Redaction {
         public IReadOnlyList<PdfPageContentGlyph> Glyphs { get; }
         // Given offsets stand one per byte, and a glyph's advance is its bytes' sum; else the font gives it.
         public static PdfPageContentGlyphRun Create(GraphicsState graphicsState, PdfTransformationMatrix matrix, byte[] text, double[] glyphOffsets = null) {
-            double fontSize = graphicsState.FontSize ?? 1;
-            double scale = (graphicsState.HorizontalScaling ?? 100) / 100;
             int length = graphicsState.Font.CodeLength;
             var glyphs = new List<PdfPageContentGlyph>(text.Length / length);
             for(int i = 0; i + length <= text.Length; i += length) {
                 int code = length == 2 ? text[i] << 8 | text[i + 1] : text[i];
                 double advance = glyphOffsets != null && i < glyphOffsets.Length
                     ? glyphOffsets.Skip(i).Take(length).Sum()
-                    : (graphicsState.Font.GetWidth(code) / 1000 * fontSize + (graphicsState.CharacterSpacing ?? 0) + (code == 32 && length == 1 ? graphicsState.WordSpacing ?? 0 : 0)) * scale;
+                    : Advance(graphicsState, graphicsState.Font, code);
                 glyphs.Add(new PdfPageContentGlyph(code, new PdfPoint(advance, 0)));
             }
             return new PdfPageContentGlyphRun(graphicsState, matrix, glyphs);
         }
+
+        // A code's advance in the given font, from its width and the text state.
+        internal static double Advance(GraphicsState state, PdfFont font, int code) =>
+            (font.GetWidth(code) / 1000 * (state.FontSize ?? 1) + (state.CharacterSpacing ?? 0) + (code == 32 && font.CodeLength == 1 ? state.WordSpacing ?? 0 : 0)) * ((state.HorizontalScaling ?? 100) / 100);
     }
 }

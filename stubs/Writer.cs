@@ -208,8 +208,7 @@ namespace DevExpress.Pdf {
                     if(Math.Abs(pending) > 0.01)
                         content.Append($"> {Number(pending)} <");
                     content.Append(code.ToString(written.CodeLength == 2 ? "X4" : "X2"));
-                    double natural = (written.GetWidth(code) / 1000 * size + (state.CharacterSpacing ?? 0) + (code == 32 && written.CodeLength == 1 ? state.WordSpacing ?? 0 : 0)) * scale;
-                    pending = natural * 1000 / (size * scale) - shift;
+                    pending = PdfPageContentGlyphRun.Advance(state, written, code) * 1000 / (size * scale) - shift;
                 } else
                     pending -= shift;
             }
