@@ -1,5 +1,6 @@
 using DevExpress.Drawing;
 using DevExpress.Pdf;
+using DevExpress.Pdf.Native.Redaction;
 using System.Drawing;
 
 namespace DevExpress.Docs.Pdf {
@@ -26,5 +27,6 @@ namespace DevExpress.Docs.Pdf {
         public double ScaleX { get; set; }
         public double ScaleY { get; set; }
         internal PdfImage InternalImage { get; set; }
+        internal PdfPageContentImageElement InternalElement { get; set; }
     }
 }

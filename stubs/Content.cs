@@ -69,7 +69,23 @@ namespace DevExpress.Pdf.Native {
 namespace DevExpress.Pdf.Native.Redaction {
     public interface IPdfPageContentElement { }
 
-    public class PdfPageContentTextElement : IPdfPageContentElement {
+    // The clips and ExtGState settings in force where an element was painted, in order, each as written with the
+    // transformation it was set in, and the ExtGState resources they name, as read.
+    public sealed class PdfPageContentState {
+        internal IReadOnlyList<(string Content, PdfTransformationMatrix Matrix)> Operations { get; private init; } = new List<(string, PdfTransformationMatrix)>();
+        internal IReadOnlyList<(string Kind, string Name, IPdfTokenScanner Source, IToken Resource)> Resources { get; private init; } = new List<(string, string, IPdfTokenScanner, IToken)>();
+        internal PdfPageContentState With(string content, PdfTransformationMatrix matrix, (string, string, IPdfTokenScanner, IToken)? resource = null) => new PdfPageContentState {
+            Operations = Operations.Append((content, matrix)).ToList(),
+            Resources = resource is { } named ? Resources.Append(named).ToList() : Resources
+        };
+    }
+
+    // A text run, image or path keeps the state it was painted in; a new one has none.
+    public abstract class PdfPageContentPaintedElement : IPdfPageContentElement {
+        public PdfPageContentState State { get; init; }
+    }
+
+    public class PdfPageContentTextElement : PdfPageContentPaintedElement {
         public PdfPageContentTextElement(PdfPageContentGlyphRun glyphRun) {
             GlyphRun = glyphRun;
         }
@@ -77,7 +93,7 @@ namespace DevExpress.Pdf.Native.Redaction {
     }
 
     // The matrix maps the unit square onto the page.
-    public class PdfPageContentImageElement : IPdfPageContentElement {
+    public class PdfPageContentImageElement : PdfPageContentPaintedElement {
         public PdfPageContentImageElement(PdfXObject image, PdfTransformationMatrix matrix) {
             Image = image;
             Matrix = matrix;
@@ -96,8 +112,8 @@ namespace DevExpress.Pdf.Native.Redaction {
         public string Content { get; }
     }
 
-    // A painted path, shading or inline image as written, with the transformation, state and clips it was painted in.
-    public class PdfPageContentPathElement : IPdfPageContentElement {
+    // A painted path, shading or inline image as written, with the transformation and state it was painted in.
+    public class PdfPageContentPathElement : PdfPageContentPaintedElement {
         public PdfPageContentPathElement(string content, PdfTransformationMatrix matrix, GraphicsState graphicsState) {
             Content = content;
             Matrix = matrix;
@@ -106,7 +122,6 @@ namespace DevExpress.Pdf.Native.Redaction {
         public string Content { get; }
         public PdfTransformationMatrix Matrix { get; }
         public GraphicsState GraphicsState { get; }
-        public IReadOnlyList<(string Content, PdfTransformationMatrix Matrix)> Clips { get; init; } = new List<(string, PdfTransformationMatrix)>();
         // The patterns and shadings it names, as read.
         internal IReadOnlyList<(string Kind, string Name, IPdfTokenScanner Source, IToken Resource)> Resources { get; init; } = new List<(string, string, IPdfTokenScanner, IToken)>();
     }

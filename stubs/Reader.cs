@@ -17,6 +17,7 @@ using UglyToad.PdfPig.Graphics;
 using UglyToad.PdfPig.Graphics.Colors;
 using UglyToad.PdfPig.Graphics.Operations;
 using UglyToad.PdfPig.Graphics.Operations.InlineImages;
+using UglyToad.PdfPig.Graphics.Operations.SpecialGraphicsState;
 using UglyToad.PdfPig.Outline.Destinations;
 using UglyToad.PdfPig.Parser;
 using UglyToad.PdfPig.Parser.Parts;
@@ -129,11 +130,12 @@ namespace DevExpress.Pdf {
         sealed class ContentProcessor : BaseStreamProcessor<IList<IPdfPageContentElement>> {
             readonly List<IPdfPageContentElement> elements = new List<IPdfPageContentElement>();
             readonly StringBuilder painted = new StringBuilder();
-            readonly Stack<IReadOnlyList<(string, PdfTransformationMatrix)>> savedClips = new Stack<IReadOnlyList<(string, PdfTransformationMatrix)>>();
-            IReadOnlyList<(string, PdfTransformationMatrix)> clips = new List<(string, PdfTransformationMatrix)>();
+            readonly Stack<PdfPageContentState> savedStates = new Stack<PdfPageContentState>();
+            PdfPageContentState paintState = new PdfPageContentState();
             string clipping;
             readonly Dictionary<IFont, PdfFont> fonts = new Dictionary<IFont, PdfFont>();
             GraphicsState runState;
+            PdfPageContentState runPaintState;
             PdfTransformationMatrix runMatrix;
             readonly List<byte> runCodes = new List<byte>();
             readonly List<double> runStarts = new List<double>();
@@ -152,8 +154,8 @@ namespace DevExpress.Pdf {
                 return elements;
             }
 
-            // Markers are kept as written; path operators wait for the one that paints them. A clip stays in force until
-            // its graphics state is restored, and goes with each path painted meanwhile.
+            // Markers are kept as written; path operators wait for the one that paints them. A clip or an ExtGState setting
+            // stays in force until its graphics state is restored, and goes with each element painted meanwhile.
             protected override void ProcessOperations(IReadOnlyList<IGraphicsStateOperation> operations) {
                 foreach(IGraphicsStateOperation operation in operations) {
                     string op = operation.Operator;
@@ -164,9 +166,15 @@ namespace DevExpress.Pdf {
                         painted.Append(Written(operation)).Append('\n');
                     else if(op is "W" or "W*")
                         clipping = op;
+                    else if(operation is SetGraphicsStateParametersFromDictionary setting) {
+                        // Setting the last setting again changes nothing.
+                        var (content, matrix) = (Written(operation), Matrix(CurrentTransformationMatrix));
+                        if(paintState.Operations.Count == 0 || paintState.Operations[^1].Content != content || Matrix(paintState.Operations[^1].Matrix) != Matrix(matrix))
+                            paintState = paintState.With(content, matrix, Resource("ExtGState", setting.Name, () => ResourceStore.GetExtendedGraphicsStateDictionary(setting.Name)));
+                    }
                     else if(op is "n" or "S" or "s" or "f" or "F" or "f*" or "B" or "B*" or "b" or "b*" or "sh" or "EI") {
                         if(clipping != null)
-                            clips = new List<(string, PdfTransformationMatrix)>(clips) { (painted + clipping + " n", Matrix(CurrentTransformationMatrix)) };
+                            paintState = paintState.With(painted + clipping + " n", Matrix(CurrentTransformationMatrix));
                         if(op != "n") {
                             FlushRun();
                             // An inline image's operator does not write its data.
@@ -182,16 +190,18 @@ namespace DevExpress.Pdf {
 
             public override void PushState() {
                 base.PushState();
-                savedClips.Push(clips);
+                savedStates.Push(paintState);
             }
 
             public override void PopState() {
                 base.PopState();
-                if(savedClips.Count > 0)
-                    clips = savedClips.Pop();
+                if(savedStates.Count > 0)
+                    paintState = savedStates.Pop();
             }
 
             static PdfTransformationMatrix Matrix(TransformationMatrix m) => new PdfTransformationMatrix(m.A, m.B, m.C, m.D, m.E, m.F);
+
+            static (double, double, double, double, double, double) Matrix(PdfTransformationMatrix m) => (m.A, m.B, m.C, m.D, m.E, m.F);
 
             static string Written(IGraphicsStateOperation operation) {
                 using var written = new MemoryStream();
@@ -199,14 +209,16 @@ namespace DevExpress.Pdf {
                 return Encoding.Latin1.GetString(written.ToArray()).Trim();
             }
 
-            // A pattern colour is set in the content. A pattern or shading goes with its resource, from the page's
-            // resources, else as PdfPig read it (a form's own).
+            // A named resource from the page's resources, else as PdfPig read it (a form's own).
+            (string, string, IPdfTokenScanner, IToken) Resource(string kind, NameToken name, Func<IToken> read) =>
+                (kind, name.Data, PdfScanner, PageResources != null && PageResources.TryGet(NameToken.Create(kind), PdfScanner, out DictionaryToken named) && named.TryGet(name, out IToken resource) ? resource : read());
+
+            // A pattern colour is set in the content. A pattern or shading goes with its resource.
             PdfPageContentPathElement Painted(string content, ShadingOperation shading) {
                 CurrentGraphicsState state = GetCurrentState();
                 var resources = new List<(string, string, IPdfTokenScanner, IToken)>();
                 string Use(string kind, NameToken name, Func<IToken> read) {
-                    resources.Add((kind, name.Data, PdfScanner, PageResources != null && PageResources.TryGet(NameToken.Create(kind), PdfScanner, out DictionaryToken named)
-                        && named.TryGet(name, out IToken resource) ? resource : read()));
+                    resources.Add(Resource(kind, name, read));
                     return "/" + name.Data;
                 }
                 string Pattern(IColor color, string space, string op) => color is PatternColor pattern && ResourceStore.GetPatterns().FirstOrDefault(pair => pair.Value == pattern).Key is NameToken name
@@ -223,7 +235,7 @@ namespace DevExpress.Pdf {
                     MiterLimit = state.MiterLimit,
                     DashArray = state.LineDashPattern.Array?.ToArray(),
                     DashPhase = state.LineDashPattern.Phase
-                }) { Clips = clips, Resources = resources };
+                }) { State = paintState, Resources = resources };
             }
 
             // A letter joins the run while its state and direction stay and it starts on the run's baseline near where the
@@ -277,6 +289,7 @@ namespace DevExpress.Pdf {
                 if(runState == null) {
                     runState = state;
                     runMatrix = matrix;
+                    runPaintState = paintState;
                 }
                 for(int i = pdfFont.CodeLength - 1; i >= 0; i--)
                     runCodes.Add((byte)(code >> 8 * i));
@@ -286,7 +299,7 @@ namespace DevExpress.Pdf {
 
             bool Continues(GraphicsState state, PdfTransformationMatrix matrix) {
                 GraphicsState run = runState;
-                return (run.Font, run.FontSize, run.TextRenderingMode, run.CharacterSpacing, run.WordSpacing, run.HorizontalScaling, run.TextRise, run.LineWidth)
+                return runPaintState == paintState && (run.Font, run.FontSize, run.TextRenderingMode, run.CharacterSpacing, run.WordSpacing, run.HorizontalScaling, run.TextRise, run.LineWidth)
                     == (state.Font, state.FontSize, state.TextRenderingMode, state.CharacterSpacing, state.WordSpacing, state.HorizontalScaling, state.TextRise, state.LineWidth)
                     && run.NonStrokingColor.Components.SequenceEqual(state.NonStrokingColor.Components) && run.StrokingColor.Components.SequenceEqual(state.StrokingColor.Components)
                     && Math.Abs(runMatrix.A - matrix.A) < 1e-6 && Math.Abs(runMatrix.B - matrix.B) < 1e-6 && Math.Abs(runMatrix.C - matrix.C) < 1e-6 && Math.Abs(runMatrix.D - matrix.D) < 1e-6;
@@ -298,7 +311,7 @@ namespace DevExpress.Pdf {
                     var offsets = new double[runCodes.Count];
                     for(int i = 0; i < runStarts.Count; i++)
                         offsets[i * runState.Font.CodeLength] = (i + 1 < runStarts.Count ? runStarts[i + 1] : runEnd) - runStarts[i];
-                    elements.Add(new PdfPageContentTextElement(PdfPageContentGlyphRun.Create(runState, runMatrix, runCodes.ToArray(), offsets)));
+                    elements.Add(new PdfPageContentTextElement(PdfPageContentGlyphRun.Create(runState, runMatrix, runCodes.ToArray(), offsets)) { State = runPaintState });
                 }
                 runState = null;
                 runCodes.Clear();
@@ -320,7 +333,7 @@ namespace DevExpress.Pdf {
                 FlushRun();
                 XObjectImage image = XObjectFactory.ReadImage(xObjectContentRecord, PdfScanner, FilterProvider, ResourceStore);
                 if(ToPdfImage(image) is PdfImage pdfImage)
-                    elements.Add(new PdfPageContentImageElement(pdfImage, Matrix(xObjectContentRecord.AppliedTransformation)));
+                    elements.Add(new PdfPageContentImageElement(pdfImage, Matrix(xObjectContentRecord.AppliedTransformation)) { State = paintState });
             }
 
             // A JPEG's picture is its own bytes; PdfPig makes others PNGs.

@@ -137,39 +137,44 @@ namespace DevExpress.Pdf {
                 string resources = page.SourceResources != null ? Copy(page.Source, page.SourceResources) : "<< >>";
                 return $" /Resources {resources}" + (page.SourceDictionary.TryGet(NameToken.Contents, out IToken source) ? $" /Contents {Copy(page.Source, source)}" : string.Empty);
             }
-            var resourceEntries = new Dictionary<string, Dictionary<string, string>> { ["Font"] = new(), ["XObject"] = new(), ["Shading"] = new(), ["Pattern"] = new() };
+            var resourceEntries = new Dictionary<string, Dictionary<string, string>> { ["Font"] = new(), ["XObject"] = new(), ["Shading"] = new(), ["Pattern"] = new(), ["ExtGState"] = new() };
             // Marked-content sections may name property lists.
             string properties = DirectObjectFinder.TryGet(page.SourceResources, page.Source, out DictionaryToken sourceResources)
                 && sourceResources.TryGet(NameToken.Properties, out IToken propertyLists) ? $" /Properties {Copy(page.Source, propertyLists)}" : string.Empty;
             var content = new StringBuilder();
             foreach(IPdfPageContentElement element in page.ContentElements) {
+                if(element is PdfPageContentMarkerElement marker) {
+                    content.Append(marker.Content).Append('\n');
+                    continue;
+                }
+                // Each clip and ExtGState setting, then the element, in its own transformation.
+                var current = new PdfTransformationMatrix();
+                content.Append("q\n");
+                PdfPageContentState paintState = (element as PdfPageContentPaintedElement)?.State ?? new PdfPageContentState();
+                foreach(var (operation, matrix) in paintState.Operations) {
+                    content.Append($"{Matrix(Relative(matrix, current))} cm {operation}\n");
+                    current = matrix;
+                }
+                foreach(var (kind, resourceName, source, resource) in paintState.Resources.Concat((element as PdfPageContentPathElement)?.Resources ?? []))
+                    resourceEntries[kind][resourceName] = Copy(source, resource);
                 switch(element) {
                     case PdfPageContentTextElement text:
+                        if(paintState.Operations.Count > 0)
+                            content.Append($"{Matrix(current.Invert())} cm\n");
                         WriteRun(content, text.GlyphRun, resourceEntries["Font"]);
                         break;
                     case PdfPageContentImageElement image when image.Image is PdfImage pdfImage:
                         string name = "SIm" + (resourceEntries["XObject"].Count + 1);
                         resourceEntries["XObject"][name] = $"{Image(pdfImage)} 0 R";
-                        content.Append($"q {Matrix(image.Matrix)} cm /{name} Do Q\n");
+                        content.Append($"{Matrix(Relative(image.Matrix, current))} cm /{name} Do\n");
                         break;
                     case PdfPageContentPathElement path:
-                        // Each clip, then the path, in its own transformation.
-                        var current = new PdfTransformationMatrix();
-                        content.Append("q\n");
-                        foreach(var (clip, clipMatrix) in path.Clips) {
-                            content.Append($"{Matrix(Relative(clipMatrix, current))} cm {clip}\n");
-                            current = clipMatrix;
-                        }
                         content.Append($"{Matrix(Relative(path.Matrix, current))} cm\n");
                         State(content, path.GraphicsState);
-                        foreach(var (kind, resourceName, source, resource) in path.Resources)
-                            resourceEntries[kind][resourceName] = Copy(source, resource);
-                        content.Append(path.Content).Append("\nQ\n");
-                        break;
-                    case PdfPageContentMarkerElement marker:
-                        content.Append(marker.Content).Append('\n');
+                        content.Append(path.Content).Append('\n');
                         break;
                 }
+                content.Append("Q\n");
             }
             int contents = Allocate();
             Stream(contents, string.Empty, Encoding.Latin1.GetBytes(content.ToString()));
@@ -188,7 +193,6 @@ namespace DevExpress.Pdf {
             if(resource == null)
                 fontResources[resource = "SF" + (fontResources.Count + 1)] = reference;
             double size = state.FontSize ?? 1, scale = (state.HorizontalScaling ?? 100) / 100;
-            content.Append("q\n");
             State(content, state);
             content.Append($"BT\n/{resource} {Number(size)} Tf\n");
             Operator(content, state.CharacterSpacing, "Tc");
@@ -212,7 +216,7 @@ namespace DevExpress.Pdf {
                 } else
                     pending -= shift;
             }
-            content.Append(">] TJ\nET\nQ\n");
+            content.Append(">] TJ\nET\n");
         }
 
         static void Operator(StringBuilder content, double? value, string op) {

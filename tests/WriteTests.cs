@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -101,6 +102,40 @@ namespace Docs.Pdf.Tests {
             Assert.Equal((2, 1), (paths.Count, saved.GetPage(1).Paths.Count(path => path.IsClipping)));
             Assert.Equal((true, (0.0, 0.0, 1.0), 3.0, 82.0, 620.0), (paths[0].IsStroked, paths[0].StrokeColor.ToRGBValues(), paths[0].LineWidth, paths[0].GetBoundingRectangle().Value.Left, paths[0].GetBoundingRectangle().Value.Bottom));
             Assert.Equal((true, (1.0, 0.0, 0.0), 72.0, 500.0), (paths[1].IsFilled, paths[1].FillColor.ToRGBValues(), paths[1].GetBoundingRectangle().Value.Left, paths[1].GetBoundingRectangle().Value.Bottom));
+        }
+
+        [Fact]
+        public void LoadedTextAndImageKeepTheClipAndExtGStateTheyWerePaintedIn() {
+            using var document = new PdfDocument(TestFiles.Pdf(
+                "<< /Type /Catalog /Pages 2 0 R >>",
+                "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Resources << /Font << /F1 4 0 R >> /XObject << /Im1 6 0 R >> /ExtGState << /GS1 7 0 R >> >> /Contents 5 0 R >>",
+                "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>",
+                TestFiles.Stream("q 72 90 40 30 re W n /GS1 gs BT /F1 12 Tf 72 100 Td (Clip) Tj ET q 20 0 0 20 80 100 cm /Im1 Do Q Q BT /F1 12 Tf 72 300 Td (Free) Tj ET"),
+                TestFiles.Stream("\u00ff", " /Type /XObject /Subtype /Image /Width 1 /Height 1 /ColorSpace /DeviceGray /BitsPerComponent 8"),
+                "<< /Type /ExtGState /ca 0.5 >>"));
+            document.Pages[0].Elements.OfType<TextFragment>().First().Text = "Clipped text";
+            using var saved = TestFiles.Saved(document);
+            var page = saved.GetPage(1);
+            // What is in force at each text object (the edit may add one) and image: the clip, then the setting; nothing after.
+            var inForce = new List<string>();
+            var savedStates = new Stack<List<string>>();
+            var painted = new List<string>();
+            foreach(string op in page.Operations.Select(operation => operation.Operator)) {
+                if(op == "q")
+                    savedStates.Push(new List<string>(inForce));
+                else if(op == "Q")
+                    inForce = savedStates.Pop();
+                else if(op is "W" or "gs")
+                    inForce.Add(op);
+                else if(op is "BT" or "Do")
+                    painted.Add(op + ":" + string.Join(" ", inForce));
+            }
+            Assert.Equal(new[] { "BT:W gs", "Do:W gs", "BT:" }, painted.Distinct());
+            Assert.StartsWith("Clipped text", page.Text);
+            var scanner = saved.Structure.TokenScanner;
+            DictionaryToken setting = page.Dictionary.Get<DictionaryToken>(NameToken.Resources, scanner).Get<DictionaryToken>(NameToken.ExtGState, scanner).Get<DictionaryToken>(NameToken.Create("GS1"), scanner);
+            Assert.Equal(0.5, setting.Get<NumericToken>(NameToken.Create("ca"), scanner).Double);
         }
 
         [Fact]

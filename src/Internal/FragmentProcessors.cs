@@ -12,31 +12,33 @@ using DevExpress.Pdf.Native.Redaction;
 using StbImageSharp;
 
 namespace DevExpress.Docs.Pdf.Internal {
+    // Text read from a page keeps the clips and ExtGState settings its run was painted in.
     internal class TextFragmentProcessor : IPdfObjectProcessor<TextFragment> {
         public IList<IPdfPageContentElement> Process(TextFragment shape, IDocumentProcessingContext documentProcessingContext) {
             var formatter = new TextFragmentFormatter(documentProcessingContext.FontProvider, documentProcessingContext.WidthProvider, documentProcessingContext);
             var elements = new List<IPdfPageContentElement>();
+            PdfPageContentState state = shape.InternalElement?.State;
             foreach(TextLineSegment segment in formatter.Format(shape)) {
-                elements.Add(new PdfPageContentTextElement(segment.Run));
+                elements.Add(new PdfPageContentTextElement(segment.Run) { State = state });
                 PdfFontMetricsMetadata metrics = segment.Run.GraphicsState.Font.GetValidatedMetrics(documentProcessingContext.WidthProvider);
                 if(shape.Underline)
-                    elements.Add(CreateLine(segment.Run, metrics.UnderlinePosition, metrics.UnderlineThickness, shape.UnderlineColor));
+                    elements.Add(CreateLine(segment.Run, metrics.UnderlinePosition, metrics.UnderlineThickness, shape.UnderlineColor, state));
                 if(shape.Strikeout)
-                    elements.Add(CreateLine(segment.Run, metrics.XHeight / 2, metrics.UnderlineThickness, shape.StrikeoutColor));
+                    elements.Add(CreateLine(segment.Run, metrics.XHeight / 2, metrics.UnderlineThickness, shape.StrikeoutColor, state));
             }
             return elements;
         }
 
         // A bar centred at the given height (1/1000 em), in the run's matrix so that it turns and skews with the text.
-        static PdfPageContentPathElement CreateLine(PdfPageContentGlyphRun run, double position, double thickness, Color color) {
+        static PdfPageContentPathElement CreateLine(PdfPageContentGlyphRun run, double position, double thickness, Color color, PdfPageContentState state) {
             double fontSize = run.GraphicsState.FontSize ?? 1, height = thickness / 1000 * fontSize;
             double bottom = position / 1000 * fontSize - height / 2 + (run.GraphicsState.TextRise ?? 0);
             string content = FormattableString.Invariant($"0 {bottom:0.####} {run.Glyphs.Sum(glyph => glyph.Delta.X):0.####} {height:0.####} re f");
-            return new PdfPageContentPathElement(content, run.Matrix, new GraphicsState { NonStrokingColor = new PdfColor(color.R / 255.0, color.G / 255.0, color.B / 255.0) });
+            return new PdfPageContentPathElement(content, run.Matrix, new GraphicsState { NonStrokingColor = new PdfColor(color.R / 255.0, color.G / 255.0, color.B / 255.0) }) { State = state };
         }
     }
 
-    // At Location, or at Bounds' corner when Location is empty.
+    // At Location, or at Bounds' corner when Location is empty; an image read from a page keeps its clips and ExtGState settings.
     internal class ImageFragmentProcessor : IPdfObjectProcessor<ImageFragment> {
         public IList<IPdfPageContentElement> Process(ImageFragment shape, IDocumentProcessingContext documentProcessingContext) {
             PdfXObject image = documentProcessingContext.GetImage(shape);
@@ -44,7 +46,7 @@ namespace DevExpress.Docs.Pdf.Internal {
                 return new List<IPdfPageContentElement>();
             PointF origin = shape.Location.IsEmpty ? shape.Bounds.Location : shape.Location;
             PdfTransformationMatrix matrix = TextFragmentFormatter.BuildTransformationMatrix(origin.X, origin.Y, shape.RotationAngle, shape.SkewX, shape.SkewY, shape.Bounds.Width, shape.Bounds.Height);
-            return new List<IPdfPageContentElement> { new PdfPageContentImageElement(image, matrix) };
+            return new List<IPdfPageContentElement> { new PdfPageContentImageElement(image, matrix) { State = shape.InternalElement?.State } };
         }
     }
 

@@ -82,6 +82,7 @@ namespace DevExpress.Docs.Pdf.Internal {
 			var fragment = new ImageFragment {
 				Image = image?.Image,
 				InternalImage = image,
+				InternalElement = element,
 				Bounds = new RectangleF(location, size),
 				Location = location,
 				RotationAngle = TextElementLoader.GetRotationAngle(matrix)
