@@ -54,14 +54,16 @@ namespace DevExpress.Pdf {
             IReadOnlyList<IToken> kids = dictionary.TryGet(NameToken.Kids, scanner, out ArrayToken array) ? array.Data : null;
             // Kids with a name are fields; kids without one are the field's widgets.
             if(kids != null && kids.Any(kid => DirectObjectFinder.TryGet(kid, scanner, out DictionaryToken kidDictionary) && kidDictionary.ContainsKey(NameToken.T))) {
-                var node = new PdfInteractiveFormField(PdfFormFieldType.Text, name) { Parent = parent };
+                var node = new PdfInteractiveFormField(PdfFormFieldType.Text, name) { Parent = parent, SourceReference = (token as IndirectReferenceToken)?.Data };
                 foreach(IToken kid in kids)
                     ReadField(kid, node, inherited);
                 return;
             }
             PdfInteractiveFormField field = CreateField(dictionary, name, inherited);
-            if(field == null)
+            if(field == null) {
+                document.DocumentCatalog.InteractiveForm.SourceFields.Add((parent, scanner, token));
                 return;
+            }
             field.Parent = parent;
             field.AlternateName = Text(dictionary, NameToken.Tu);
             field.Flags = (PdfInteractiveFormFieldFlags)inherited.Flags;
@@ -80,7 +82,7 @@ namespace DevExpress.Pdf {
             document.DocumentCatalog.InteractiveForm.Fields.Add(field);
         }
 
-        // Push buttons and unknown field types are not read.
+        // Push buttons and unknown field types are not read, but kept.
         PdfInteractiveFormField CreateField(DictionaryToken dictionary, string name, Inherited inherited) {
             var flags = (PdfInteractiveFormFieldFlags)inherited.Flags;
             switch(inherited.Type) {

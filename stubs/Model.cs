@@ -35,7 +35,7 @@ namespace DevExpress.Pdf {
         internal DictionaryToken SourceDictionary { get; set; }
         internal IToken SourceResources { get; set; }
         internal bool KeepSourceContent { get; set; }
-        // Links lead to the page as written; other annotations than widgets are copied.
+        // Links lead to the page as written; annotations other than the widgets read are copied.
         internal IndirectReference? SourceReference { get; set; }
         internal List<IToken> SourceAnnotations { get; } = new List<IToken>();
     }
@@ -57,12 +57,17 @@ namespace DevExpress.Pdf {
 
     public class PdfDocumentCatalog {
         public PdfInteractiveForm InteractiveForm { get; private set; }
+        // The catalog read, whose other entries the writer copies.
+        internal IPdfTokenScanner Source { get; set; }
+        internal DictionaryToken SourceDictionary { get; set; }
         public PdfInteractiveForm GetExistingOrCreateNewInteractiveForm() => InteractiveForm ??= new PdfInteractiveForm();
     }
 
     public class PdfInteractiveForm {
         // Terminal fields.
         public List<PdfInteractiveFormField> Fields { get; } = new List<PdfInteractiveFormField>();
+        // Fields the reader does not read (push buttons, unknown types), kept as read under their parents.
+        internal List<(PdfInteractiveFormField Parent, IPdfTokenScanner Source, IToken Field)> SourceFields { get; } = new List<(PdfInteractiveFormField, IPdfTokenScanner, IToken)>();
         public void AddInteractiveFormField(PdfInteractiveFormField field) => Fields.Add(field);
     }
 
@@ -82,6 +87,8 @@ namespace DevExpress.Pdf {
         // The fully qualified name.
         public string Name { get; set; }
         public PdfInteractiveFormField Parent { get; set; }
+        // A parent's object as read: the fields kept as read name it.
+        internal IndirectReference? SourceReference { get; set; }
         public string AlternateName { get; set; }
         public PdfInteractiveFormFieldFlags Flags { get; set; }
         public PdfTextJustification TextJustification { get; set; }

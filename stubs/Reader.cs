@@ -36,6 +36,8 @@ namespace DevExpress.Pdf {
             stream.CopyTo(buffer);
             PigDocument source = PigDocument.Open(buffer.ToArray());
             var document = new PdfDocument { Source = source };
+            document.DocumentCatalog.Source = source.Structure.TokenScanner;
+            document.DocumentCatalog.SourceDictionary = source.Structure.Catalog.CatalogDictionary;
             try {
                 foreach(var entry in source.Information.DocumentInformationDictionary.Data)
                     if(Text(entry.Value, source.Structure.TokenScanner) is string value)
@@ -53,12 +55,14 @@ namespace DevExpress.Pdf {
                         foreach(IToken annotation in annotations.Data) {
                             if(annotation is IndirectReferenceToken reference)
                                 pagesByAnnotation[reference.Data.ObjectNumber] = page;
-                            // Widgets are read with the form; other annotations are kept as read.
-                            if(DirectObjectFinder.TryGet(annotation, page.Source, out DictionaryToken dictionary) && dictionary.GetNameOrDefault(NameToken.Subtype)?.Data != "Widget")
+                            if(DirectObjectFinder.TryGet(annotation, page.Source, out DictionaryToken _))
                                 page.SourceAnnotations.Add(annotation);
                         }
                 }
                 new FormReader(source.Structure.TokenScanner, document, pagesByAnnotation).Read(source.Structure.Catalog.CatalogDictionary);
+                // The widgets read are written with their fields; other annotations are kept as read.
+                foreach(PdfPage page in document.Pages)
+                    page.SourceAnnotations.RemoveAll(annotation => annotation is IndirectReferenceToken reference && page.Widgets.Any(widget => widget.ObjectNumber == reference.Data.ObjectNumber));
             } catch {
                 source.Dispose();
                 throw;

@@ -60,27 +60,34 @@ namespace DevExpress.Pdf {
             foreach(PdfWidgetAnnotation widget in pages.SelectMany(page => page.Widgets))
                 widgetNumbers[widget] = Allocate();
             List<PdfInteractiveFormField> fields = document.DocumentCatalog.InteractiveForm?.Fields ?? new List<PdfInteractiveFormField>();
+            var keptFields = document.DocumentCatalog.InteractiveForm?.SourceFields ?? new List<(PdfInteractiveFormField, IPdfTokenScanner, IToken)>();
             var fieldNumbers = new Dictionary<PdfInteractiveFormField, int>();
-            foreach(PdfInteractiveFormField field in fields)
+            foreach(PdfInteractiveFormField field in fields.Concat(keptFields.Select(kept => kept.Parent)))
                 for(PdfInteractiveFormField node = field; node != null && !fieldNumbers.ContainsKey(node); node = node.Parent)
                     fieldNumbers[node] = Allocate();
             int signatureField = signature != null ? Allocate() : 0;
 
             foreach(PdfPage page in pages.Where(page => page.SourceReference != null))
                 copies.TryAdd((page.Source, page.SourceReference.Value), pageNumbers[page]);
+            // A field kept as read names its parents as written.
+            foreach(var (parent, source, _) in keptFields)
+                for(PdfInteractiveFormField node = parent; node?.SourceReference != null; node = node.Parent)
+                    copies.TryAdd((source, node.SourceReference.Value), fieldNumbers[node]);
 
             foreach(PdfPage page in pages) {
                 string annotations = string.Join(" ", page.Widgets.Select(widget => $"{widgetNumbers[widget]} 0 R").Concat(page.SourceAnnotations.Select(annotation => Copy(page.Source, annotation))));
                 if(page == pages[0] && signature != null)
                     annotations += $" {signatureField} 0 R";
                 Object(pageNumbers[page], $"<< /Type /Page /Parent {pageTree} 0 R /MediaBox {Box(page.MediaBox)} /CropBox {Box(page.CropBox)} /BleedBox {Box(page.BleedBox)} /TrimBox {Box(page.TrimBox)} /ArtBox {Box(page.ArtBox)}"
-                    + (page.Rotate != 0 ? $" /Rotate {page.Rotate}" : string.Empty) + WritePageContent(page) + (annotations.Length > 0 ? $" /Annots [{annotations.Trim()}]" : string.Empty) + " >>");
+                    + (page.Rotate != 0 ? $" /Rotate {page.Rotate}" : string.Empty) + WritePageContent(page) + (annotations.Length > 0 ? $" /Annots [{annotations.Trim()}]" : string.Empty)
+                    + Others(page.Source, page.SourceDictionary, "Type", "Parent", "MediaBox", "CropBox", "BleedBox", "TrimBox", "ArtBox", "Rotate", "Resources", "Contents", "Annots") + " >>");
             }
             foreach(var pair in fieldNumbers)
-                WriteField(pair.Key, pair.Value, fieldNumbers, widgetNumbers, pageNumbers);
+                WriteField(pair.Key, pair.Value, fieldNumbers, widgetNumbers, pageNumbers, keptFields);
             foreach(var pair in widgetNumbers.Where(pair => !fieldNumbers.ContainsKey(pair.Key.InteractiveFormField)))
                 Object(pair.Value, "<<" + WidgetEntries(pair.Key, pageNumbers[pair.Key.Page]) + " >>");
-            var topFields = fieldNumbers.Keys.Where(field => field.Parent == null).Select(field => $"{fieldNumbers[field]} 0 R").ToList();
+            var topFields = fieldNumbers.Keys.Where(field => field.Parent == null).Select(field => $"{fieldNumbers[field]} 0 R")
+                .Concat(keptFields.Where(kept => kept.Parent == null).Select(kept => Copy(kept.Source, kept.Field))).ToList();
             (long byteRange, long contents) signaturePlace = default;
             if(signature != null) {
                 string name = "Signature1";
@@ -100,7 +107,7 @@ namespace DevExpress.Pdf {
                 form = $" /AcroForm {acroForm} 0 R";
             }
             Object(pageTree, $"<< /Type /Pages /Kids [{string.Join(" ", pages.Select(page => $"{pageNumbers[page]} 0 R"))}] /Count {pages.Count} >>");
-            Object(catalog, $"<< /Type /Catalog /Pages {pageTree} 0 R{form} >>");
+            Object(catalog, $"<< /Type /Catalog /Pages {pageTree} 0 R{form}" + Others(document.DocumentCatalog.Source, document.DocumentCatalog.SourceDictionary, "Type", "Pages", "AcroForm") + " >>");
             int info = WriteInfo(document, options);
 
             long xref = output.Position;
@@ -282,15 +289,17 @@ namespace DevExpress.Pdf {
             return text.ToString();
         }
 
-        void WriteField(PdfInteractiveFormField field, int number, Dictionary<PdfInteractiveFormField, int> fieldNumbers, Dictionary<PdfWidgetAnnotation, int> widgetNumbers, Dictionary<PdfPage, int> pageNumbers) {
+        void WriteField(PdfInteractiveFormField field, int number, Dictionary<PdfInteractiveFormField, int> fieldNumbers, Dictionary<PdfWidgetAnnotation, int> widgetNumbers, Dictionary<PdfPage, int> pageNumbers,
+            List<(PdfInteractiveFormField Parent, IPdfTokenScanner Source, IToken Field)> keptFields) {
             string name = field.Parent != null && field.Name.StartsWith(field.Parent.Name + ".") ? field.Name.Substring(field.Parent.Name.Length + 1) : field.Name;
             var text = new StringBuilder($"<< /T {String(name)}");
             if(field.Parent != null)
                 text.Append($" /Parent {fieldNumbers[field.Parent]} 0 R");
             var widgets = field.Widgets.Where(widgetNumbers.ContainsKey).ToList();
-            var kids = fieldNumbers.Keys.Where(child => child.Parent == field).Select(child => fieldNumbers[child]).Concat(widgets.Select(widget => widgetNumbers[widget])).ToList();
+            var kids = fieldNumbers.Keys.Where(child => child.Parent == field).Select(child => $"{fieldNumbers[child]} 0 R").Concat(widgets.Select(widget => $"{widgetNumbers[widget]} 0 R"))
+                .Concat(keptFields.Where(kept => kept.Parent == field).Select(kept => Copy(kept.Source, kept.Field))).ToList();
             if(kids.Count > 0)
-                text.Append($" /Kids [{string.Join(" ", kids.Select(kid => $"{kid} 0 R"))}]");
+                text.Append($" /Kids [{string.Join(" ", kids)}]");
             foreach(PdfWidgetAnnotation widget in widgets)
                 Object(widgetNumbers[widget], "<<" + WidgetEntries(widget, pageNumbers[widget.Page]) + $" /Parent {number} 0 R >>");
             if(field.Widgets.Count > 0 || field.Parent == null && kids.Count == 0) {
@@ -389,6 +398,10 @@ namespace DevExpress.Pdf {
                     return "null";
             }
         }
+
+        // A read dictionary's entries but those written apart, copied as read.
+        string Others(IPdfTokenScanner source, DictionaryToken dictionary, params string[] written) =>
+            dictionary == null ? string.Empty : string.Concat(dictionary.Data.Where(pair => !written.Contains(pair.Key)).Select(pair => $" {Name(pair.Key)} {Copy(source, pair.Value)}"));
 
         static string Box(PdfRectangle r) => $"[{Number(r.Left)} {Number(r.Bottom)} {Number(r.Right)} {Number(r.Top)}]";
 

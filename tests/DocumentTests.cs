@@ -4,6 +4,8 @@ using DevExpress.Docs.Pdf;
 using DevExpress.Docs.Pdf.Internal;
 using DevExpress.Drawing.Printing;
 using UglyToad.PdfPig;
+using UglyToad.PdfPig.Outline;
+using UglyToad.PdfPig.Parser.Parts;
 using PdfDocument = DevExpress.Docs.Pdf.PdfDocument;
 using UglyToad.PdfPig.Tokens;
 using Xunit;
@@ -54,6 +56,43 @@ namespace Docs.Pdf.Tests {
             var references = saved.GetPage(1).Dictionary.Get<ArrayToken>(NameToken.Annots, scanner).Data.Select(Number).ToList();
             Assert.Equal((Number(pages.Data[0]), references[2], references[1]),
                 (Number(annotations[0].AnnotationDictionary.Data["P"]), Number(annotations[1].AnnotationDictionary.Data["Popup"]), Number(annotations[2].AnnotationDictionary.Data["Parent"])));
+        }
+
+        [Fact]
+        public void SavingKeepsTheCatalogAndPageEntriesAndTheFieldsNotRead() {
+            using var document = new PdfDocument(TestFiles.Pdf(
+                "<< /Type /Catalog /Pages 2 0 R /PageMode /UseOutlines /Outlines 4 0 R /AcroForm << /Fields [7 0 R 8 0 R] >> >>",
+                "<< /Type /Pages /Kids [3 0 R 9 0 R] /Count 2 >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Tabs /R /Annots [7 0 R 10 0 R 11 0 R] >>",
+                "<< /First 5 0 R /Last 6 0 R /Count 2 >>",
+                "<< /Title (One) /Parent 4 0 R /Next 6 0 R /Dest [3 0 R /Fit] >>",
+                "<< /Title (Two) /Parent 4 0 R /Prev 5 0 R /Dest [9 0 R /Fit] >>",
+                "<< /Type /Annot /Subtype /Widget /FT /Btn /Ff 65536 /T (press) /Rect [72 700 172 730] /P 3 0 R >>",
+                "<< /T (group) /Kids [10 0 R 11 0 R] >>",
+                "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] >>",
+                "<< /Type /Annot /Subtype /Widget /FT /Btn /Ff 65536 /T (inner) /Parent 8 0 R /Rect [72 600 172 630] /P 3 0 R >>",
+                "<< /Type /Annot /Subtype /Widget /FT /Tx /T (text) /Parent 8 0 R /Rect [72 500 172 530] /P 3 0 R >>"));
+            document.Pages.RemoveAt(1);
+            using var saved = TestFiles.Saved(document);
+            var scanner = saved.Structure.TokenScanner;
+            DictionaryToken catalog = saved.Structure.Catalog.CatalogDictionary;
+            Assert.Equal("UseOutlines", catalog.Get<NameToken>(NameToken.Create("PageMode"), scanner).Data);
+            // The first bookmark leads to the saved page; the second's page is gone.
+            Assert.True(saved.TryGetBookmarks(out var bookmarks));
+            Assert.Equal(new[] { ("One", 1), ("Two", 0) }, bookmarks.GetNodes().OfType<DocumentBookmarkNode>().Select(node => (node.Title, node.PageNumber)));
+            Assert.Equal("R", saved.GetPage(1).Dictionary.Get<NameToken>(NameToken.Create("Tabs"), scanner).Data);
+            DictionaryToken Field(IToken token) => DirectObjectFinder.Get<DictionaryToken>(token, scanner);
+            string Name(IToken token) => Field(token).Get<StringToken>(NameToken.T, scanner).Data;
+            var fields = catalog.Get<DictionaryToken>(NameToken.AcroForm, scanner).Get<ArrayToken>(NameToken.Fields, scanner).Data;
+            Assert.Equal(new[] { "group", "press" }, fields.Select(Name));
+            var kids = Field(fields[0]).Get<ArrayToken>(NameToken.Kids, scanner).Data;
+            Assert.Equal(new[] { "text", "inner" }, kids.Select(Name));
+            // The button kept under the group names the group as saved, and both buttons stay on the page.
+            Assert.Equal(fields[0], Field(kids[1]).Data["Parent"]);
+            var annotations = saved.GetPage(1).Dictionary.Get<ArrayToken>(NameToken.Annots, scanner).Data;
+            Assert.Equal(3, annotations.Count);
+            Assert.Contains(fields[1], annotations);
+            Assert.Contains(kids[1], annotations);
         }
 
         [Fact]
