@@ -375,7 +375,7 @@ namespace DevExpress.Pdf {
                             return "null";
                         copies[(source, reference.Data)] = number = Allocate();
                         if(data is StreamToken stream)
-                            Stream(number, string.Concat(stream.StreamDictionary.Data.Where(pair => pair.Key != "Length").Select(pair => $" {Name(pair.Key)} {Copy(source, pair.Value)}")), stream.Data.ToArray());
+                            Stream(number, Others(source, stream.StreamDictionary, "Length"), stream.Data.ToArray());
                         else
                             Object(number, Copy(source, data));
                     }
@@ -393,13 +393,13 @@ namespace DevExpress.Pdf {
                 case ArrayToken array:
                     return "[" + string.Join(" ", array.Data.Select(item => Copy(source, item))) + "]";
                 case DictionaryToken dictionary:
-                    return "<<" + string.Concat(dictionary.Data.Select(pair => $" {Name(pair.Key)} {Copy(source, pair.Value)}")) + " >>";
+                    return "<<" + Others(source, dictionary) + " >>";
                 default:
                     return "null";
             }
         }
 
-        // A read dictionary's entries but those written apart, copied as read.
+        // A read dictionary's entries but those written apart, copied as read (all of them when none is named).
         string Others(IPdfTokenScanner source, DictionaryToken dictionary, params string[] written) =>
             dictionary == null ? string.Empty : string.Concat(dictionary.Data.Where(pair => !written.Contains(pair.Key)).Select(pair => $" {Name(pair.Key)} {Copy(source, pair.Value)}"));
 
