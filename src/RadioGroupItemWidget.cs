@@ -16,8 +16,8 @@ namespace DevExpress.Docs.Pdf {
             set {
                 if(Group == null)
                     return;
-                // Clearing one item sets the group value to null, which deselects every item.
-                Group.Value = value ? Value : null;
+                // Clearing the selected item sets the group value to null; clearing another keeps it.
+                Group.Value = value ? Value : Selected ? null : Group.Value;
             }
         }
         public FormFieldButtonStyle ButtonStyle { get; set; }

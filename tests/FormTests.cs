@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using DevExpress.Docs.Pdf;
 using DevExpress.Docs.Pdf.DocumentFields;
+using DevExpress.Docs.Pdf.Internal;
 using DevExpress.Docs.Pdf.Internal.Widgets;
 using DevExpress.Pdf;
 using Xunit;
@@ -72,6 +73,18 @@ namespace Docs.Pdf.Tests {
             Assert.Equal(7, reopened.Pages[0].Widgets.Count);
             Assert.Equal(new RectangleF(300, 600, 20, 20), reopened.Pages[0].Widgets.Last().Bounds);
             Assert.Equal(first.Length, second.Length);
+
+            // New widgets of fields that have their native fields join them; clearing an item that is not selected keeps the value.
+            var colour = (RadioGroupField)document.Fields["colour"];
+            widgets.Add(new RadioGroupItemWidget(colour, "Green", new RectangleF(160, 620, 14, 14)));
+            widgets.Add(new CheckBoxWidget(added) { Bounds = new RectangleF(340, 600, 20, 20) });
+            widgets.OfType<RadioGroupItemWidget>().Single(item => item.Value == "Blue").Selected = false;
+            var third = new MemoryStream();
+            document.Save(third);
+            using var again = new PdfDocument(new MemoryStream(third.ToArray()));
+            Assert.Equal(Values(reopened), Values(again));
+            Assert.Equal("Red Blue Green", string.Join(" ", again.Pages[0].Widgets.OfType<RadioGroupItemWidget>().Select(item => item.Value)));
+            Assert.Equal(2, again.Pages[0].Widgets.Count(widget => widget.FormField == again.Fields["added"]));
         }
 
         [Fact]
@@ -95,6 +108,10 @@ namespace Docs.Pdf.Tests {
             widgets.UpdateWidgetMap(widget, annotation);
             Assert.Empty(widgets.GetNewWidgets());
             Assert.True(widgets.TryGetWidget(annotation, out BaseWidget mapped) && mapped == widget);
+            // A widget whose field the document does not hold is built without one.
+            using var document = new PdfDocument();
+            BaseWidget loose = new WidgetFactory().CreateWidget(new PdfWidgetAnnotation(null, new PdfButtonFormField(PdfFormFieldType.CheckBox, "loose"), annotation.Rect), document);
+            Assert.Equal((null, "Widget_0"), (loose.FormField, loose.FieldName));
         }
     }
 }

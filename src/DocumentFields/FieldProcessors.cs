@@ -17,8 +17,9 @@ namespace DevExpress.Docs.Pdf.DocumentFields {
             MapValue(baseField, field);
         }
 
-        public PdfInteractiveFormField CreateFormField(FormField field, Dictionary<BaseWidget, PageModel> widgets, PdfFontSearch fontSearch, DevExpress.Pdf.PdfDocument document) {
-            PdfInteractiveFormField baseField = CreateBaseField(field);
+        // A field that has its native field already passes it in, to get only its new widgets.
+        public PdfInteractiveFormField CreateFormField(FormField field, Dictionary<BaseWidget, PageModel> widgets, PdfFontSearch fontSearch, DevExpress.Pdf.PdfDocument document, PdfInteractiveFormField baseField) {
+            baseField ??= CreateBaseField(field);
             foreach(KeyValuePair<BaseWidget, PageModel> pair in widgets.Where(pair => pair.Key.FormField == field)) {
                 BaseWidget widget = pair.Key;
                 var page = (PdfPage)pair.Value.InnerObject;

@@ -77,12 +77,14 @@ namespace DevExpress.Docs.Pdf.DocumentFields {
                     fields.Add(widgetPair.Key.FormField);
             }
             foreach (FormField field in fields) {
+                // A field that already has its native field gets its new widgets on that one.
+                fieldCollection.TryGetBaseField(field, out PdfInteractiveFormField baseField);
                 // The whole widget map goes to every processor, so each one must pick out the
                 // widgets that belong to its own field.
-                PdfInteractiveFormField formField = CreateAcroFormField(field, widgets, documentModel);
+                PdfInteractiveFormField formField = CreateAcroFormField(field, widgets, documentModel, baseField);
                 // A null result, including a field of an unhandled kind, is skipped. It is neither
                 // mapped nor added to the form.
-                if(formField != null) {
+                if(formField != null && formField != baseField) {
                     fieldCollection.UpdateFieldMap(field, formField);
                     // The interactive form is created on first use, so a document without new
                     // fields gets no form.
@@ -104,19 +106,19 @@ namespace DevExpress.Docs.Pdf.DocumentFields {
             return widgets;
         }
 
-        PdfInteractiveFormField CreateAcroFormField(FormField field, Dictionary<BaseWidget, PageModel> widgets, DevExpress.Pdf.PdfDocument document) {
+        PdfInteractiveFormField CreateAcroFormField(FormField field, Dictionary<BaseWidget, PageModel> widgets, DevExpress.Pdf.PdfDocument document, PdfInteractiveFormField baseField) {
             if (field is TextBoxField)
-                return textBoxFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document);
+                return textBoxFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document, baseField);
             if (field is CheckBoxField)
-                return checkBoxFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document);
+                return checkBoxFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document, baseField);
             if (field is RadioGroupField)
-                return radioGroupFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document);
+                return radioGroupFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document, baseField);
             if (field is ListBoxField)
-                return listBoxFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document);
+                return listBoxFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document, baseField);
             if (field is ComboBoxField)
-                return comboBoxFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document);
+                return comboBoxFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document, baseField);
             if (field is SignatureField)
-                return signatureFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document);
+                return signatureFieldProcessor.CreateFormField(field, widgets, documentState.FontSearch, document, baseField);
             return null;
         }
     }

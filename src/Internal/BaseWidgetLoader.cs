@@ -21,8 +21,8 @@ namespace DevExpress.Docs.Pdf.Internal {
 		}
 
 		protected static void PopulateCommonProperties(BaseWidget widget, PdfWidgetAnnotation widgetAnnotation, FormField formField, PdfRectangle rect) {
-			// Fields without a name get one built from the annotation's object number.
-			widget.FieldName = formField.Name ?? $"Widget_{widgetAnnotation.ObjectNumber}";
+			// Widgets without a field, or whose field has no name, get one built from the annotation's object number.
+			widget.FieldName = formField?.Name ?? $"Widget_{widgetAnnotation.ObjectNumber}";
 			widget.ReadOnly = widgetAnnotation.Flags.HasFlag(PdfAnnotationFlags.ReadOnly);
 			widget.Visible = !widgetAnnotation.Flags.HasFlag(PdfAnnotationFlags.Hidden);
 			widget.Print = widgetAnnotation.Flags.HasFlag(PdfAnnotationFlags.Print);
@@ -53,7 +53,6 @@ namespace DevExpress.Docs.Pdf.Internal {
 					widget.FontSize = textState.FontSize;
 					widget.ForeColor = PdfColorsConverter.ConvertToColor(textState.FontColor);
 					widget.FontFamily = textState.GetFontName() ?? string.Empty;
-					// Only one style is reported; bold wins when both bold and italic are set.
 					widget.FontStyle = GetFontStyle(textState);
 				}
 			}
@@ -71,7 +70,7 @@ namespace DevExpress.Docs.Pdf.Internal {
 			bool isBold = textState.GetFontBold();
 			bool isItalic = textState.GetFontItalic();
 			if(isBold)
-				return DXFontStyle.Bold;
+				return isItalic ? DXFontStyle.Bold | DXFontStyle.Italic : DXFontStyle.Bold;
 			if(isItalic)
 				return DXFontStyle.Italic;
 			return DXFontStyle.Regular;
