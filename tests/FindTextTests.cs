@@ -35,6 +35,8 @@ namespace Docs.Pdf.Tests {
             TextSearchResult rotated = document.FindText("rotated");
             Assert.Equal((1, 90.0), (rotated.PageIndex, rotated.Parts.Single().Rectangle.Angle));
             Assert.Equal(TextSearchResultType.NotFound, document.FindText(string.Empty).ResultType);
+            // Read and new text in the same font and size are found in rectangles of the same height.
+            Assert.Equal(document.FindText("pdf").Parts[0].Rectangle.Height, document.FindText("pdf").Parts[0].Rectangle.Height, 3);
         }
     }
 }

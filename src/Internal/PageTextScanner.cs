@@ -110,12 +110,10 @@ namespace DevExpress.Docs.Pdf.Internal
                 if (string.IsNullOrWhiteSpace(words[i].Text))
                     continue;
 
-                if (TryMatchSequence(cache!, i, searchWords, out IReadOnlyList<WordSegmentData> matchedParts))
+                if (TryMatchSequence(cache!, i, searchWords, out IReadOnlyList<WordSegmentData> matchedParts, out int nextWordIndex))
                 {
-                    // The next scan skips ahead by the number of search words. Whitespace words
-                    // that TryMatchSequence skipped are not counted, so the next scan can start
-                    // inside the matched range.
-                    currentWordPosition = i + searchWords.Count;
+                    // The next scan starts past the matched words and the whitespace words between them.
+                    currentWordPosition = nextWordIndex;
                     return TextSearchResult.Found(string.Join(string.Empty, searchWords), pageIndex, CalculateSearchResultParts(matchedParts));
                 }
             }
@@ -188,13 +186,13 @@ namespace DevExpress.Docs.Pdf.Internal
 
         /// <summary>
         /// Whitespace words are skipped without using up a search word, so one search word is
-        /// matched to each non-blank word in order.
+        /// matched to each non-blank word in order. currentIndex ends past the last word matched.
         /// </summary>
-        bool TryMatchSequence(PageTextScannerCache cache, int wordIndex, IList<string> searchWords, out IReadOnlyList<WordSegmentData> matchedParts)
+        bool TryMatchSequence(PageTextScannerCache cache, int wordIndex, IList<string> searchWords, out IReadOnlyList<WordSegmentData> matchedParts, out int currentIndex)
         {
             List<WordSegmentData> mathedList = [];
             matchedParts = mathedList;
-            int currentIndex = wordIndex;
+            currentIndex = wordIndex;
             List<string> words = new(searchWords.Count);
 
             for (int j = 0; j < searchWords.Count; j++)

@@ -124,10 +124,9 @@ namespace DevExpress.Docs.Pdf.Internal {
 					double x = isFirstLine ? offsetX : 0;
 					PdfTransformationMatrix textPosition = CreateTextMatrix(baseTransform, textFragment.Location, x, offset);
 					var run = PdfPageContentGlyphRun.Create(graphicsState, textPosition, unicodeBytes);
-					// Metrics are in thousandths of the em while the internal path uses
-					// font-relative values, so multiplying by 0.01 scales them differently, e.g.
-					// ascent 800 becomes 8.
-					lines.Add(new TextLineSegment(startIndex, endIndex - startIndex + 1, lineIndex++, x, offset, metrics.Descent * 0.01, metrics.Ascent * 0.01, lineWidth, run));
+					// Metrics are in thousandths of the em; like the internal path's, they are scaled
+					// to the font size, e.g. ascent 800 at 10 points becomes 8.
+					lines.Add(new TextLineSegment(startIndex, endIndex - startIndex + 1, lineIndex++, x, offset, metrics.Descent * fontInfo.FontSize / 1000, metrics.Ascent * fontInfo.FontSize / 1000, lineWidth, run));
 					offset -= lineSpacing;
 					isFirstLine = false;
 				}

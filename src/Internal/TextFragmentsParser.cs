@@ -120,7 +120,7 @@ namespace DevExpress.Docs.Pdf.Internal
             }
             else
             {
-                deltaX = location.X - (segment.Location + segment.BaseLineOffset + segment.Size);
+                deltaX = location.X - (segment.Location + segment.LocationOffset + segment.Size);
                 deltaY = segment.BaseLine + segment.BaseLineOffset - location.Y;
             }
 
