@@ -73,9 +73,8 @@ namespace DevExpress.Docs.Pdf {
                 throw new ArgumentNullException("array");
             if (arrayIndex < 0 || arrayIndex > array.Length)
                 throw new ArgumentOutOfRangeException("arrayIndex");
-            // When the target is too small, nothing is copied and no exception is thrown.
             if (array.Length - arrayIndex < Count)
-                return;
+                throw new ArgumentException("The array is too small.", "array");
 
             for(int i = 0; i < Count; i++) {
                 array[arrayIndex + i] = collection[i];
