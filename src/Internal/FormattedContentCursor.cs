@@ -2,59 +2,59 @@
 namespace DevExpress.Docs.Pdf.Internal
 {
     /// <summary>
-    /// ✅ Current position of character
+    /// Current position of character
     /// </summary>
     public readonly struct FormattedContentCursor
     {
         /// <summary>
-        /// ✅ Gets additional information about the current character <see cref="Symbol"/>.
+        /// Gets additional information about the current character <see cref="Symbol"/>.
         /// </summary>
         public SymbolInfo Symbol { get; }
         /// <summary>
-        /// ✅ Gets the current text fragment index <see cref="Fragment"/>.
+        /// Gets the current text fragment index <see cref="Fragment"/>.
         /// </summary>
         public int Fragment { get; }
         /// <summary>
-        /// ✅ Gets the current line index <see cref="Line"/>.
+        /// Gets the current line index <see cref="Line"/>.
         /// </summary>
         public int Line { get; }
         /// <summary>
-        /// ✅ Gets the current segment index <see cref="Segment"/>.
+        /// Gets the current segment index <see cref="Segment"/>.
         /// </summary>
         public int Segment { get; }
         /// <summary>
-        /// ✅ Gets the current glyph index <see cref="Glyph"/>.
+        /// Gets the current glyph index <see cref="Glyph"/>.
         /// </summary>
         public int Glyph { get; }
 
 
         /// <summary>
-        /// ✅ Initializes a new instance of the <see cref="FormattedContentCursor"/> class.
+        /// Initializes a new instance of the <see cref="FormattedContentCursor"/> class.
         /// </summary>
         /// <param name="fragment">
-        /// ✅ A <see cref="int"/> that specifies the fragment index.
+        /// A <see cref="int"/> that specifies the fragment index.
         /// </param>
         public FormattedContentCursor(int fragment) : this(SymbolInfo.Empty(), fragment, line: -1, segment: -1, glyph: -1)
         {
         }
 
         /// <summary>
-        /// ✅  Initializes a new instance of the <see cref="FormattedContentCursor"/> class.
+        /// Initializes a new instance of the <see cref="FormattedContentCursor"/> class.
         /// </summary>
         /// <param name="info">
-        /// ✅ A <see cref="SymbolInfo"/> that specifies any additional information about the current character.
+        /// A <see cref="SymbolInfo"/> that specifies any additional information about the current character.
         /// </param>
         /// <param name="fragment">
-        /// ✅ A <see cref="int"/> that specifies the fragment index.
+        /// A <see cref="int"/> that specifies the fragment index.
         /// </param>
         /// <param name="line">
-        /// ✅ A <see cref="int"/> that specifies the line index.
+        /// A <see cref="int"/> that specifies the line index.
         /// </param>
         /// <param name="segment">
-        /// ✅ A <see cref="int"/> that specifies the segment index.
+        /// A <see cref="int"/> that specifies the segment index.
         /// </param>
         /// <param name="glyph">
-        /// ✅ A <see cref="int"/> that specifies the glyph index.
+        /// A <see cref="int"/> that specifies the glyph index.
         /// </param>
         public FormattedContentCursor(SymbolInfo info, int fragment = -1, int line = -1, int segment = -1, int glyph = -1)
         {
@@ -68,10 +68,10 @@ namespace DevExpress.Docs.Pdf.Internal
         }
 
         /// <summary>
-        /// ✅ Return a new <see cref="FormattedContentCursor"/> object with an incremented fragment index.
+        /// Return a new <see cref="FormattedContentCursor"/> object with an incremented fragment index.
         /// </summary>
         /// <returns>
-        /// ✅ A <see cref="FormattedContentCursor"/> value.
+        /// A <see cref="FormattedContentCursor"/> value.
         /// </returns>
         public FormattedContentCursor NextFragment()
         {
@@ -81,22 +81,22 @@ namespace DevExpress.Docs.Pdf.Internal
         }
 
         /// <summary>
-        /// ✅ Return a new <see cref="FormattedContentCursor"/> object with an incremented segment index.
+        /// Return a new <see cref="FormattedContentCursor"/> object with an incremented segment index.
         /// </summary>
         /// <param name="offsetInSource">
-        /// ✅ A <see cref="int"/> that specifies  where the current character is located in the source string.
+        /// A <see cref="int"/> that specifies  where the current character is located in the source string.
         /// </param>
         /// <param name="line">
-        /// ✅ A <see cref="int"/> that specifies the line index.
+        /// A <see cref="int"/> that specifies the line index.
         /// </param>
         /// <param name="offsetX">
-        /// ✅ A <see cref="float"/> that specifies the value of offset X.
+        /// A <see cref="float"/> that specifies the value of offset X.
         /// </param>
         /// <param name="offsetY">
-        /// ✅ A <see cref="float"/> that specifies the value of offset Y.
+        /// A <see cref="float"/> that specifies the value of offset Y.
         /// </param>
         /// <returns>
-        /// ✅ A <see cref="FormattedContentCursor"/> value. 
+        /// A <see cref="FormattedContentCursor"/> value. 
         /// </returns>
         public FormattedContentCursor NextSegment(int offsetInSource, int line, float offsetX, float offsetY)
         {
@@ -107,22 +107,22 @@ namespace DevExpress.Docs.Pdf.Internal
         }
 
         /// <summary>
-        /// ✅ Return a new <see cref="FormattedContentCursor"/> object with an incremented glyph index.
+        /// Return a new <see cref="FormattedContentCursor"/> object with an incremented glyph index.
         /// </summary>
         /// <param name="unicode">
-        /// ✅ A <see cref="string"/> that specifies the unicode respective of character.
+        /// A <see cref="string"/> that specifies the unicode respective of character.
         /// </param>
         /// <param name="width">
-        /// ✅ A <see cref="float"/> that specifies the size of character.
+        /// A <see cref="float"/> that specifies the size of character.
         /// </param>
         /// <param name="ascent">
-        /// ✅ A <see cref="float"/> that specifies the value of Ascent for font.
+        /// A <see cref="float"/> that specifies the value of Ascent for font.
         /// </param>
         /// <param name="descent">
-        /// ✅ A <see cref="float"/> that specifies the value of Descent for font.
+        /// A <see cref="float"/> that specifies the value of Descent for font.
         /// </param>
         /// <returns>
-        /// ✅ A <see cref="FormattedContentCursor"/> value.
+        /// A <see cref="FormattedContentCursor"/> value.
         /// </returns>
         public FormattedContentCursor NextGlyph(string unicode, float width, float ascent, float descent)
         {

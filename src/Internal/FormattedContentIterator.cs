@@ -6,7 +6,7 @@ using DevExpress.Utils;
 namespace DevExpress.Docs.Pdf.Internal
 {
     /// <summary>
-    /// ✅ Iterator for formatted text content
+    /// Iterator for formatted text content
     /// </summary>
     public class FormattedContentIterator
     {
@@ -18,16 +18,16 @@ namespace DevExpress.Docs.Pdf.Internal
         readonly TextFragmentFormatter fragmentFormatter;
 
         /// <summary>
-        /// ✅ Gets or sets the glyph of page content.
+        /// Gets or sets the glyph of page content.
         /// </summary>
         PdfPageContentGlyph Glyph { get; set; }
 
         /// <summary>
-        /// ✅ Gets current text fragment.
+        /// Gets current text fragment.
         /// </summary>
         TextFragment? Fragment => cursor.Fragment >= 0 ? fragments[cursor.Fragment] : null;
         /// <summary>
-        /// ✅ Gets current text segment.
+        /// Gets current text segment.
         /// </summary>
         TextLineSegment? Segment => cursor.Fragment >= 0 && cursor.Segment >= 0 ? segments![cursor.Segment] : null;
 
@@ -39,7 +39,7 @@ namespace DevExpress.Docs.Pdf.Internal
         FormattedContentCursor cursor;
 
         /// <summary>
-        /// ✅ Gets the current position of character.
+        /// Gets the current position of character.
         /// </summary>
         public FormattedContentCursor Cursor => cursor;
 
@@ -53,10 +53,10 @@ namespace DevExpress.Docs.Pdf.Internal
         }
 
         /// <summary>
-        /// ✅ Moves the iterator cursor to the next glyph.
+        /// Moves the iterator cursor to the next glyph.
         /// </summary>
         /// <returns>
-        /// ✅ <c>true</c> if the iterator moved to the next glyph; otherwise, <c>false</c>.
+        /// <c>true</c> if the iterator moved to the next glyph; otherwise, <c>false</c>.
         /// </returns>
         public bool Next()
         {

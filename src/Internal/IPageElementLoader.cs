@@ -5,14 +5,14 @@ using DevExpress.Pdf.Native.Redaction;
 namespace DevExpress.Docs.Pdf.Internal; 
 
 /// <summary>
-/// ✅ Provides the interface to load the formatted elements of the page.
+/// Provides the interface to load the formatted elements of the page.
 /// </summary>
 public interface IPageElementLoader {
     /// <summary>
-    /// ✅ Loads the formatted elements of the page.
+    /// Loads the formatted elements of the page.
     /// </summary>
     /// <returns>
-    /// ✅ The list of the formatted page fragments.
+    /// The list of the formatted page fragments.
     /// </returns>
     List<PageFragment> LoadElements();
 }

@@ -12,7 +12,7 @@ using DevExpress.Utils;
 namespace DevExpress.Docs.Pdf.Internal
 {
     /// <summary>
-    /// ✅ Text scanner for page
+    /// Text scanner for page
     /// </summary>
     public class PageTextScanner
     {
@@ -25,25 +25,25 @@ namespace DevExpress.Docs.Pdf.Internal
         readonly PdfProcessingBackend backend;
 
         /// <summary>
-        /// ✅ Initializes a new instance of the <see cref="PageTextScanner"/> class.
+        /// Initializes a new instance of the <see cref="PageTextScanner"/> class.
         /// </summary>
         /// <param name="backend">
-        /// ✅ A <see cref="PdfProcessingBackend"/> that specifies the PDF processing backend.
+        /// A <see cref="PdfProcessingBackend"/> that specifies the PDF processing backend.
         /// </param>
         /// <param name="fontProvider">
-        /// ✅ A <see cref="IPdfExportFontProvider"/> that specifies the font provider for the New Document.
+        /// A <see cref="IPdfExportFontProvider"/> that specifies the font provider for the New Document.
         /// </param>
         /// <param name="page">
-        /// ✅ A <see cref="Page"/> that specifies the page to be scanned.
+        /// A <see cref="Page"/> that specifies the page to be scanned.
         /// </param>
         /// <param name="pageIndex">
-        /// ✅ A <see cref="int"/> that specifies the index of the scanned page.
+        /// A <see cref="int"/> that specifies the index of the scanned page.
         /// </param>
         /// <param name="searchText">
-        /// ✅ A <see cref="string"/> that specifies the search text.
+        /// A <see cref="string"/> that specifies the search text.
         /// </param>
         /// <param name="options">
-        /// ✅ A <see cref="TextSearchOptions"/> that specifies the options for text search.
+        /// A <see cref="TextSearchOptions"/> that specifies the options for text search.
         /// </param>
         public PageTextScanner(PdfProcessingBackend backend, IPdfExportFontProvider fontProvider, Page page, int pageIndex, string searchText, TextSearchOptions options)
         {
@@ -75,10 +75,10 @@ namespace DevExpress.Docs.Pdf.Internal
         }
 
         /// <summary>
-        /// ✅ Parses the page and returns a list of words with their corresponding segments.
+        /// Parses the page and returns a list of words with their corresponding segments.
         /// </summary>
         /// <returns>
-        /// ✅ A <see cref="IList{WordData}"/> containing the parsed words.
+        /// A <see cref="IList{WordData}"/> containing the parsed words.
         /// </returns>
         public IList<WordData> Parse()
         {
@@ -86,10 +86,10 @@ namespace DevExpress.Docs.Pdf.Internal
         }
 
         /// <summary>
-        /// ✅ Finds the next occurrence of the search text in the page and returns a <see cref="TextSearchResult"/> object with the found result.
+        /// Finds the next occurrence of the search text in the page and returns a <see cref="TextSearchResult"/> object with the found result.
         /// </summary>
         /// <returns>
-        /// ✅ A <see cref="TextSearchResult"/> representing the next search result.
+        /// A <see cref="TextSearchResult"/> representing the next search result.
         /// </returns>
         public TextSearchResult Next()
         {

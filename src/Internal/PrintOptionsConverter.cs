@@ -5,18 +5,18 @@ using DevExpress.Pdf;
 namespace DevExpress.Docs.Pdf.Internal
 {
     /// <summary>
-    /// ✅ Provides methods to convert <see cref="PrintOptions"/> to <see cref="PdfPrinterSettings"/>
+    /// Provides methods to convert <see cref="PrintOptions"/> to <see cref="PdfPrinterSettings"/>
     /// </summary>
     public static class PrintOptionsConverter
     {
         /// <summary>
-        /// ✅ Converts <see cref="PrintOptions"/> to <see cref="PdfPrinterSettings"/>.
+        /// Converts <see cref="PrintOptions"/> to <see cref="PdfPrinterSettings"/>.
         /// </summary>
         /// <param name="source">
-        /// ✅ A <see cref="PrintOptions"/> to be converted.
+        /// A <see cref="PrintOptions"/> to be converted.
         /// </param>
         /// <returns>
-        /// ✅ A <see cref="PdfPrinterSettings"/>.
+        /// A <see cref="PdfPrinterSettings"/>.
         /// </returns>
         public static PdfPrinterSettings Convert(PrintOptions source)
         {

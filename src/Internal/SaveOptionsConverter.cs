@@ -3,18 +3,18 @@ using DevExpress.Pdf;
 namespace DevExpress.Docs.Pdf.Internal
 {
     /// <summary>
-    /// ✅ Provides methods to convert <see cref="SaveOptions"/> to <see cref="PdfSaveOptions"/>
+    /// Provides methods to convert <see cref="SaveOptions"/> to <see cref="PdfSaveOptions"/>
     /// </summary>
     public static class SaveOptionsConverter
     {
         /// <summary>
-        /// ✅ Converts <see cref="SaveOptions"/> to <see cref="PdfSaveOptions"/>.
+        /// Converts <see cref="SaveOptions"/> to <see cref="PdfSaveOptions"/>.
         /// </summary>
         /// <param name="source">
-        /// ✅ A <see cref="SaveOptions"/> to be converted.
+        /// A <see cref="SaveOptions"/> to be converted.
         /// </param>
         /// <returns>
-        /// ✅ A <see cref="PdfSaveOptions"/>.
+        /// A <see cref="PdfSaveOptions"/>.
         /// </returns>
         public static PdfSaveOptions Convert(SaveOptions source)
         {

@@ -3,18 +3,18 @@ using DevExpress.Pdf;
 namespace DevExpress.Docs.Pdf.Internal
 {
     /// <summary>
-    /// ✅ Provides methods to convert <see cref="SignatureOptions"/> to <see cref="PdfSignature"/>
+    /// Provides methods to convert <see cref="SignatureOptions"/> to <see cref="PdfSignature"/>
     /// </summary>
     public static class SignatureOptionsConverter
     {
         /// <summary>
-        /// ✅ Converts <see cref="SignatureOptions"/> to <see cref="PdfSignature"/>.
+        /// Converts <see cref="SignatureOptions"/> to <see cref="PdfSignature"/>.
         /// </summary>
         /// <param name="source">
-        /// ✅ A <see cref="SignatureOptions"/> to be converted.
+        /// A <see cref="SignatureOptions"/> to be converted.
         /// </param>
         /// <returns>
-        /// ✅ A <see cref="PdfSignature"/>.
+        /// A <see cref="PdfSignature"/>.
         /// </returns>
         public static PdfSignature Convert(SignatureOptions source)
         {

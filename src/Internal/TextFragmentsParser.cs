@@ -10,7 +10,7 @@ using DevExpress.Pdf.Native.Redaction;
 namespace DevExpress.Docs.Pdf.Internal
 {
     /// <summary>
-    /// ✅ Parser of <see cref="TextFragment"/>.
+    /// Parser of <see cref="TextFragment"/>.
     /// </summary>
     public class TextFragmentsParser
     {
@@ -23,13 +23,13 @@ namespace DevExpress.Docs.Pdf.Internal
         const float LINE_Y_TOLERANCE = 2;
 
         /// <summary>
-        /// ✅ Parse text fragments and return list of word data.
+        /// Parse text fragments and return list of word data.
         /// </summary>
         /// <param name="textFragments">
-        /// ✅ A <see cref="IList{TextFragment}"/> that specifies the text fragments.
+        /// A <see cref="IList{TextFragment}"/> that specifies the text fragments.
         /// </param>
         /// <returns>
-        /// ✅ A <see cref="IList{WordData}"/> with word data.
+        /// A <see cref="IList{WordData}"/> with word data.
         /// </returns>
         public static IList<WordData> Parse(PdfProcessingBackend backend, IPdfExportFontProvider fontProvider, IList<TextFragment> textFragments)
         {
@@ -38,10 +38,10 @@ namespace DevExpress.Docs.Pdf.Internal
         }
 
         /// <summary>
-        /// ✅ Initialize a new instance of the <see cref="TextFragmentsParser"/> class.
+        /// Initialize a new instance of the <see cref="TextFragmentsParser"/> class.
         /// </summary>
         /// <param name="textFragments">
-        /// ✅ A <see cref="IList{TextFragment}"/> that specifies the text fragments.
+        /// A <see cref="IList{TextFragment}"/> that specifies the text fragments.
         /// </param>
         TextFragmentsParser(PdfProcessingBackend backend, IPdfExportFontProvider fontProvider, IList<TextFragment> textFragments)
         {

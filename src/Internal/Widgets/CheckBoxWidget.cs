@@ -1,15 +1,15 @@
 #nullable enable
 namespace DevExpress.Docs.Pdf.Internal.Widgets {
     /// <summary>
-    /// ✅ A checkbox field in a PDF document.
+    /// A checkbox field in a PDF document.
     /// </summary>
     public class CheckBoxWidget : BaseWidget {
         /// <summary>
-        /// ✅ Gets or sets a button style.
+        /// Gets or sets a button style.
         /// </summary>
         public FormFieldButtonStyle ButtonStyle { get; set; } = FormFieldButtonStyle.Check;
         /// <summary>
-        /// ✅ Gets or sets a value indicating whether it generates a pressed appearance.
+        /// Gets or sets a value indicating whether it generates a pressed appearance.
         /// </summary>
         public bool ShouldGeneratePressedAppearance { get; set; } = true;
 

@@ -4,7 +4,7 @@ using DevExpress.Pdf;
 namespace DevExpress.Docs.Pdf.Internal.Widgets
 {
     /// <summary>
-    /// ✅ Combo box widget
+    /// Combo box widget
     /// </summary>
     public class ComboBoxWidget : BaseWidget
     {
@@ -15,11 +15,11 @@ namespace DevExpress.Docs.Pdf.Internal.Widgets
         public ComboBoxWidget(FormField formField) : base(formField) { }
 
         /// <summary>
-        /// ✅ Gets or sets a value indicating whether the specified widget is editable.
+        /// Gets or sets a value indicating whether the specified widget is editable.
         /// </summary>
         public bool Editable { get; set; }
         /// <summary>
-        /// ✅ Gets or sets a value format.
+        /// Gets or sets a value format.
         /// </summary>
         public PdfAcroFormValueFormat ValueFormat { get; set; }
     }

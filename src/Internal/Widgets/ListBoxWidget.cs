@@ -2,7 +2,7 @@
 namespace DevExpress.Docs.Pdf.Internal.Widgets
 {
     /// <summary>
-    /// ✅ List box widget
+    /// List box widget
     /// </summary>
     public class ListBoxWidget : BaseWidget
     {

@@ -1,7 +1,7 @@
 #nullable enable
 namespace DevExpress.Docs.Pdf.Internal.Widgets {
     /// <summary>
-    /// ✅ Signature widget.
+    /// Signature widget.
     /// </summary>
     public class SignatureWidget : BaseWidget {
         /// <summary>

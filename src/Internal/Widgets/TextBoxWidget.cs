@@ -2,7 +2,7 @@
 namespace DevExpress.Docs.Pdf.Internal.Widgets
 {
     /// <summary>
-    /// ✅ Text box widget.
+    /// Text box widget.
     /// </summary>
     public class TextBoxWidget : BaseWidget
     {
