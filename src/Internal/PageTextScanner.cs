@@ -190,8 +190,8 @@ namespace DevExpress.Docs.Pdf.Internal
         /// </summary>
         bool TryMatchSequence(PageTextScannerCache cache, int wordIndex, IList<string> searchWords, out IReadOnlyList<WordSegmentData> matchedParts, out int currentIndex)
         {
-            List<WordSegmentData> mathedList = [];
-            matchedParts = mathedList;
+            List<WordSegmentData> matchedList = [];
+            matchedParts = matchedList;
             currentIndex = wordIndex;
             List<string> words = new(searchWords.Count);
 
@@ -212,7 +212,7 @@ namespace DevExpress.Docs.Pdf.Internal
                 // Each page word is normalized the same way as the search text. Only its first
                 // token is compared, and an empty result becomes an empty string.
                 words.Add(PdfTextUtils.PrepareStringForTextSearch(word.Text).FirstOrDefault() ?? string.Empty);
-                mathedList.AddRange(word.Segments);
+                matchedList.AddRange(word.Segments);
                 currentIndex++;
             }
 

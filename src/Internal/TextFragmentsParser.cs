@@ -71,22 +71,22 @@ namespace DevExpress.Docs.Pdf.Internal
             float endSize = end.Symbol.Location + end.Symbol.Size - start.Symbol.Location;
 
             int searchOffset = start.Symbol.Offset >= 0 ? start.Symbol.Offset : 0;
-            int searchLenght = end.Symbol.Offset - searchOffset + end.Symbol.Unicode.Length;
+            int searchLength = end.Symbol.Offset - searchOffset + end.Symbol.Unicode.Length;
             int lineIndex = end.Line;
             int max = fragment.Text.Length;
         
             // A range that is empty or outside the text falls back to the whole fragment, so
             // Substring on Text never throws.
-            if (searchLenght <= 0 || searchOffset < 0 || searchOffset + searchLenght > max)
+            if (searchLength <= 0 || searchOffset < 0 || searchOffset + searchLength > max)
             {
                 searchOffset = 0;
-                searchLenght = max;
+                searchLength = max;
             }
 
             return new WordSegmentData 
             {  
                 Offset = searchOffset
-                , Length = searchLenght
+                , Length = searchLength
                 , Location = startLocation
                 , LocationOffset = startLocationOffsetX
                 , BaseLine = startBaseLine
@@ -99,7 +99,7 @@ namespace DevExpress.Docs.Pdf.Internal
             };
         }
 
-        bool HasSpase(WordSegmentData segment, PointF location)
+        bool HasSpace(WordSegmentData segment, PointF location)
         {
             double deltaX, deltaY;
             // Angles within 0.5 degree of zero use the simpler axis-aligned test.
@@ -138,7 +138,7 @@ namespace DevExpress.Docs.Pdf.Internal
 
             while (iterator.Next())
             {
-                bool sepearator = false, separatorAdded = false;
+                bool separator = false, separatorAdded = false;
                 string symbol = iterator.Cursor.Symbol.Unicode;
 
                 // A fragment index below 0 means no word is open, so the current glyph starts a
@@ -156,25 +156,25 @@ namespace DevExpress.Docs.Pdf.Internal
                     WordSegmentData wordPart = CreateWordPart(startPosition, endPosition);
                     currentWordParts.Add(wordPart);
                     startPosition = iterator.Cursor;
-                    if (HasSpase(wordPart, textFragments[iterator.Cursor.Fragment].Location))
-                        sepearator = true;
+                    if (HasSpace(wordPart, textFragments[iterator.Cursor.Fragment].Location))
+                        separator = true;
                 }
                 else if (endPosition.Fragment >= 0 && endPosition.Line < iterator.Cursor.Line)
                 {
                     currentWordParts.Add(CreateWordPart(startPosition, endPosition));
-                    sepearator = true;
+                    separator = true;
                 }
 
-                if (!sepearator && (string.IsNullOrWhiteSpace(symbol) || PdfTextUtils.IsSeparator(symbol)))
+                if (!separator && (string.IsNullOrWhiteSpace(symbol) || PdfTextUtils.IsSeparator(symbol)))
                 {
                     // A separator symbol is included in the word part, while whitespace is left
                     // out by ending at the previous glyph.
                     currentWordParts.Add(CreateWordPart(startPosition, PdfTextUtils.IsSeparator(symbol) ? iterator.Cursor : endPosition));
-                    sepearator = true;
+                    separator = true;
                     separatorAdded = true;
                 }
 
-                if (sepearator)
+                if (separator)
                 {
                     WordData wordData = new WordData
                     {
