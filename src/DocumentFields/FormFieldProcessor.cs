@@ -35,16 +35,16 @@ namespace DevExpress.Docs.Pdf.DocumentFields {
         /// collected and later turned into new interactive form fields.
         /// </summary>
         public void ProcessFields(FormFieldCollection fields, DevExpress.Pdf.PdfDocument documentModel) {
-            HashSet<FormField> processedFields = new HashSet<FormField>();
+            HashSet<FormField> newFields = new HashSet<FormField>();
             foreach (var field in fields) {
-                if (!fields.TryGetBaseField(field, out PdfInteractiveFormField basefield)) {
-                    processedFields.Add(field);
+                if (!fields.TryGetBaseField(field, out PdfInteractiveFormField baseField)) {
+                    newFields.Add(field);
                     continue;
                 }
                 // A field of a kind with no processor branch is left unchanged here.
-                MapToBaseField(basefield, field);
+                MapToBaseField(baseField, field);
             }
-            CreateInteractiveFormFields(processedFields, fields, documentModel);
+            CreateInteractiveFormFields(newFields, fields, documentModel);
         }
 
         private void MapToBaseField(PdfInteractiveFormField baseField, FormField field) {

@@ -88,42 +88,42 @@ namespace DevExpress.Docs.Pdf.Internal {
 		/// fragment text.
 		/// </summary>
 		List<TextLineSegment> FormatWithExportFont(double offsetX, double offsetY, int lineIndex, int offsetInText, TextFragment textFragment, IPdfExportFontProvider fontManager, DXFontStyle fontStyle, double fontSize, PdfTransformationMatrix baseTransform) {
-			string firstPart = textFragment.Text.Substring(offsetInText);
+			string tail = textFragment.Text.Substring(offsetInText);
 			var lines = new List<TextLineSegment>();
-			PdfExportFont saveExportFont = fontManager.GetExportFont(textFragment.Font.Name, fontStyle);
+			PdfExportFont exportFont = fontManager.GetExportFont(textFragment.Font.Name, fontStyle);
 			// Without an export font the uncovered tail is dropped and no segments are produced.
-			if(saveExportFont == null)
+			if(exportFont == null)
 				return lines;
-			GraphicsState graphicsState = SetupGraphicsState(textFragment, saveExportFont.Font, fontSize);
-			PdfExportFontInfo fontInfo = SetupFontInfo(saveExportFont, graphicsState, fontStyle, firstPart);
+			GraphicsState graphicsState = SetupGraphicsState(textFragment, exportFont.Font, fontSize);
+			PdfExportFontInfo fontInfo = SetupFontInfo(exportFont, graphicsState, fontStyle, tail);
 
-			PdfFontMetricsMetadata metrics = saveExportFont.Font.GetValidatedMetrics(null);
-			double lineSpacing = saveExportFont.Metrics.GetLineSpacing(fontInfo.FontSize);
+			PdfFontMetricsMetadata metrics = exportFont.Font.GetValidatedMetrics(null);
+			double lineSpacing = exportFont.Metrics.GetLineSpacing(fontInfo.FontSize);
 
 			DXStringFormat stringFormat = DXStringFormat.CreateGenericTypographic();
-			if(IsRightToLeftText(firstPart))
+			if(IsRightToLeftText(tail))
 				stringFormat.FormatFlags |= DXStringFormatFlags.DirectionRightToLeft;
 
 			PdfLineFormatterFont lineFormatterFont = new PdfLineFormatterFont(fontInfo);
-			var formattedLines = DXLineFormatter.FormatLines(firstPart, options: new(), font: lineFormatterFont, format: stringFormat, kerningMode: DXKerningMode.Normal);
+			var formattedLines = DXLineFormatter.FormatLines(tail, options: new(), font: lineFormatterFont, format: stringFormat, kerningMode: DXKerningMode.Normal);
 			if(formattedLines != null && formattedLines.Count > 0) {
 				double offset = offsetY;
 				bool isFirstLine = true;
-				graphicsState.Font = saveExportFont.Font;
+				graphicsState.Font = exportFont.Font;
 				graphicsState.FontSize = fontInfo.FontSize;
 				// The subset registered above has to be applied to the font before glyph codes are
 				// encoded from it.
-				saveExportFont.UpdateFont();
+				exportFont.UpdateFont();
 				foreach(DXTextLine line in formattedLines) {
-					var unicodeBytes = ProcessGlyphs(line, saveExportFont.Font.ActualEncoding, out int startIndex, out int endIndex);
-					if(unicodeBytes.Length == 0)
+					var codeBytes = ProcessGlyphs(line, exportFont.Font.ActualEncoding, out int startIndex, out int endIndex);
+					if(codeBytes.Length == 0)
 						continue;
 					double lineWidth = line.GetWidth();
 					// Only the first line continues after the preceding internal-font text; later
 					// lines start at the left edge.
 					double x = isFirstLine ? offsetX : 0;
 					PdfTransformationMatrix textPosition = CreateTextMatrix(baseTransform, textFragment.Location, x, offset);
-					var run = PdfPageContentGlyphRun.Create(graphicsState, textPosition, unicodeBytes);
+					var run = PdfPageContentGlyphRun.Create(graphicsState, textPosition, codeBytes);
 					// Metrics are in thousandths of the em; like the internal path's, they are scaled
 					// to the font size, e.g. ascent 800 at 10 points becomes 8.
 					lines.Add(new TextLineSegment(startIndex, endIndex - startIndex + 1, lineIndex++, x, offset, metrics.Descent * fontInfo.FontSize / 1000, metrics.Ascent * fontInfo.FontSize / 1000, lineWidth, run));
@@ -190,10 +190,10 @@ namespace DevExpress.Docs.Pdf.Internal {
 				graphicsState.FontSize = fontSize;
 				foreach(DXTextLine line in formattedLines) {
 					double lineWidth = line.GetWidth();
-					var unicodeBytes = ProcessGlyphs(line, internalFont.ActualEncoding, out int startIndex, out int endIndex);
-					if(unicodeBytes.Length != 0) {
+					var codeBytes = ProcessGlyphs(line, internalFont.ActualEncoding, out int startIndex, out int endIndex);
+					if(codeBytes.Length != 0) {
 						PdfTransformationMatrix textPosition = CreateTextMatrix(baseTransform, textFragment.Location, 0, offsetY);
-						var run = PdfPageContentGlyphRun.Create(graphicsState, textPosition, unicodeBytes, glyphOffsets);
+						var run = PdfPageContentGlyphRun.Create(graphicsState, textPosition, codeBytes, glyphOffsets);
 						// Later lines must not reuse the first line's positions.
 						glyphOffsets = null;
 						lines.Add(new TextLineSegment(startIndex, endIndex - startIndex + 1, lineNumber, 0, offsetY, currentFont.Descent, currentFont.Ascent, lineWidth, run));
@@ -364,7 +364,7 @@ namespace DevExpress.Docs.Pdf.Internal {
 		/// clusters; characters missing from a simple encoding are skipped silently.
 		/// </summary>
 		static byte[] ProcessGlyphs(DXTextLine line, PdfEncoding encoding, out int startIndex, out int endIndex) {
-			var unicodeBytes = new List<byte>();
+			var codeBytes = new List<byte>();
 			startIndex = -1;
 			endIndex = -1;
 			foreach(DXClusterRun run in line) {
@@ -384,7 +384,7 @@ namespace DevExpress.Docs.Pdf.Internal {
 								effectiveChar = char.ConvertToUtf32(clusterText, idx);
 							}
 							if(simpleEnc.TryGetCharCode(effectiveChar, out byte simpleCode)) {
-								unicodeBytes.Add(simpleCode);
+								codeBytes.Add(simpleCode);
 							}
 						}
 					} else {
@@ -393,14 +393,14 @@ namespace DevExpress.Docs.Pdf.Internal {
 							ushort glyphIndex = glyph.Index;
 							// Glyph index 0 is the missing glyph and is not written.
 							if(glyphIndex != 0) {
-								unicodeBytes.Add((byte)(glyphIndex >> 8));
-								unicodeBytes.Add((byte)(glyphIndex & 0xFF));
+								codeBytes.Add((byte)(glyphIndex >> 8));
+								codeBytes.Add((byte)(glyphIndex & 0xFF));
 							}
 						}
 					}
 				}
 			}
-			return unicodeBytes.ToArray();
+			return codeBytes.ToArray();
 		}
 	}
 }

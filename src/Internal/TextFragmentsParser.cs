@@ -20,7 +20,7 @@ namespace DevExpress.Docs.Pdf.Internal
         /// This is the distance in page units beyond which a gap on either axis between fragments
         /// is treated as a word break.
         /// </summary>
-        const float LINE_Y_TOLERANCE = 2;
+        const float GAP_TOLERANCE = 2;
 
         /// <summary>
         /// Parse text fragments and return list of word data.
@@ -33,8 +33,8 @@ namespace DevExpress.Docs.Pdf.Internal
         /// </returns>
         public static IList<WordData> Parse(PdfProcessingBackend backend, IPdfExportFontProvider fontProvider, IList<TextFragment> textFragments)
         {
-            TextFragmentsParser finder = new TextFragmentsParser(backend, fontProvider, textFragments);
-            return finder.Parse();
+            TextFragmentsParser parser = new TextFragmentsParser(backend, fontProvider, textFragments);
+            return parser.Parse();
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace DevExpress.Docs.Pdf.Internal
             }
 
             // A gap larger than the tolerance on either axis counts as a word break.
-            return Math.Abs(deltaY) > LINE_Y_TOLERANCE || Math.Abs(deltaX) > LINE_Y_TOLERANCE;
+            return Math.Abs(deltaY) > GAP_TOLERANCE || Math.Abs(deltaX) > GAP_TOLERANCE;
         }
 
         IList<WordData> Parse()
