@@ -18,8 +18,8 @@ namespace DevExpress.Docs.Pdf {
         /// <summary>
         /// Scale factors start at 1 so a new fragment is drawn at its natural size.
         /// </summary>
-        public double ScaleX { get; set; } = 1.0f;
-        public double ScaleY { get; set; } = 1.0f;
+        public double ScaleX { get; set; } = 1.0;
+        public double ScaleY { get; set; } = 1.0;
         public double RotationAngle { get; set; }
         public double SkewX { get; set; }
         public double SkewY { get; set; }

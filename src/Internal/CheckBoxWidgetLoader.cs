@@ -22,11 +22,10 @@ namespace DevExpress.Docs.Pdf.Internal {
 			if(widgetAnnotation.InteractiveFormField.Type != PdfFormFieldType.CheckBox)
 				return null;
 
-			var rect = widgetAnnotation.Rect;
 			var widget = new CheckBoxWidget(formField);
 
 			// Populate all common properties from base widget
-			PopulateCommonProperties(widget, widgetAnnotation, formField, rect);
+			PopulateCommonProperties(widget, widgetAnnotation, formField, widgetAnnotation.Rect);
 
 			// Populate checkbox-specific properties
 			PopulateCheckBoxProperties(widget, formField, widgetAnnotation);
@@ -40,7 +39,7 @@ namespace DevExpress.Docs.Pdf.Internal {
 				return;
 
 			// Set checkbox-specific properties
-			widget.ButtonStyle = (FormFieldButtonStyle)(widgetAnnotation.ButtonStyle.HasValue ? (int)FormFieldButtonStyleConverter.Default.ConvertBack(widgetAnnotation.ButtonStyle.Value) : (int)FormFieldButtonStyle.Check);
+			widget.ButtonStyle = widgetAnnotation.ButtonStyle.HasValue ? FormFieldButtonStyleConverter.Default.ConvertBack(widgetAnnotation.ButtonStyle.Value) : FormFieldButtonStyle.Check;
 		}
 	}
 }
